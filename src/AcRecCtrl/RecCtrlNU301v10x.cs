@@ -1,0 +1,34 @@
+namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
+{
+    /// <summary>
+    /// Model 24; sets its binary identifier to 13 at construction, everything else comes from the
+    /// base class.
+    /// </summary>
+    public class RecCtrlNU301v10x : RecCtrlNUEHLv10x
+    {
+        #region プロパティ (固定化)
+        /// <summary>型番号</summary>
+        public override int ModelNo { get { return 24; } }
+        #endregion
+
+        public RecCtrlNU301v10x()
+        {
+            bool isSuccess = false;
+            try
+            {
+                m_BinaryModelId = 13;
+
+                isSuccess = true;
+            }
+            finally
+            {
+                // If construction did not reach the end, dispose here so the partly built object
+                // releases what the base set up.
+                if (!isSuccess)
+                {
+                    Dispose(true);
+                }
+            }
+        }
+    }
+}
