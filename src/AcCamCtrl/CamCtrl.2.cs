@@ -62,18 +62,18 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 						// state.
 						case ProtocolCommon.oo503_ServiceUnavailable:
 							camera.UserAuthState = 2;
-							iReturnCode = MakeDllRetCode((int)AcRecCamCtrl.CamCtrl.eDllApiErrCode.Success, (int)AcRecCamCtrl.CamCtrl.ecResultCode.Success);
+							iReturnCode = MakeDllRetCode((int)CamCtrl.eDllApiErrCode.Success, (int)CamCtrl.ecResultCode.Success);
 							break;
 						case ProtocolCommon.oo404_NotFound:
 							camera.UserAuthState = 0;
-							iReturnCode = MakeDllRetCode((int)AcRecCamCtrl.CamCtrl.eDllApiErrCode.Success, (int)AcRecCamCtrl.CamCtrl.ecResultCode.Success);
+							iReturnCode = MakeDllRetCode((int)CamCtrl.eDllApiErrCode.Success, (int)CamCtrl.ecResultCode.Success);
 							break;
 						// Both the connection timeout and the receive timeout map to HttpTimeout,
 						// and UserAuthState keeps whatever value it had before the call.
 						case ProtocolCommon.oo2_Timeout:
 						case ProtocolCommon.oo14_DataRecvTimeout:
 							SharedInstance.AppLog.WriteOld(string.Format("CGI TimeOut Err: Uri:{0:s} cgi:{1:s} cgiParm:{2:s} httpState:{3:d} httpRes:{4:s} .NetErrText{5:s}", httpProtocol.UriText, "/cgi-bin/reg_admin", "", iResponceCode, response, httpProtocol.LastOsError));
-							iReturnCode = MakeDllRetCode((int)AcRecCamCtrl.CamCtrl.eDllApiErrCode.CstmApiExecFailD1, (int)AcRecCamCtrl.CamCtrl.ecResultCode.HttpTimeout);
+							iReturnCode = MakeDllRetCode((int)CamCtrl.eDllApiErrCode.CstmApiExecFailD1, (int)CamCtrl.ecResultCode.HttpTimeout);
 							break;
 						default:
 							// 403 is checked here against the literal, not a ProtocolCommon case.
@@ -82,12 +82,12 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 							if (iCgiResultCode == 403)
 							{
 								SharedInstance.AppLog.WriteOld(string.Format("CGI Forbidden Err: Uri:{0:s} cgi:{1:s} cgiParm:{2:s} httpState:{3:d} httpRes:{4:s} .NetErrText{5:s}", httpProtocol.UriText, "/cgi-bin/reg_admin", "", iResponceCode, response, httpProtocol.LastOsError));
-								iReturnCode = MakeDllRetCode((int)AcRecCamCtrl.CamCtrl.eDllApiErrCode.CstmApiExecFailD1, (int)AcRecCamCtrl.CamCtrl.ecResultCode.HttpForbidden);
+								iReturnCode = MakeDllRetCode((int)CamCtrl.eDllApiErrCode.CstmApiExecFailD1, (int)CamCtrl.ecResultCode.HttpForbidden);
 							}
 							else
 							{
 								SharedInstance.AppLog.WriteOld(string.Format("CGI Err: Uri:{0:s} cgi:{1:s} cgiParm:{2:s} httpState:{3:d} httpRes:{4:s} .NetErrText{5:s}", httpProtocol.UriText, "/cgi-bin/reg_admin", "", iResponceCode, response, httpProtocol.LastOsError));
-								iReturnCode = MakeDllRetCode((int)AcRecCamCtrl.CamCtrl.eDllApiErrCode.CstmApiExecFailD1, (int)AcRecCamCtrl.CamCtrl.ecResultCode.HttpResult);
+								iReturnCode = MakeDllRetCode((int)CamCtrl.eDllApiErrCode.CstmApiExecFailD1, (int)CamCtrl.ecResultCode.HttpResult);
 							}
 							break;
 							#endregion
@@ -103,7 +103,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 						SharedInstance.AppLog.WriteOld(string.Format("CGI Err(HttpRes) No NotRegistered: Uri:{0:s} cgi:{1:s} cgiParm:{2:s} httpState:{3:d} httpRes:{4:s} .NetErrText{5:s}", httpProtocol.UriText, "/cgi-bin/reg_admin", "", iResponceCode, response, httpProtocol.LastOsError));
 					}
 					camera.UserAuthState = 1;
-					iReturnCode = MakeDllRetCode((int)AcRecCamCtrl.CamCtrl.eDllApiErrCode.Success, (int)AcRecCamCtrl.CamCtrl.ecResultCode.Success);
+					iReturnCode = MakeDllRetCode((int)CamCtrl.eDllApiErrCode.Success, (int)CamCtrl.ecResultCode.Success);
 				}
 			}
 			catch (AdminConsoleException acEx)
@@ -116,7 +116,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 			{
 				netEx = internalEx;
 				WriteAppLog(netEx);
-				iReturnCode = MakeDllRetCode((int)AcRecCamCtrl.CamCtrl.eDllApiErrCode.CstmApiExecFailD1, (int)AcRecCamCtrl.CamCtrl.ecResultCode.Others);
+				iReturnCode = MakeDllRetCode((int)CamCtrl.eDllApiErrCode.CstmApiExecFailD1, (int)CamCtrl.ecResultCode.Others);
 			}
 			finally
 			{
@@ -190,15 +190,15 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 						// successful reply.
 						case ProtocolCommon.oo401_Unauthorized:
 							camera.UserAuthState = 2;
-							iReturnCode = MakeDllRetCode((int)AcRecCamCtrl.CamCtrl.eDllApiErrCode.AssumeSuccessE5000, (int)AcRecCamCtrl.CamCtrl.ecResultCode.AssumeSuccessE5000);
+							iReturnCode = MakeDllRetCode((int)CamCtrl.eDllApiErrCode.AssumeSuccessE5000, (int)CamCtrl.ecResultCode.AssumeSuccessE5000);
 							break;
 						case ProtocolCommon.oo403_Forbidden:
 							SharedInstance.AppLog.WriteOld(string.Format("CGI Forbidden Err: Uri:{0:s} cgi:{1:s} cgiParm:{2:s} httpState:{3:d} httpRes:{4:s} .NetErrText{5:s}", httpProtocol.UriText, "/cgi-bin/reg_admin", "", iResponceCode, response, httpProtocol.LastOsError));
-							iReturnCode = MakeDllRetCode((int)AcRecCamCtrl.CamCtrl.eDllApiErrCode.CstmApiExecFailD1, (int)AcRecCamCtrl.CamCtrl.ecResultCode.HttpForbidden);
+							iReturnCode = MakeDllRetCode((int)CamCtrl.eDllApiErrCode.CstmApiExecFailD1, (int)CamCtrl.ecResultCode.HttpForbidden);
 							break;
 						default:
 							SharedInstance.AppLog.WriteOld(string.Format("CGI Err: Uri:{0:s} cgi:{1:s} cgiParm:{2:s} httpState:{3:d} httpRes:{4:s} .NetErrText{5:s}", httpProtocol.UriText, "Set", "Func=Admin&Kind=1&Mode=3&ID=&Pass=", iResponceCode, response, httpProtocol.LastOsError));
-							iReturnCode = MakeDllRetCode((int)AcRecCamCtrl.CamCtrl.eDllApiErrCode.CstmApiExecFailD1, (int)AcRecCamCtrl.CamCtrl.ecResultCode.HttpResult);
+							iReturnCode = MakeDllRetCode((int)CamCtrl.eDllApiErrCode.CstmApiExecFailD1, (int)CamCtrl.ecResultCode.HttpResult);
 							break;
 							#endregion
 					}
@@ -211,11 +211,11 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 					camera.UserAuthState = 2;
 					////////入力した変数に変える
 					userAuthUser = camera.UserAuth_User;
-					camera.SetItemValue(DevSettingData.DeviceProperty.DEV_SET_UserAuthentication_User, userAuthUser);
+					camera.SetItemValue(DevSettingData.DeviceProperty.eProp_UserId, userAuthUser);
 					userAuthPass = camera.UserAuth_Password;
-					camera.SetItemValue(DevSettingData.DeviceProperty.DEV_SET_UserAuthentication_Password, userAuthPass);
+					camera.SetItemValue(DevSettingData.DeviceProperty.eProp_Password, userAuthPass);
 
-					iReturnCode = MakeDllRetCode((int)AcRecCamCtrl.CamCtrl.eDllApiErrCode.AssumeSuccessE5000, (int)AcRecCamCtrl.CamCtrl.ecResultCode.AssumeSuccessE5000);
+					iReturnCode = MakeDllRetCode((int)CamCtrl.eDllApiErrCode.AssumeSuccessE5000, (int)CamCtrl.ecResultCode.AssumeSuccessE5000);
 				}
 			}
 			catch (AdminConsoleException acEx)
@@ -229,7 +229,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 				netEx = internalEx;
 				WriteAppLog(netEx);
 
-				iReturnCode = MakeDllRetCode((int)AcRecCamCtrl.CamCtrl.eDllApiErrCode.CstmApiExecFailD1, (int)AcRecCamCtrl.CamCtrl.ecResultCode.Others);
+				iReturnCode = MakeDllRetCode((int)CamCtrl.eDllApiErrCode.CstmApiExecFailD1, (int)CamCtrl.ecResultCode.Others);
 			}
 			finally
 			{
@@ -288,23 +288,23 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 						// "Func=Admin" request means state 1.
 						case ProtocolCommon.oo401_Unauthorized:
 							camera.UserAuthState = 2;
-							iReturnCode = MakeDllRetCode((int)AcRecCamCtrl.CamCtrl.eDllApiErrCode.Success, (int)AcRecCamCtrl.CamCtrl.ecResultCode.Success);
+							iReturnCode = MakeDllRetCode((int)CamCtrl.eDllApiErrCode.Success, (int)CamCtrl.ecResultCode.Success);
 							break;
 						case ProtocolCommon.oo2_Timeout:
 						case ProtocolCommon.oo14_DataRecvTimeout:
 							SharedInstance.AppLog.WriteOld(string.Format("CGI TimeOut Err: Uri:{0:s} cgi:{1:s} cgiParm:{2:s} httpState:{3:d} httpRes:{4:s} .NetErrText{5:s}", httpProtocol.UriText, "/cgi-bin/reg_admin", "", iResponceCode, response, httpProtocol.LastOsError));
-							iReturnCode = MakeDllRetCode((int)AcRecCamCtrl.CamCtrl.eDllApiErrCode.CstmApiExecFailD1, (int)AcRecCamCtrl.CamCtrl.ecResultCode.HttpTimeout);
+							iReturnCode = MakeDllRetCode((int)CamCtrl.eDllApiErrCode.CstmApiExecFailD1, (int)CamCtrl.ecResultCode.HttpTimeout);
 							break;
 						default:
 							if (iCgiResultCode == 403)
 							{
 								SharedInstance.AppLog.WriteOld(string.Format("CGI Forbidden Err: Uri:{0:s} cgi:{1:s} cgiParm:{2:s} httpState:{3:d} httpRes:{4:s} .NetErrText{5:s}", httpProtocol.UriText, "/cgi-bin/reg_admin", "", iResponceCode, response, httpProtocol.LastOsError));
-								iReturnCode = MakeDllRetCode((int)AcRecCamCtrl.CamCtrl.eDllApiErrCode.CstmApiExecFailD1, (int)AcRecCamCtrl.CamCtrl.ecResultCode.HttpForbidden);
+								iReturnCode = MakeDllRetCode((int)CamCtrl.eDllApiErrCode.CstmApiExecFailD1, (int)CamCtrl.ecResultCode.HttpForbidden);
 							}
 							else
 							{
 								SharedInstance.AppLog.WriteOld(string.Format("CGI Err(HttpRes): Uri:{0:s} cgi:{1:s} cgiParm:{2:s} httpState:{3:d} httpRes:{4:s} .NetErrText{5:s}", httpProtocol.UriText, "Set", "", iResponceCode, response, httpProtocol.LastOsError));
-								iReturnCode = MakeDllRetCode((int)AcRecCamCtrl.CamCtrl.eDllApiErrCode.CstmApiExecFailD1, (int)AcRecCamCtrl.CamCtrl.ecResultCode.HttpResult);
+								iReturnCode = MakeDllRetCode((int)CamCtrl.eDllApiErrCode.CstmApiExecFailD1, (int)CamCtrl.ecResultCode.HttpResult);
 							}
 							break;
 							#endregion
@@ -314,7 +314,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 				{
 					// Any accepted reply sets state 1. The response body is not examined.
 					camera.UserAuthState = 1;
-					iReturnCode = MakeDllRetCode((int)AcRecCamCtrl.CamCtrl.eDllApiErrCode.Success, (int)AcRecCamCtrl.CamCtrl.ecResultCode.Success);
+					iReturnCode = MakeDllRetCode((int)CamCtrl.eDllApiErrCode.Success, (int)CamCtrl.ecResultCode.Success);
 				}
 			}
 			catch (AdminConsoleException acEx)
@@ -327,7 +327,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 			{
 				netEx = internalEx;
 				WriteAppLog(netEx);
-				iReturnCode = MakeDllRetCode((int)AcRecCamCtrl.CamCtrl.eDllApiErrCode.CstmApiExecFailD1, (int)AcRecCamCtrl.CamCtrl.ecResultCode.Others);
+				iReturnCode = MakeDllRetCode((int)CamCtrl.eDllApiErrCode.CstmApiExecFailD1, (int)CamCtrl.ecResultCode.Others);
 			}
 			finally
 			{
@@ -394,22 +394,22 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 						// and both return AssumeSuccessE5000.
 						case ProtocolCommon.oo503_ServiceUnavailable:
 							*deviceState = 6;
-							iReturnCode = MakeDllRetCode((int)AcRecCamCtrl.CamCtrl.eDllApiErrCode.AssumeSuccessE5000, (int)AcRecCamCtrl.CamCtrl.ecResultCode.AssumeSuccessE5000);
+							iReturnCode = MakeDllRetCode((int)CamCtrl.eDllApiErrCode.AssumeSuccessE5000, (int)CamCtrl.ecResultCode.AssumeSuccessE5000);
 							break;
 						case ProtocolCommon.oo404_NotFound:
 							*deviceState = 7;
-							iReturnCode = MakeDllRetCode((int)AcRecCamCtrl.CamCtrl.eDllApiErrCode.AssumeSuccessE5000, (int)AcRecCamCtrl.CamCtrl.ecResultCode.AssumeSuccessE5000);
+							iReturnCode = MakeDllRetCode((int)CamCtrl.eDllApiErrCode.AssumeSuccessE5000, (int)CamCtrl.ecResultCode.AssumeSuccessE5000);
 							break;
 						case ProtocolCommon.oo2_Timeout:
 						case ProtocolCommon.oo14_DataRecvTimeout:
 							*deviceState = 2;
 							SharedInstance.AppLog.WriteOld(string.Format("CGI TimeOut Err: Uri:{0:s} cgi:{1:s} cgiParm:{2:s} httpState:{3:d} httpRes:{4:s} .NetErrText{5:s}", httpProtocol.UriText, "/cgi-bin/reg_admin", "", iResponceCode, response, httpProtocol.LastOsError));
-							iReturnCode = MakeDllRetCode((int)AcRecCamCtrl.CamCtrl.eDllApiErrCode.CstmApiExecFailD1, (int)AcRecCamCtrl.CamCtrl.ecResultCode.HttpTimeout);
+							iReturnCode = MakeDllRetCode((int)CamCtrl.eDllApiErrCode.CstmApiExecFailD1, (int)CamCtrl.ecResultCode.HttpTimeout);
 							break;
 						default:
 							*deviceState = 2;
 							SharedInstance.AppLog.WriteOld(string.Format("CGI Err: Uri:{0:s} cgi:{1:s} cgiParm:{2:s} httpState:{3:d} httpRes:{4:s} .NetErrText{5:s}", httpProtocol.UriText, "/cgi-bin/reg_admin", "", iResponceCode, response, httpProtocol.LastOsError));
-							iReturnCode = MakeDllRetCode((int)AcRecCamCtrl.CamCtrl.eDllApiErrCode.CstmApiExecFailD1, (int)AcRecCamCtrl.CamCtrl.ecResultCode.HttpResult);
+							iReturnCode = MakeDllRetCode((int)CamCtrl.eDllApiErrCode.CstmApiExecFailD1, (int)CamCtrl.ecResultCode.HttpResult);
 							break;
 							#endregion
 					}
@@ -423,7 +423,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 						SharedInstance.AppLog.WriteOld(string.Format("CGI Err(HttpRes) No NotRegistered: Uri:{0:s} cgi:{1:s} cgiParm:{2:s} httpState:{3:d} httpRes:{4:s} .NetErrText{5:s}", httpProtocol.UriText, "/cgi-bin/reg_admin", "", iResponceCode, response, httpProtocol.LastOsError));
 					}
 					*deviceState = 8;
-					iReturnCode = MakeDllRetCode((int)AcRecCamCtrl.CamCtrl.eDllApiErrCode.AssumeSuccessE5000, (int)AcRecCamCtrl.CamCtrl.ecResultCode.AssumeSuccessE5000);
+					iReturnCode = MakeDllRetCode((int)CamCtrl.eDllApiErrCode.AssumeSuccessE5000, (int)CamCtrl.ecResultCode.AssumeSuccessE5000);
 				}
 			}
 			catch (AdminConsoleException acEx)
@@ -436,7 +436,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 			{
 				netEx = internalEx;
 				WriteAppLog(netEx);
-				iReturnCode = MakeDllRetCode((int)AcRecCamCtrl.CamCtrl.eDllApiErrCode.CstmApiExecFailD1, (int)AcRecCamCtrl.CamCtrl.ecResultCode.Others);
+				iReturnCode = MakeDllRetCode((int)CamCtrl.eDllApiErrCode.CstmApiExecFailD1, (int)CamCtrl.ecResultCode.Others);
 			}
 			finally
 			{
@@ -479,7 +479,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 				return iReturnCode;
 			}
 
-			return MakeDllRetCode((int)AcRecCamCtrl.CamCtrl.eDllApiErrCode.AssumeSuccessE5000, (int)AcRecCamCtrl.CamCtrl.ecResultCode.AssumeSuccessE5000);
+			return MakeDllRetCode((int)CamCtrl.eDllApiErrCode.AssumeSuccessE5000, (int)CamCtrl.ecResultCode.AssumeSuccessE5000);
 		}
     }
 }

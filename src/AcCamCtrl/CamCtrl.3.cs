@@ -37,7 +37,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 
 				// デバイス名の取得
 				Object deviceName = string.Empty;
-				camera.GetItemValue(DevSettingData.DeviceProperty.pp_DeviceName, ref deviceName);
+				camera.GetItemValue(DevSettingData.DeviceProperty.RecCamCtrl_ModelName, ref deviceName);
 
 				// 識別結果取得コマンドの生成
 				string appMethod = "{appMethod:get_lpr_result}";
@@ -51,11 +51,11 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 				bool isEdgeContainer = camera.IsSupportEdgeContainerEqualsOn();
 
 				object extAppInfoObj = new object();
-				camera.GetItemValue(DevSettingData.DeviceProperty.pp_ExtAppInfoComActive, ref extAppInfoObj);
+				camera.GetItemValue(DevSettingData.DeviceProperty.StationIotExtSetting, ref extAppInfoObj);
 
 				if (extAppInfoObj == null)
 				{
-					SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.WARN, deviceName.ToString(), ConvertIp.ToString(iPAddr.GetAddressBytes()),
+					SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Warning, deviceName.ToString(), ConvertIp.ToString(iPAddr.GetAddressBytes()),
 						"識別結果取得", "IotMode", "Exception", "extAppInfoObj == nullptr", "LprResultGet");
 				}
 

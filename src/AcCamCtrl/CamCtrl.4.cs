@@ -12,8 +12,6 @@ using System.Xml.Serialization;
 using Lorvolin.Bus.AdminConsole.AcCommon;
 using Lorvolin.Bus.AdminConsole.AcDocument;
 using Lorvolin.Bus.AdminConsole.AcDocument.RecDB;
-using Lorvolin.Bus.AdminConsole.AcDocument.SavDB;
-using Lorvolin.Bus.AdminConsole.AcDocument.SystemCamerCtrl;
 using System.Web.Script.Services;
 using System.Collections.Generic;
 using Lorvolin.Bus.AdminConsole.AcFileIO;

@@ -667,7 +667,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 }
 
                 // 設定データダウンロード
-                webResult = proHttp.HttpGet("/cgi-bin/setdata", ProtocolHttp.ResponseTypes.LIST, bHttps);
+                webResult = proHttp.HttpGet("/cgi-bin/setdata", ProtocolHttp.ResponseTypes.ByteArray, bHttps);
                 // Any status the HTTP layer does not count as success becomes 7016, with that
                 // status as the detail code.
                 if (false == proHttp.IsSuccess(webResult.StatusCode))
@@ -749,7 +749,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 }
 
                 // 設定データダウンロード
-                webResult = proHttp.HttpGet("/cgi-bin/setdata", ProtocolHttp.ResponseTypes.LIST, bHttps);
+                webResult = proHttp.HttpGet("/cgi-bin/setdata", ProtocolHttp.ResponseTypes.ByteArray, bHttps);
 
                 // サーバ証明書の有効期限を保持
                 if (null != proHttp.CertValidData)

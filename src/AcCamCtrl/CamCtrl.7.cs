@@ -227,7 +227,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 			sourceFile = Path.Combine(strWinSavePath, sourceFile);
 			// The copy is made only when the file name maps to a camera model. It overwrites any
 			// existing file at SD\SETTINGS\<model>.dat, with the model name in lower case.
-			if (DeviceInfoBasic.ChangeModelNoName(SystemAdmin.eSaDeviceKinds.eSaCamera, strWinSaveFileName, ref modelNo, ref modelName))
+			if (DeviceInfoBasic.ChangeModelNoName(SystemAdmin.eSaDeviceKinds.Camera, strWinSaveFileName, ref modelNo, ref modelName))
 			{
 				// SF346 and SF342 are written under the SF336 and SF332 names. SW458 becomes
 				// SW458M only when the source file name contains "SW458M".

@@ -23,14 +23,14 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 
             m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed
                                           , "/cgi-bin/get_syslog?list=top"
-                                          , StdProtocolCommon.ResponseTypes.File, "setup_syslog_page1.html"
+                                          , StdProtocolCommon.ResponseTypes.ByteArray, "setup_syslog_page1.html"
                                           , RetValErr.eErrClasses.E_RECCTRL_GET_SYSTEMLOG));
 
             // Range1 fills {0} in both the URL and the file name with each page number in the
             // range from 1 to 40. Each page result goes through CheckCGIResultSystemLog.
             m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Range1
                                           , "/cgi-bin/get_syslog?list=next&page={0}"
-                                          , StdProtocolCommon.ResponseTypes.File, "setup_syslog_page{0}.html"
+                                          , StdProtocolCommon.ResponseTypes.ByteArray, "setup_syslog_page{0}.html"
                                           , 1
                                           , 40
                                           , new LogInfoHttp.DelegateCheckCgiResult(CheckCGIResultSystemLog)
@@ -38,17 +38,17 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 
             m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed
                                           , "/cgi-bin/get_syslog?list=top"
-                                          , StdProtocolCommon.ResponseTypes.File, "setup_syslog_page1.html"
+                                          , StdProtocolCommon.ResponseTypes.ByteArray, "setup_syslog_page1.html"
                                           , RetValErr.eErrClasses.E_RECCTRL_GET_SYSTEMLOG));
 
             m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed
                                           , "/cgi-bin/get_syslog?page=1"
-                                          , StdProtocolCommon.ResponseTypes.File, "setup_syslog_page.html"
+                                          , StdProtocolCommon.ResponseTypes.ByteArray, "setup_syslog_page.html"
                                           , RetValErr.eErrClasses.E_RECCTRL_GET_SYSTEMLOG));
 
             m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed
                                           , "/live/titlebar_main.html"
-                                          , StdProtocolCommon.ResponseTypes.File, "titlebar_main.html"
+                                          , StdProtocolCommon.ResponseTypes.ByteArray, "titlebar_main.html"
                                           , RetValErr.eErrClasses.E_RECCTRL_GET_SYSTEMLOG));
 
             // FTP entries collect whole log folders per drive and store each under the given local

@@ -48,7 +48,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 				
 				DateTime dtStart = DateTime.Now;
 				p = new ProtocolHttp(iPAddr, nHttpPortNo, strUserName, strPassword);
-				m_HttpCtrl = p;
+				HttpCtrl = p;
 				if( bHttps==true ) p.HostAddressHttps= ConvertIp.ToString( iPAddr.GetAddressBytes() );
 				
 				int nHttpStatus  = -1;
@@ -66,16 +66,16 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 				// Field order is methodName, applicationPackage, then channel; the package part
 				// carries only the file name, while the file content is streamed from the full
 				// path passed to HttpPostFileDirect.
-				listParams.Add(new HttpContent(bContentType : ProtocolHttp.ContentType.BaseCharacters,bKey : "methodName", body : "installApplication", bEncryption : ProtocolHttp.EncryptType.NoEncrypt));
-       			listParams.Add(new HttpContent(bContentType : ProtocolHttp.ContentType.Binary, bKey : "applicationPackage", body : Path.GetFileName(strExtentionFile), bEncryption : ProtocolHttp.EncryptType.NoEncrypt));
+				listParams.Add(new HttpContent(bContentType : ProtocolHttp.ContentType.STRING,bKey : "methodName", body : "installApplication", bEncryption : ProtocolHttp.EncryptType.NONE));
+       			listParams.Add(new HttpContent(bContentType : ProtocolHttp.ContentType.FILE, bKey : "applicationPackage", body : Path.GetFileName(strExtentionFile), bEncryption : ProtocolHttp.EncryptType.NONE));
 				//アプリケーションの追加パラメータ(channel = n)の追加
 				int nChannel = nChNum;
-				listParams.Add(new HttpContent(bContentType : ProtocolHttp.ContentType.BaseCharacters,bKey : "channel", body : nChannel.ToString(), bEncryption : ProtocolHttp.EncryptType.NoEncrypt));
+				listParams.Add(new HttpContent(bContentType : ProtocolHttp.ContentType.STRING,bKey : "channel", body : nChannel.ToString(), bEncryption : ProtocolHttp.EncryptType.NONE));
 					
 
 				strIp = ConvertIp.ToString( iPAddr.GetAddressBytes() );
 				SharedInstance.AppLog.WriteOldDebug( String.Format("IP:{0} before /cgi-bin/adam.cgi?methodName=installApplication&applicationPackage=" ,strIp ));
-				int nHttpRetCode = p.HttpPostFileDirect("/cgi-bin/adam_install.cgi" , new ReadOnlyCollection<HttpContent>(listParams), strExtentionFile , ref nHttpStatus,  ref strHttpBody,false, ProtocolHttp.PostType.PostTypeMultipart);
+				int nHttpRetCode = p.HttpPostFileDirect("/cgi-bin/adam_install.cgi" , new ReadOnlyCollection<HttpContent>(listParams), strExtentionFile , ref nHttpStatus,  ref strHttpBody,false, ProtocolHttp.PostType.MULTIPART_FORMDATA);
 
 				// A 500 reply is let through as success, so only other non-success codes reach the
 				// error path; an install answered with 500 still waits for the reboot and returns
@@ -178,7 +178,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 				
 				DateTime dtStart = DateTime.Now;
 				p = new ProtocolHttp(iPAddr, nHttpPortNo, strUserName, strPassword);
-				m_HttpCtrl = p;
+				HttpCtrl = p;
 				if( bHttps==true ) p.HostAddressHttps= ConvertIp.ToString( iPAddr.GetAddressBytes() );
 				
 				int nHttpStatus  = -1;
@@ -191,8 +191,8 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 
 				System.Diagnostics.Debug.WriteLine( String.Format("IP:{0} Now Sending... new Application file! Send timeout:{1}", strIp , timeout ) );
 
-				listParams.Add(new HttpContent(bContentType : ProtocolHttp.ContentType.BaseCharacters,bKey : "methodName", body : "installApplication", bEncryption : ProtocolHttp.EncryptType.NoEncrypt));
-       			listParams.Add(new HttpContent(bContentType : ProtocolHttp.ContentType.Binary, bKey : "applicationPackage", body : Path.GetFileName(strExtentionFile), bEncryption : ProtocolHttp.EncryptType.NoEncrypt));
+				listParams.Add(new HttpContent(bContentType : ProtocolHttp.ContentType.STRING,bKey : "methodName", body : "installApplication", bEncryption : ProtocolHttp.EncryptType.NONE));
+       			listParams.Add(new HttpContent(bContentType : ProtocolHttp.ContentType.FILE, bKey : "applicationPackage", body : Path.GetFileName(strExtentionFile), bEncryption : ProtocolHttp.EncryptType.NONE));
 					
 
 				strIp = ConvertIp.ToString( iPAddr.GetAddressBytes() );
@@ -286,7 +286,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 				
 				DateTime dtStart = DateTime.Now;
 				p = new ProtocolHttp(iPAddr, nHttpPortNo, strUserName, strPassword);
-				m_HttpCtrl = p;
+				HttpCtrl = p;
 				if( bHttps==true ) p.HostAddressHttps= ConvertIp.ToString( iPAddr.GetAddressBytes() );
 				
 				int nHttpStatus  = -1;
@@ -298,11 +298,11 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 
 				System.Diagnostics.Debug.WriteLine( String.Format("IP:{0} Now Sending... new Application file! Send timeout:{1}", strIp , timeout ) );
        			// The install ID is sent as a plain text field alongside the package name.
-       			listParams.Add(new HttpContent(bContentType : ProtocolHttp.ContentType.Binary, bKey : "applicationPackage", body : Path.GetFileName(strExtentionFile), bEncryption : ProtocolHttp.EncryptType.NoEncrypt));
-				listParams.Add(new HttpContent	(bContentType	: ProtocolHttp.ContentType.BaseCharacters
+       			listParams.Add(new HttpContent(bContentType : ProtocolHttp.ContentType.FILE, bKey : "applicationPackage", body : Path.GetFileName(strExtentionFile), bEncryption : ProtocolHttp.EncryptType.NONE));
+				listParams.Add(new HttpContent	(bContentType	: ProtocolHttp.ContentType.STRING
 				                                ,bKey			: "InstallID"
 				                                ,body			: strInstallID
-				                                ,bEncryption	: ProtocolHttp.EncryptType.NoEncrypt));			
+				                                ,bEncryption	: ProtocolHttp.EncryptType.NONE));			
 
 				strIp = ConvertIp.ToString( iPAddr.GetAddressBytes() );
 				// The install ID is concatenated into the format string itself, so braces in it
@@ -310,7 +310,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 				// the general catch with detail 28002.
 				SharedInstance.AppLog.WriteOldDebug(String.Format("IP:{0} after /cgi-bin/addon_update?InstallID="+strInstallID ,strIp ));
 				nHttpRetCode = p.HttpPostFileDirect("/cgi-bin/addon_update" , new ReadOnlyCollection<HttpContent>(listParams), strExtentionFile , 
-				                                        ref nHttpStatus,  ref strHttpBody, false, ProtocolHttp.PostType.PostTypeCurl);
+				                                        ref nHttpStatus,  ref strHttpBody, false, ProtocolHttp.PostType.MULTIPART_FORMDATA);
 
 				// A 500 reply is accepted here as well and proceeds to the restart wait.
 				if( !p.IsSuccess(nHttpRetCode) && nHttpRetCode != 500 )
@@ -451,7 +451,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 				useModelName = modelName;
 					// When the model lookup succeeds, the returned model name is lower-cased
 					// before use; otherwise the caller's modelName is used as given.
-					if( DeviceInfoBasic.ChangeModelNoName(SystemAdmin.eSaDeviceKinds.CAM, rootSavePath, getInfo.altname, ref modelNo, ref useModelName) == true ){
+					if( DeviceInfoBasic.ChangeModelNoName(SystemAdmin.eSaDeviceKinds.Camera, rootSavePath, getInfo.altname, ref modelNo, ref useModelName) == true ){
 						useModelName = useModelName.ToLower(System.Globalization.CultureInfo.CurrentCulture);
 					}
 				nRetCode = DownloadSceneFile(iPAddr, rootSavePath, useModelName, bHttps);

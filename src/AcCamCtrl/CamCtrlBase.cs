@@ -459,14 +459,14 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 Debug.WriteLine(string.Format("IP:{0} Now Sending... new AI-VMD setdata data! Send timeout:{1}", strIPAddr, nUploadTimeOut));
                 dataContent.Add(new HttpContent(ProtocolHttp.ContentType.FILE, "preferenceInfo", uploadName));
                 dataContent.Add(new HttpContent(ProtocolHttp.ContentType.STRING,
-                        "installId", installId, ProtocolHttp.EncryptType.PLAIN));
+                        "installId", installId, ProtocolHttp.EncryptType.NONE));
                 dataContent.Add(new HttpContent(ProtocolHttp.ContentType.STRING,
-                        "methodName", "restoreApplicationPreference", ProtocolHttp.EncryptType.PLAIN));
+                        "methodName", "restoreApplicationPreference", ProtocolHttp.EncryptType.NONE));
 
                 // installId and the file name are sent both as multipart fields and in the query
                 // string.
                 strFullUri = string.Format("/cgi-bin/adam_restoreAppPref.cgi?methodName=restoreApplicationPreference&installId={0:s}&preferenceInfo={1:s}", installId, uploadName);
-                nRet = httpCtrl.HttpPostOld(strFullUri, new ReadOnlyCollection<HttpContent>(dataContent), strExtentionFile, ref nHttpState, ref strResponse, bAuth, ProtocolHttp.PostType.POST_TYPE_UPLOAD_ADAM, 1);
+                nRet = httpCtrl.HttpPostOld(strFullUri, new ReadOnlyCollection<HttpContent>(dataContent), strExtentionFile, ref nHttpState, ref strResponse, bAuth, ProtocolHttp.PostType.MULTIPART_FORMDATA, 1);
 
                 if (false == httpCtrl.IsSuccess(nRet))
                 {

@@ -106,7 +106,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
         #region プロパティ
         public override int ModelNo
         {
-            get { return (int)PluginDeviceCtrl.eCamKinds.GXE500; }
+            get { return (int)PluginDeviceCtrl.ModelCamera.GXE500; }
         }
         #endregion
 
@@ -163,7 +163,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 {
                     // The channel index i is passed so that the base class selects the channel.
                     iRet = base.GetSnapshotCameraImage(iPAddr, nHttpPortNo, strUserName, strPassword, 640
-                                    , out bmp[i], bHttps, i);
+                                    , ref bmp[i], bHttps, i);
                     if (!DeviceCtrl.IsSuccess(iRet))
                     {
                         if (i != 0)
@@ -592,7 +592,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                     }
 
                     //28884:FTPのポートが空いているか確認し、空いていないなら空ける
-                    iRet = CheckedFTPpermission(ipAddr, out camNwInfo, bHttps);
+                    iRet = CheckedFTPpermission(ipAddr, ref camNwInfo, bHttps);
                     if (!DeviceCtrl.IsSuccess(iRet))
                     {
                         throw new AdminConsoleException(iRet);
@@ -731,7 +731,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
             // ファームバージョン種類
             axing = string.Empty;
             mainFirmVer = string.Empty;
-            PluginDeviceCtrl.eFirewareKind fwVerKind = PluginDeviceCtrl.eFirewareKind.Dummy;
+            PluginDeviceCtrl.eFirewareKind fwVerKind = PluginDeviceCtrl.eFirewareKind.None;
 
             return CheckChangedFirmwareVersion(iPAddr, nHttpPortNo, strUserName, strPassword, strCurFirmVer, modelName, bHttps,
                 ref axing, ref mainFirmVer, ref fwVerKind);
@@ -1083,7 +1083,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 
             // When the one-time upload flag is set, no multicast commands are built and the count
             // is 0.
-            if (DeviceCtrl.UploadCam[(int)CamCtrl.eCamUploadContorol.UPLOAD_ONETIME])
+            if (DeviceCtrl.UploadCam[(int)DeviceCtrl.UploadCamParam.H264ST])
             {
                 return ucount;
             }
@@ -1124,7 +1124,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                         // The four lists are filled in step with each other, so entry n in each
                         // list describes the same command; ucount always equals the number of
                         // entries added.
-                        iCGIhttpMethodList.Add((int)CamCtrl.eHttpMethods.POST);
+                        iCGIhttpMethodList.Add((int)CamCtrl.HttpMethods.Post);
                         strCGINameList.Add(string.Format("/cgi-bin/set_mpeg"));
                         // Index i selects the matching CGI parameter name, so CGI_MULTI_ADDR_TBL
                         // and every key table must stay in the same order and length: four
@@ -1153,7 +1153,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 
                     // MPEG>マルチキャストアドレス（または、IPv4 Multicast Address）
                     ucount++;
-                    iCGIhttpMethodList.Add((int)CamCtrl.eHttpMethods.POST);
+                    iCGIhttpMethodList.Add((int)CamCtrl.HttpMethods.Post);
                     strCGINameList.Add(string.Format("/cgi-bin/set_mpeg_2"));
                     strCGIParmList.Add(string.Format(CGI_MULTI_ADDR_TBL[i] + "={0}", val));
                     brebootList.Add(false);
@@ -1183,7 +1183,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 
                         // H.264>マルチキャストアドレス（または、IPv4 Multicast Address）
                         ucount++;
-                        iCGIhttpMethodList.Add((int)CamCtrl.eHttpMethods.POST);
+                        iCGIhttpMethodList.Add((int)CamCtrl.HttpMethods.Post);
                         strCGINameList.Add(string.Format("/cgi-bin/set_h264"));
                         strCGIParmList.Add(string.Format(CGI_MULTI_ADDR_TBL[i] + "={0}", val));
                         brebootList.Add(false);
@@ -1209,7 +1209,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 
                     // H.264>マルチキャストアドレス（または、IPv4 Multicast Address）
                     ucount++;
-                    iCGIhttpMethodList.Add((int)CamCtrl.eHttpMethods.POST);
+                    iCGIhttpMethodList.Add((int)CamCtrl.HttpMethods.Post);
                     strCGINameList.Add(string.Format("/cgi-bin/set_h264_2"));
                     strCGIParmList.Add(string.Format(CGI_MULTI_ADDR_TBL[i] + "={0}", val));
                     brebootList.Add(false);

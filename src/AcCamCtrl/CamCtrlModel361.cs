@@ -250,7 +250,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                     cam_title_end = (strSetData.IndexOf("\n", cam_title_start) - 2) - cam_title_start;
                     strCamTitle = strSetData.Substring(cam_title_start, cam_title_end);
                     uploadCGICount++;
-                    iCGIhttpMethodList.Add((int)ProtocolHttp.METHOD.METHOD_GET);
+                    iCGIhttpMethodList.Add((int)DeviceCtrl.HttpMethods.Get);
                     strCGINameList.Add(string.Format("/cgi-bin/set_basic"));
                     strCGIParmList.Add(string.Format("cam_title={0}", strCamTitle));
                     brebootList.Add(false);
@@ -303,7 +303,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                     if (lstParams.Count > 0)
                     {
                         uploadCGICount++;
-                        iCGIhttpMethodList.Add((int)ProtocolHttp.METHOD.METHOD_GET);
+                        iCGIhttpMethodList.Add((int)DeviceCtrl.HttpMethods.Get);
                         strCGINameList.Add(string.Format("/cgi-bin/setdata"));
                         strCGIParmList.Add(CombainCGIParms(lstParams));
                         lstParams.Clear();
@@ -462,19 +462,19 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                     // User Authチェック':iUser('var iUser'
                     // Method Authチェック':giAuth('var giAuth'
                     var protHttp = new ProtocolHttp(iPAddr, nHttpPortNo, strUserName, strPassword);
-                    ip = protHttp;
+                    HttpCtrl = protHttp;
                     if (bHttps == true)
                     {
-                        ip.HostAddressHttps = AcCommon.ConvertIp.ToString(iPAddr.GetAddressBytes());
+                        HttpCtrl.HostAddressHttps = AcCommon.ConvertIp.ToString(iPAddr.GetAddressBytes());
                     }
 
-                    nHttpState = (int)ProtocolHttp.METHOD.METHOD_INVALID;
+                    nHttpState = -1;
                     string strResponseData = string.Empty;
                     string strRequestData = string.Empty;
                     {
-                        nRetcode = ip.HttpPost("/cgi-bin/reg_user", "application/x-www-form-urlencoded", strRequestData,
+                        nRetcode = HttpCtrl.HttpPost("/cgi-bin/reg_user", "application/x-www-form-urlencoded", strRequestData,
                                         ref nHttpState, ref strResponseData, bHttps);
-                        var protocol = ip;
+                        var protocol = HttpCtrl;
                         if (!protocol.IsSuccess(nRetcode))
                         {
                             // A 404 from reg_user is taken as a camera with no permission
@@ -524,15 +524,15 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 // 権限情報が取得できてリブートが必要な場合は、リブート
                 if (!bUserAuth) // bMethodAutはReboot不要
                 {
-                    ip = new ProtocolHttp(iPAddr, nHttpPortNo, strUserName, strPassword);
+                    HttpCtrl = new ProtocolHttp(iPAddr, nHttpPortNo, strUserName, strPassword);
                     if (bHttps == true)
                     {
-                        ip.HostAddressHttps = AcCommon.ConvertIp.ToString(iPAddr.GetAddressBytes());
+                        HttpCtrl.HostAddressHttps = AcCommon.ConvertIp.ToString(iPAddr.GetAddressBytes());
                     }
-                    nHttpState = (int)ProtocolHttp.METHOD.METHOD_INVALID;
+                    nHttpState = -1;
                     string strResponseData = string.Empty;
                     string strRequestData = "user=1";
-                    nRetcode = ip.HttpPost("/cgi-bin/reg_user", "application/x-www-form-urlencoded", strRequestData,
+                    nRetcode = HttpCtrl.HttpPost("/cgi-bin/reg_user", "application/x-www-form-urlencoded", strRequestData,
                                 ref nHttpState, ref strResponseData,bHttps);
                     // カメラは自発的にリブートするので、結果は見ない
                     nRetcode = DeviceCtrl.MakeDllRetCode(DeviceCtrl.DLL_RET_COMMON, (int)DeviceCtrl.DLL_SUCCESS_DETAIL.DLL_SUCCESS);
@@ -614,15 +614,15 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 if (bUserAuth == false && sw == false)
                 {
                     var protHttp = new ProtocolHttp(iPAddr, nHttpPortNo, strUserName, strPassword);
-                    ip = protHttp;
+                    HttpCtrl = protHttp;
                     if (bHttps == true)
                     {
-                        ip.HostAddressHttps = AcCommon.ConvertIp.ToString(iPAddr.GetAddressBytes());
+                        HttpCtrl.HostAddressHttps = AcCommon.ConvertIp.ToString(iPAddr.GetAddressBytes());
                     }
-                    nHttpState = (int)ProtocolHttp.METHOD.METHOD_INVALID;
+                    nHttpState = -1;
                     string strResponseData = string.Empty;
                     string strRequestData = "user=0";
-                    nRetcode = ip.HttpPost("/cgi-bin/reg_user", "application/x-www-form-urlencoded", strRequestData,
+                    nRetcode = HttpCtrl.HttpPost("/cgi-bin/reg_user", "application/x-www-form-urlencoded", strRequestData,
                                 ref nHttpState, ref strResponseData,bHttps);
                     // カメラは自発的にリブートするので、結果は見ない
                     nRetcode = DeviceCtrl.MakeDllRetCode(DeviceCtrl.DLL_RET_COMMON, (int)DeviceCtrl.DLL_SUCCESS_DETAIL.DLL_SUCCESS);
@@ -669,12 +669,12 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 DateTime preUpload = DateTime.Now;
 
                 var protocol = new ProtocolHttp(iPAddr, nHttpPortNo, strUserName, strPassword);
-                ip = protocol;
+                HttpCtrl = protocol;
                 if (bHttps == true)
                 {
-                    ip.HostAddressHttps = AcCommon.ConvertIp.ToString(iPAddr.GetAddressBytes());
+                    HttpCtrl.HostAddressHttps = AcCommon.ConvertIp.ToString(iPAddr.GetAddressBytes());
                 }
-                recvState = (int)ProtocolHttp.METHOD.METHOD_INVALID;
+                recvState = -1;
                 strResponseData = string.Empty;
 
                 // --- アップロードタイムアウト時間を事前計算 ---
@@ -682,8 +682,8 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 
                 // The receive timeout is set equal to the send timeout, which is computed from the
                 // file.
-                ip.TimeoutSend = nTimoutSec;
-                ip.TimeoutRecv = ip.TimeoutSend;
+                HttpCtrl.TimeoutSend = nTimoutSec;
+                HttpCtrl.TimeoutRecv = HttpCtrl.TimeoutSend;
 
                 // --- 本文と添付ファイルで設定ファイルを送口 ---
                 contents = new List<HttpContent>();
@@ -691,24 +691,24 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 // HTTPリクエストに設定ファイル名を追加
                 strfilename = Path.GetFileName(strExtentionFile);
                 System.Diagnostics.Debug.WriteLine(string.Format("IP:{0} Now Sending... new AI-VMD setdata data! Send timeout:{1}", ipAddress, nTimoutSec));
-                contents.Add(new HttpContent(ProtocolHttp.ContentType.TYPE_ATTACH, "preferenceInfo", strfilename));
+                contents.Add(new HttpContent(ProtocolHttp.ContentType.FILE, "preferenceInfo", strfilename));
 
                 // HTTPリクエストにカメラの識別IDを追加
-                contents.Add(new HttpContent(ProtocolHttp.ContentType.TYPE_BODY, "installId", installId, ProtocolHttp.EncryptType.PLANE));
+                contents.Add(new HttpContent(ProtocolHttp.ContentType.STRING, "installId", installId, ProtocolHttp.EncryptType.NONE));
 
                 // HTTPリクエストにアプリケーションバックアップ＆リストアの方法を追加
-                contents.Add(new HttpContent(ProtocolHttp.ContentType.TYPE_BODY, "methodName", "restoreApplicationPreference", ProtocolHttp.EncryptType.PLANE));
+                contents.Add(new HttpContent(ProtocolHttp.ContentType.STRING, "methodName", "restoreApplicationPreference", ProtocolHttp.EncryptType.NONE));
 
                 // アップロード先のURLを作成
                 objText = new object[] { installId, strfilename };
                 // installId and the file name are sent both in the query string and as form parts.
                 string str = string.Format(null, "/cgi-bin/adam_restoreAppPref.cgi?methodName=restoreApplicationPreference&installId={0:s}&preferenceInfo={1:s}", objText);
 
-                var protocol4 = ip;
+                var protocol4 = HttpCtrl;
                 {
                     nDllRet = protocol4.HttpPostOld(str, new System.Collections.ObjectModel.ReadOnlyCollection<HttpContent>(contents), strExtentionFile,
-                                ref recvState, ref strResponseData, bAuth, ProtocolHttp.PostType.PARTNER, 1);
-                    var protocol3 = ip;
+                                ref recvState, ref strResponseData, bAuth, ProtocolHttp.PostType.MULTIPART_FORMDATA, 1);
+                    var protocol3 = HttpCtrl;
                     if (!protocol3.IsSuccess(nDllRet))
                     {
                         objText = new object[] { HttpCtrl.UriText, "upload", recvState, strResponseData, HttpCtrl.LastOsError };

@@ -94,7 +94,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                     // HTTPメソッド：GETを指定
                     ires = http.HttpGet(
                                    getCGIdata,             // CGIにはコマンド名称部のみを指定
-                                   AcProtocol.StdProtocolCommon.ResponseTypes.BitStreamData,    // 戻り値はテキスト形式を指定
+                                   AcProtocol.StdProtocolCommon.ResponseTypes.String,    // 戻り値はテキスト形式を指定
                                    bHttps);
 
                     if (false == http.IsSuccess(ires.StatusCode))

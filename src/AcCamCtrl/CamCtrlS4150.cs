@@ -71,7 +71,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
             
             // Camera title is sent only when the upload option at the CAM index is false; a true
             // flag skips it.
-            if (!DeviceCtrl.UploadCam[(int)DeviceCtrl.UploadOption.CAM])    // カメラタイトル
+            if (!DeviceCtrl.UploadCam[(int)DeviceCtrl.UploadCamParam.CAMTITLE])    // カメラタイトル
             {
                 string start = "CAMTITLE";
                 int startindex = strSetData.IndexOf(start, 0);
@@ -90,7 +90,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                     // number of items added to each of the four lists.
                     retIndex++;
 
-                    iCGIhttpMethodList.Add((int)ProtocolHttp.MethodType.POST);
+                    iCGIhttpMethodList.Add((int)DeviceCtrl.HttpMethods.Post);
                     strCGINameList.Add("/cgi-bin/set_basic");
                     strCGIParmList.Add(string.Format("cam_title={0}", curVal));
                     brebootList.Add(false);
@@ -146,7 +146,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 {
                     retIndex++;
                     strCGINameList.Add("/cgi-bin/set_h264");
-                    iCGIhttpMethodList.Add((int)ProtocolHttp.MethodType.POST);
+                    iCGIhttpMethodList.Add((int)DeviceCtrl.HttpMethods.Post);
                     // All stream-1 parameters found are merged into one POST to set_h264 instead
                     // of one request each.
                     strCGIParmList.Add(CombainCGIParms(cgitemp));
@@ -180,7 +180,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                     retIndex++;
                     
                     strCGINameList.Add("/cgi-bin/set_h264_2");
-                    iCGIhttpMethodList.Add((int)ProtocolHttp.MethodType.POST);
+                    iCGIhttpMethodList.Add((int)DeviceCtrl.HttpMethods.Post);
                     
                     strCGIParmList.Add(CombainCGIParms(cgitemp));
                     cgitemp.Clear();

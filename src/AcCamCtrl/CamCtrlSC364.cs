@@ -28,7 +28,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
             // The address and size tables must be filled before the multi-block download reads
             // through them.
             CamEvrAddrSizeSet();
-            return DownloadSetupFile_Multi(ipAddr, strWinSavePath, strWinSaveFileName, blEthr: false, bHttps);
+            return DownloadSetupFile_Multi(ipAddr, strWinSavePath, strWinSaveFileName, false, bHttps);
         }
 
         public override int DownloadSceneFile(IPAddress ipAddr, string strWinSavePath, string strWinSaveFileName, bool bHttps)
@@ -358,7 +358,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                         throw new AdminConsoleException(DeviceCtrl.MakeDllRetCode(7001, m_GetCamEvrProcCnt));
                     }
                     string uri = string.Format("/cgi-bin/cam_evr?mode=re&add={0}&size={1}", addr, size);
-                    WebResult webResult = protocol.HttpGet(uri, ProtocolHttp.ResponseTypes.StringResponse, bHttps);
+                    WebResult webResult = protocol.HttpGet(uri, ProtocolHttp.ResponseTypes.String, bHttps);
                     if (!((ProtocolCommon)protocol).IsSuccess(webResult.StatusCode))
                     {
                         throw new AdminConsoleException(DeviceCtrl.MakeDllRetCode(7001, webResult.StatusCode));

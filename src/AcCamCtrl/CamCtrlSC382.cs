@@ -498,7 +498,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 
 
                     //「ｶﾒﾗ/録画...」設定有効範囲確認
-                    webRet = proHttp.HttpGet(strUri, ProtocolHttp.ResponseTypes.Json, bHttps);
+                    webRet = proHttp.HttpGet(strUri, ProtocolHttp.ResponseTypes.String, bHttps);
 
                     //200番台ではない場合はエラー
                     if (proHttp.IsSuccess(webRet.StatusCode) == false)

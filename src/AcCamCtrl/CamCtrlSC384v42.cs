@@ -233,7 +233,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                     // AUTH_METHODが存在しないデバイスについて対応
                     httpReg = new ProtocolHttp(iPAddr, nHttpPortNo, strUserName, strPassword);
                     http = httpReg;
-                    m_httpCtrl = httpReg;
+                    HttpCtrl = httpReg;
 
                     if (bHttps == true)
                         http.HostAddressHttps = ConvertIp.ToString(iPAddr.GetAddressBytes());
@@ -284,7 +284,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 {
                     httpReg = new ProtocolHttp(iPAddr, nHttpPortNo, strUserName, strPassword);
                     http = httpReg;
-                    m_httpCtrl = httpReg;
+                    HttpCtrl = httpReg;
 
                     if (bHttps == true)
                         http.HostAddressHttps = ConvertIp.ToString(iPAddr.GetAddressBytes());
@@ -356,7 +356,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 if (!isFtp && !isDeviceSettingSet)
                 {
                     ProtocolHttp httpRestore = new ProtocolHttp(iPAddr, nHttpPortNo, strUserName, strPassword);
-                    m_httpCtrl = httpRestore;
+                    HttpCtrl = httpRestore;
 
                     if (bHttps == true)
                         httpRestore.HostAddressHttps = ConvertIp.ToString(iPAddr.GetAddressBytes());
@@ -364,7 +364,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                     Int32 nRestoreType = -1;
                     string strRestoreRes = string.Empty;
                     strCGI = "user=0";
-                    m_httpCtrl.HttpPost("/cgi-bin/reg_user", "application/x-www-form-urlencoded", strCGI, ref nRestoreType, ref strRestoreRes, bHttps);
+                    HttpCtrl.HttpPost("/cgi-bin/reg_user", "application/x-www-form-urlencoded", strCGI, ref nRestoreType, ref strRestoreRes, bHttps);
                     // This also replaces any error code from the try block, including the early
                     // returns, so the caller sees success in that case.
                     result = DeviceCtrl.MakeDllRetCode(DeviceCtrl.ApplicationName.ASNP_MODE, DeviceCtrl.DetailCode.SUCCESS);
@@ -440,7 +440,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 // StatusCode below ends in the INTERNAL_PRG_ERROR path.
                 if (nType == 0)
                 {
-                    wtmp = http.HttpGet("/cgi-bin/data_download?kind=setupdata", ProtocolHttp.ResponseTypes.StringOrByteArray, bHttps);
+                    wtmp = http.HttpGet("/cgi-bin/data_download?kind=setupdata", ProtocolHttp.ResponseTypes.StreamOrString, bHttps);
                     // 名前に拡張子を考慮するように変更
                     sCGI = string.Format("{0}.pcs", strWinSaveFileName);
 
@@ -519,7 +519,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 start = DateTime.Now;
 
                 http = new ProtocolHttp(iPAddr, nHttpPortNo, strUserName, strPassword);
-                m_httpCtrl = http;
+                HttpCtrl = http;
                 if (bHttps == true)
                     http.HostAddressHttps = ConvertIp.ToString(iPAddr.GetAddressBytes());
 
@@ -540,14 +540,14 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                     strIpAddress, (Int32)(val)));
                 
                 lstContent.Add(new HttpContent(ProtocolHttp.ContentType.FILE, "setdata_pics", Path.GetFileName(strExtentionFile), ProtocolHttp.EncryptType.NONE));
-                lstContent.Add(new HttpContent(ProtocolHttp.ContentType.TEXT, "datascorp", 0, ProtocolHttp.EncryptType.NONE));
-                lstContent.Add(new HttpContent(ProtocolHttp.ContentType.TEXT, "kind", "setupdata", ProtocolHttp.EncryptType.NONE));
+                lstContent.Add(new HttpContent(ProtocolHttp.ContentType.STRING, "datascorp", 0, ProtocolHttp.EncryptType.NONE));
+                lstContent.Add(new HttpContent(ProtocolHttp.ContentType.STRING, "kind", "setupdata", ProtocolHttp.EncryptType.NONE));
                 // The multipart form fields are sent as the camera's data_upload CGI expects them,
                 // with the file part first.
-                lstContent.Add(new HttpContent(ProtocolHttp.ContentType.TEXT, "Randomnum", "9999999999999999", ProtocolHttp.EncryptType.NONE));
+                lstContent.Add(new HttpContent(ProtocolHttp.ContentType.STRING, "Randomnum", "9999999999999999", ProtocolHttp.EncryptType.NONE));
 
                 // 認証ありの設定データアップロードに対応
-                HttpRet = http.HttpPostOld("/cgi-bin/data_upload", new ReadOnlyCollection<HttpContent>(lstContent), strExtentionFile, ref iCGIhttpState, ref strRes, bAuth, ProtocolHttp.PostType.SETUP, 1);
+                HttpRet = http.HttpPostOld("/cgi-bin/data_upload", new ReadOnlyCollection<HttpContent>(lstContent), strExtentionFile, ref iCGIhttpState, ref strRes, bAuth, ProtocolHttp.PostType.MULTIPART_FORMDATA, 1);
                 if (!http.IsSuccess(HttpRet))
                 {
                     Object[] oTmp = { HttpCtrl.UriText,

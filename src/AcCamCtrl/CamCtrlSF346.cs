@@ -268,7 +268,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 					else
 					{
 						cgiName = string.Format("{0}?{1}", strCGIName[i], strCGIParm[i]);
-						oWebRes = stdH.HttpGet(cgiName, ProtocolHttp.ResponseTypes.DoNotCareEncoding, bHttps);
+						oWebRes = stdH.HttpGet(cgiName, ProtocolHttp.ResponseTypes.String, bHttps);
 
 						if (false == stdH.IsSuccess(oWebRes.StatusCode))
 						{
@@ -513,7 +513,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 					stdH.HostAddressHttps = ConvertIp.ToString(ipAddr.GetAddressBytes());
 				}
 				oWebRes = stdH.HttpGet("/cgi-bin/image_adjust?mask=start",
-					ProtocolHttp.ResponseTypes.DoNotCareEncoding, bHttps);
+					ProtocolHttp.ResponseTypes.String, bHttps);
 				if (!stdH.IsSuccess(oWebRes.StatusCode))
 				{
 					throw new AdminConsoleException(DeviceCtrl.MakeDllRetCode(5006, oWebRes.StatusCode));

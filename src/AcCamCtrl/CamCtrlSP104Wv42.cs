@@ -249,7 +249,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 {
                     //ユーザー登録
                     p = new ProtocolHttp(iPAddr, nHttpPortNo, strUserName, strPassword);
-                    httpComm = p;
+                    HttpCtrl = p;
                     if (bHttps == true)
                     {
                         //https　ー　アドレス指定のみ　
@@ -314,7 +314,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 {
                     //default参照用のユーザー登録
                     p = new ProtocolHttp(iPAddr, nHttpPortNo, strUserName, strPassword);
-                    httpComm = p;
+                    HttpCtrl = p;
                     if (bHttps == true)
                     {
                         p.HostAddressHttps = ConvertIp.ToString(iPAddr.GetAddressBytes());
@@ -382,7 +382,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 {
                     //default参照用のユーザー削除
                     p = new ProtocolHttp(iPAddr, nHttpPortNo, strUserName, strPassword);
-                    httpComm = p;
+                    HttpCtrl = p;
                     if (bHttps == true)
                     {
                         p.HostAddressHttps = ConvertIp.ToString(iPAddr.GetAddressBytes());
@@ -507,7 +507,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 if (nType == 0)
                 {
                     // Setdataファイルの場合
-                    webResult = httpCtrl.HttpGet("/cgi-bin/data_download?kind=setupdata", ProtocolHttp.ResponseTypes.ResponseByteArray, bHttps);
+                    webResult = httpCtrl.HttpGet("/cgi-bin/data_download?kind=setupdata", ProtocolHttp.ResponseTypes.ByteArray, bHttps);
 
                     // Setdataファイルの作成
                     winSaveFilePath = string.Format("{0}.pcs", strWinSaveFileName);
@@ -594,7 +594,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 
                 // デバイスアクセス用Http
                 ProtocolHttp httpCtrl = new ProtocolHttp(iPAddr, nHttpPortNo, strUserName, strPassword);
-                httpComm = httpCtrl;
+                HttpCtrl = httpCtrl;
 
                 if (bHttps == true)
                 {
@@ -618,10 +618,10 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 // These field names and values make up the multipart form for data_upload. The
                 // file part carries only the file name, and strExtentionFile is passed separately
                 // as the path to read.
-                uploadContent.Add(new HttpContent(ProtocolHttp.ContentType.eFilePath, "setdata_pics", Path.GetFileName(strExtentionFile), ProtocolHttp.EncryptType.eEncryptionNo));
-                uploadContent.Add(new HttpContent(ProtocolHttp.ContentType.eParameter, "datascorp", 0, ProtocolHttp.EncryptType.eEncryptionNo));
-                uploadContent.Add(new HttpContent(ProtocolHttp.ContentType.eParameter, "kind", "setupdata", ProtocolHttp.EncryptType.eEncryptionNo));
-                uploadContent.Add(new HttpContent(ProtocolHttp.ContentType.eParameter, "Randomnum", "9999999999999999", ProtocolHttp.EncryptType.eEncryptionNo));
+                uploadContent.Add(new HttpContent(ProtocolHttp.ContentType.FILE, "setdata_pics", Path.GetFileName(strExtentionFile), ProtocolHttp.EncryptType.NONE));
+                uploadContent.Add(new HttpContent(ProtocolHttp.ContentType.STRING, "datascorp", 0, ProtocolHttp.EncryptType.NONE));
+                uploadContent.Add(new HttpContent(ProtocolHttp.ContentType.STRING, "kind", "setupdata", ProtocolHttp.EncryptType.NONE));
+                uploadContent.Add(new HttpContent(ProtocolHttp.ContentType.STRING, "Randomnum", "9999999999999999", ProtocolHttp.EncryptType.NONE));
 
                 retCode = httpCtrl.HttpPostOld("/cgi-bin/data_upload",
                                         uploadContent.AsReadOnly(),
@@ -629,7 +629,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                                         ref httpStatus,
                                         ref httpResponse,
                                         bAuth,
-                                        ProtocolHttp.PostType.ePostFile2,
+                                        ProtocolHttp.PostType.MULTIPART_FORMDATA,
                                         1);
 
                 if (!httpCtrl.IsSuccess(retCode))

@@ -856,7 +856,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                     // timing.
                     returnCode = ProtoHttp.HttpPost("/cgi-bin/cam_evr", string.Empty,
                                     strCamEvrParm,
-                                            out intStatusCode, out strResult, bHttps);
+                                            ref intStatusCode, ref strResult, bHttps);
 
                     if (ProtoHttp.IsSuccess(returnCode) == false)
                     {

@@ -117,7 +117,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 
                 if (0 == nType)
                 {
-                    webResult = httpCtrl.HttpGet("/cgi-bin/data_download?kind=setupdata", ProtocolHttp.ResponseTypes.BYTEARRAY, bHttps);
+                    webResult = httpCtrl.HttpGet("/cgi-bin/data_download?kind=setupdata", ProtocolHttp.ResponseTypes.ByteArray, bHttps);
                     strWinSaveFilePath = string.Format("{0}.pcs", strWinSaveFileName);
                     strWinSaveFilePath = Path.Combine(strWinSavePath, strWinSaveFilePath);
                 }

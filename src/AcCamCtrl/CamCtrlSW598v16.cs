@@ -131,7 +131,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
         {
           // All autofocus values are joined into a single set_patrol GET.
           iListCnt++;
-          intAryMethod.Add((int)StdProtocolCommon.HttpMethodTypes.HTTP_GET);
+          intAryMethod.Add((int)DeviceCtrl.HttpMethods.Get);
           strAryName.Add(string.Format("/cgi-bin/set_patrol"));
           strAryParam.Add(CombainCGIParms(setAryVal));
 

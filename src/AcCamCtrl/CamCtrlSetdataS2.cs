@@ -107,7 +107,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
             return ret;
         }
         // set_dataファイル書き出し
-        ret = this.GetSetdata(ipAddr, out setdata, bHttps);
+        ret = this.GetSetdata(ipAddr, ref setdata, bHttps);
         if (!DeviceCtrl.IsSuccess(ret))
         {
             return ret;
@@ -283,7 +283,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 
             regUserData = null;
 
-            ret = this.GetSetdata(ipAddr, out regUserData, bHttps);
+            ret = this.GetSetdata(ipAddr, ref regUserData, bHttps);
             if (!DeviceCtrl.IsSuccess(ret))
             {
                 return ret;
@@ -343,7 +343,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 strAuth = string.Empty;
                 regAuth = string.Empty;
 
-                ret = http.HttpPost("/cgi-bin/reg_user", "application/x-www-form-urlencoded", regAuth, out iTemp, out strAuth, bHttps);
+                ret = http.HttpPost("/cgi-bin/reg_user", "application/x-www-form-urlencoded", regAuth, ref iTemp, ref strAuth, bHttps);
                 if (!http.IsSuccess(ret))
                 {
                     // A 404 means the page is absent. Both flags are then cleared, so protection
@@ -401,11 +401,11 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 iTemp = -1;
                 strTemp = string.Empty;
                 regAuth = "user=1";
-                http.HttpPost("/cgi-bin/reg_user", "application/x-www-form-urlencoded", regAuth, out iTemp, out strTemp, bHttps);
+                http.HttpPost("/cgi-bin/reg_user", "application/x-www-form-urlencoded", regAuth, ref iTemp, ref strTemp, bHttps);
 
                 ret = DeviceCtrl.MakeDllRetCode(DeviceCtrl.RAD_NORMAL_ALL, DeviceCtrl.RAD_NORMAL_ALL);
                 stGetInfo = null;
-                DeviceCtrl.GetInfo(ipAddr, httpPortNo, userName, password, modelName, out stGetInfo, bHttps);
+                DeviceCtrl.GetInfo(ipAddr, httpPortNo, userName, password, modelName, ref stGetInfo, bHttps);
             }
 
             // bNoauthL decides whether the multipart upload is sent with authentication.
@@ -444,7 +444,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 iTemp = -1;
                 strAuth = string.Empty;
                 regAuth = "user=0";
-                http.HttpPost("/cgi-bin/reg_user", "application/x-www-form-urlencoded", regAuth, out iTemp, out strAuth, bHttps);
+                http.HttpPost("/cgi-bin/reg_user", "application/x-www-form-urlencoded", regAuth, ref iTemp, ref strAuth, bHttps);
 
                 // The restore overwrites ret with success, which replaces any earlier error code,
                 // including one from the upload.
@@ -583,7 +583,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 
             // These settings are read before the upload. Their text is replayed afterwards by
             // UploadSetdata3.
-            ret = GetSetdata(iPAddr, out regUserData, bHttps);
+            ret = GetSetdata(iPAddr, ref regUserData, bHttps);
             if (!DeviceCtrl.IsSuccess(ret))
             {
                 return ret;
@@ -638,7 +638,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 strAuth = string.Empty;
                 regAuth = string.Empty;
 
-                ret = http.HttpPost("/cgi-bin/reg_user", "application/x-www-form-urlencoded", regAuth, out iTemp, out strAuth, bHttps);
+                ret = http.HttpPost("/cgi-bin/reg_user", "application/x-www-form-urlencoded", regAuth, ref iTemp, ref strAuth, bHttps);
                 if (!http.IsSuccess(ret))
                 {
                     if (404 == ret)
@@ -691,11 +691,11 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 iTemp = -1;
                 strTemp = string.Empty;
                 regAuth = "user=1";
-                http.HttpPost("/cgi-bin/reg_user", "application/x-www-form-urlencoded", regAuth, out iTemp, out strTemp, bHttps);
+                http.HttpPost("/cgi-bin/reg_user", "application/x-www-form-urlencoded", regAuth, ref iTemp, ref strTemp, bHttps);
 
                 ret = DeviceCtrl.MakeDllRetCode(DeviceCtrl.RAD_NORMAL_ALL, DeviceCtrl.RAD_NORMAL_ALL);
                 stGetInfo = null;
-                DeviceCtrl.GetInfo(iPAddr, nHttpPortNo, strUserName, strPassword, modelName, out stGetInfo, bHttps);
+                DeviceCtrl.GetInfo(iPAddr, nHttpPortNo, strUserName, strPassword, modelName, ref stGetInfo, bHttps);
             }
 
             // The camera reboots inside this call, so everything after it talks to the restarted
@@ -753,7 +753,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 iTemp = -1;
                 strAuth = string.Empty;
                 regAuth = "user=0";
-                http.HttpPost("/cgi-bin/reg_user", "application/x-www-form-urlencoded", regAuth, out iTemp, out strAuth, bHttps);
+                http.HttpPost("/cgi-bin/reg_user", "application/x-www-form-urlencoded", regAuth, ref iTemp, ref strAuth, bHttps);
 
                 ret = DeviceCtrl.MakeDllRetCode(DeviceCtrl.RAD_NORMAL_ALL, DeviceCtrl.RAD_NORMAL_ALL);
             }
@@ -822,21 +822,21 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 
             if (nType == 0) //プロパティ
             {
-                httpRes = http.HttpGet("/cgi-bin/data_download?kind=setupdata", Lorvolin.Bus.AdminConsole.AcProtocol.StdProtocolCommon.ResponseTypes.httpResponseByteArray, bHttps);
+                httpRes = http.HttpGet("/cgi-bin/data_download?kind=setupdata", Lorvolin.Bus.AdminConsole.AcProtocol.StdProtocolCommon.ResponseTypes.ByteArray, bHttps);
 
                 strFilePath = String.Format("{0}.dat", strWinSaveFileName);
                 strFilePath = Path.Combine(strWinSavePath, strFilePath);
             }
             else if (nType == 1) //ログ
             {
-                httpRes = http.HttpGet("/cgi-bin/data_download?kind=systemlog", Lorvolin.Bus.AdminConsole.AcProtocol.StdProtocolCommon.ResponseTypes.httpResponseByteArray, bHttps);
+                httpRes = http.HttpGet("/cgi-bin/data_download?kind=systemlog", Lorvolin.Bus.AdminConsole.AcProtocol.StdProtocolCommon.ResponseTypes.ByteArray, bHttps);
 
                 strFilePath = String.Format("{0}.tgz", strWinSaveFileName);
                 strFilePath = Path.Combine(strWinSavePath, strFilePath);
             }
             else if (nType == 2) //シーン
             {
-                httpRes = http.HttpGet("/cgi-bin/data_download?kind=scenefile", Lorvolin.Bus.AdminConsole.AcProtocol.StdProtocolCommon.ResponseTypes.httpResponseByteArray, bHttps);
+                httpRes = http.HttpGet("/cgi-bin/data_download?kind=scenefile", Lorvolin.Bus.AdminConsole.AcProtocol.StdProtocolCommon.ResponseTypes.ByteArray, bHttps);
 
                 strFilePath = String.Format("{0}.txt", strWinSaveFileName);
                 strFilePath = Path.Combine(strWinSavePath, strFilePath);
@@ -918,7 +918,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
         strPath = String.Format("{0}.dat", strWinSaveFileName);
         strPath = Path.Combine(strWinSavePath, strPath);
 
-        if (bFlg == DeviceInfoBasic.ChangeModelNoName(SystemAdmin.eSaDeviceKinds.CAM4, strWinSaveFileName, ref ss, out strSDCardFile))
+        if (bFlg == DeviceInfoBasic.ChangeModelNoName(SystemAdmin.eSaDeviceKinds.Camera, strWinSaveFileName, ref ss, ref strSDCardFile))
         {
             strSDCardFile = String.Format("{0}.dat", strSDCardFile.ToLower(CultureInfo.CurrentCulture));
             strSDCardFile = Path.Combine(strSDCardPath, strSDCardFile);
@@ -950,7 +950,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
             http.TimeoutRecv = DeviceCtrl.TimeoutDLSDCardSetting;
 
             // Takes the memory card timeout for both directions, not the normal HTTP timeouts.
-            httpRes = http.HttpGet("/cgi-bin/sdcard?cmd=bkup_settings", Lorvolin.Bus.AdminConsole.AcProtocol.StdProtocolCommon.ResponseTypes.httpResponseByteArray, bHttps);
+            httpRes = http.HttpGet("/cgi-bin/sdcard?cmd=bkup_settings", Lorvolin.Bus.AdminConsole.AcProtocol.StdProtocolCommon.ResponseTypes.ByteArray, bHttps);
             if (!http.IsSuccess(httpRes.StatusCode))
             {
                 SharedInstance.AppLog.WriteOldDebug(String.Format("{0} {1}", "sdcard?cmd=bkup_settings", httpRes.StatusCode));
@@ -1213,11 +1213,11 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
             Debug.WriteLine(String.Format("IP:{0} Now Sending... new setdata data! Send timeout:{1}", tempIP, TimeOut));
             // The file is sent as the setdata_pics part, with the kind field naming it as setup
             // data.
-            contentList.Add(new HttpContent(ProtocolHttp.ContentType.httpContentTypeBinary, "setdata_pics", Path.GetFileName(strExtentionFile), ProtocolHttp.EncryptType.httpEncryptAscii));
-            contentList.Add(new HttpContent(ProtocolHttp.ContentType.httpContentTypeText, "datascorp", 0, ProtocolHttp.EncryptType.httpEncryptAscii));
-            contentList.Add(new HttpContent(ProtocolHttp.ContentType.httpContentTypeText, "kind", "setupdata", ProtocolHttp.EncryptType.httpEncryptAscii));
+            contentList.Add(new HttpContent(ProtocolHttp.ContentType.FILE, "setdata_pics", Path.GetFileName(strExtentionFile), ProtocolHttp.EncryptType.NONE));
+            contentList.Add(new HttpContent(ProtocolHttp.ContentType.STRING, "datascorp", 0, ProtocolHttp.EncryptType.NONE));
+            contentList.Add(new HttpContent(ProtocolHttp.ContentType.STRING, "kind", "setupdata", ProtocolHttp.EncryptType.NONE));
 
-            ret = http.HttpPostOld("/cgi-bin/data_upload", new ReadOnlyCollection<HttpContent>(contentList), strExtentionFile, out postHttpStatus, out postResult, bAuth, ProtocolHttp.PostType.httpPostMultipart, 1);
+            ret = http.HttpPostOld("/cgi-bin/data_upload", new ReadOnlyCollection<HttpContent>(contentList), strExtentionFile, ref postHttpStatus, ref postResult, bAuth, ProtocolHttp.PostType.MULTIPART_FORMDATA, 1);
                                           
             if (!http.IsSuccess(ret))
             {

@@ -158,13 +158,13 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
         if (setAryVal.Count > 0)
         {
           iListCnt++;
-          intAryMethod.Add((int)StdProtocolCommon.HttpMethodTypes.HTTP_GET);
+          intAryMethod.Add((int)DeviceCtrl.HttpMethods.Get);
           strAryName.Add(string.Format("/cgi-bin/get_camdetail"));
           strAryParam.Add(string.Format("picture=detail"));
-          intAryMethod.Add((int)StdProtocolCommon.HttpMethodTypes.HTTP_GET);
+          intAryMethod.Add((int)DeviceCtrl.HttpMethods.Get);
           strAryName.Add(string.Format("/cgi-bin/image_adjust"));
           strAryParam.Add(CombainCGIParms(setAryVal));
-          intAryMethod.Add((int)StdProtocolCommon.HttpMethodTypes.HTTP_GET);
+          intAryMethod.Add((int)DeviceCtrl.HttpMethods.Get);
           strAryName.Add(string.Format("/cgi-bin/image_adjust"));
           strAryParam.Add(CombainCGIParms(setAryVal));
           // 初期化
@@ -255,13 +255,13 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
         if (setAryVal.Count > 0)
         {
           iListCnt++;
-          intAryMethod.Add((int)StdProtocolCommon.HttpMethodTypes.HTTP_GET);
+          intAryMethod.Add((int)DeviceCtrl.HttpMethods.Get);
           strAryName.Add(string.Format("/cgi-bin/get_camdetail"));
           strAryParam.Add(string.Format("picture=detail"));
-          intAryMethod.Add((int)StdProtocolCommon.HttpMethodTypes.HTTP_GET);
+          intAryMethod.Add((int)DeviceCtrl.HttpMethods.Get);
           strAryName.Add(string.Format("/cgi-bin/image_adjust"));
           strAryParam.Add(CombainCGIParms(setAryVal));
-          intAryMethod.Add((int)StdProtocolCommon.HttpMethodTypes.HTTP_GET);
+          intAryMethod.Add((int)DeviceCtrl.HttpMethods.Get);
           strAryName.Add(string.Format("/cgi-bin/image_adjust"));
           strAryParam.Add(CombainCGIParms(setAryVal));
           // 初期化
@@ -321,7 +321,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
       try
       {
         // マスク情報は独自アクセスしか操作できないのでHTTPで取得
-        StdProtocolCommon.ResponseTypes eResType = StdProtocolCommon.ResponseTypes.RESPONSE_STRING;  
+        StdProtocolCommon.ResponseTypes eResType = StdProtocolCommon.ResponseTypes.String;  
         ProtocolHttp wHttpAccess = null;
         WebResult wWebRes = null;
 

@@ -1,7 +1,7 @@
 #define DEBUG
 
 using Lorvolin.Bus.AdminConsole.AcCommon;
-using Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin;
+using static Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin;
 using Lorvolin.Bus.AdminConsole.AcProtocol;
 using Lorvolin.Bus.AdminConsole.AcRecCamCtrl;
 using Lorvolin.Bus.AdminConsole.AcSettingCtrl;
@@ -122,7 +122,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 
 		public static bool IsFriendFirmwareType( int nModelNo1, int nModelNo2 )
 		{
-			return DeviceCtrl.IsFriendFirmwareType( eSaDeviceKinds.CAMERA, nModelNo1, nModelNo2 );
+			return DeviceCtrl.IsFriendFirmwareType( eSaDeviceKinds.Camera, nModelNo1, nModelNo2 );
 		}
 
 		public static bool IsModelCameraBB( ModelCamera modelNo )
@@ -503,12 +503,12 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 						// The model number is derived from the name and the alternative name
 						// reported by the camera. IsModelUniphierS sorts it into type 1 or 2, and
 						// other values never match a language file below.
-						nCamModelNo = DeviceInfoBasic.ChangeModelNo( eSaDeviceKinds.CAMERA, getInfo.name, getInfo.altname );
+						nCamModelNo = DeviceInfoBasic.ChangeModelNo( eSaDeviceKinds.Camera, getInfo.name, getInfo.altname );
 
 						int	nRelPlayerLang = -1;
 						int nModelUniphierS;
 
-						nModelUniphierS = DeviceInfoBasic.IsModelUniphierS((ModelCamera)nCamModelNo);
+						nModelUniphierS = (int)DeviceInfoBasic.IsModelUniphierS((ModelCamera)nCamModelNo);
 
 						// The version check is an ordinary string comparison, not a numeric one.
 						// For example, "1.9" sorts after "1.61" and passes.

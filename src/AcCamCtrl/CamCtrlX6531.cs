@@ -225,7 +225,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
             // Only when the model lookup succeeds is "<name>.dat" copied as the lowercased model
             // data name into SD\SETTINGS, overwriting any file already there. If the source file
             // is absent, nothing is copied.
-            if (RET_OK == DeviceInfoBasic.ChangeModelNoName(SystemAdmin.eSaDeviceKinds.AdminConsole, strWinSaveFileName, ref iModelNo, ref strRecvSetDataName))
+            if (RET_OK == DeviceInfoBasic.ChangeModelNoName(SystemAdmin.eSaDeviceKinds.Camera, strWinSaveFileName, ref iModelNo, ref strRecvSetDataName))
             {
                 strSdAdmRecmdModel = string.Format("{0}.dat", strRecvSetDataName.ToLower(CultureInfo.CurrentCulture));
                 strSdAdmRecmdModel = Path.Combine(strSdAdmSettingsFolderPath, strSdAdmRecmdModel);

@@ -137,7 +137,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
             List<string> H264AddrPortF = new List<string>();
 
             // 基本設定  タイトル
-            if (!DeviceCtrl.UploadCam[(int)DeviceCtrl.MergeFlgCam.basic])
+            if (!DeviceCtrl.UploadCam[(int)DeviceCtrl.UploadCamParam.CAMTITLE])
             {
                 string strName = "CAMTITLE";
                 int iIndex = strSetData.IndexOf(strName, 0);
@@ -146,14 +146,14 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                     string strValue = null;
                     strValue = GetSetDataValue1(strSetData, strName, iIndex);
                     retcount = retcount + 1;
-                    iCGIhttpMethodList.Add((int)ProtocolHttp.HttpRequestMethodTypes.POST);
+                    iCGIhttpMethodList.Add((int)DeviceCtrl.HttpMethods.Post);
                     strCGINameList.Add("/cgi-bin/set_basic");
                     strCGIParmList.Add(string.Format("cam_title={0}", strValue));
                     brebootList.Add(false);
                 }
             }
             // H.264
-            if (!DeviceCtrl.UploadCam[(int)DeviceCtrl.MergeFlgCam.h264])
+            if (!DeviceCtrl.UploadCam[(int)DeviceCtrl.UploadCamParam.H264ST])
             {
                 int j;
                 // Setdata key j maps to CGI parameter j in the matching table, so each pair of
@@ -182,7 +182,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 if (H264AddrPortF.Count > 0)
                 {
                     retcount = retcount + 1;
-                    iCGIhttpMethodList.Add((int)ProtocolHttp.HttpRequestMethodTypes.POST);
+                    iCGIhttpMethodList.Add((int)DeviceCtrl.HttpMethods.Post);
                     strCGINameList.Add("/cgi-bin/setdata");
                     strCGIParmList.Add(CombainCGIParms((H264AddrPortF)));
                     // The list is cleared after it is joined into one parameter string.

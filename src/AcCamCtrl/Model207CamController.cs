@@ -181,7 +181,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 if (sw == 2)             //認証情報取得必要
                 {
                     phttpP2 = new ProtocolHttp(iPAddr, nHttpPortNo, strUserName, strPassword);
-                    m_HttpCtrl = phttpP2;
+                    HttpCtrl = phttpP2;
                     if (true == bHttps)
                     {
                         phttpP2.HostAddressHttps = ConvertIp.ToString(iPAddr.GetAddressBytes());
@@ -254,7 +254,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 if (!bAuthType)
                 {
                     phttpP = new ProtocolHttp(iPAddr, nHttpPortNo, strUserName, strPassword);
-                    m_HttpCtrl = phttpP;
+                    HttpCtrl = phttpP;
                     if (true == bHttps)
                     {
                         phttpP.HostAddressHttps = ConvertIp.ToString(iPAddr.GetAddressBytes());
@@ -321,7 +321,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 if (!bAuthType && !bRestore)
                 {
                     ProtocolHttp phttpPostDefaultAuth = new ProtocolHttp(iPAddr, nHttpPortNo, strUserName, strPassword);
-                    m_HttpCtrl = phttpPostDefaultAuth;
+                    HttpCtrl = phttpPostDefaultAuth;
                     if (true == bHttps)
                     {
                         phttpPostDefaultAuth.HostAddressHttps = ConvertIp.ToString(iPAddr.GetAddressBytes());
@@ -463,7 +463,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 {
                     webResult = phttp.HttpGet(
                         "/cgi-bin/data_download?kind=setupdata",
-                        ProtocolHttp.ResponseTypes.Byte, bHttps);
+                        ProtocolHttp.ResponseTypes.ByteArray, bHttps);
 
                     szPath = string.Format("{0}.dat", strWinSaveFileName);
                     szPath = Path.Combine(strWinSavePath, szPath);
@@ -472,7 +472,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 {
                     webResult = phttp.HttpGet(
                         "/cgi-bin/data_download?kind=systemlog",
-                        ProtocolHttp.ResponseTypes.Byte, bHttps);
+                        ProtocolHttp.ResponseTypes.ByteArray, bHttps);
 
                     szPath = string.Format("{0}.tgz", strWinSaveFileName);
                     szPath = Path.Combine(strWinSavePath, szPath);
@@ -482,7 +482,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 {
                     webResult = phttp.HttpGet(
                         "/cgi-bin/data_download?kind=scenefile",
-                        ProtocolHttp.ResponseTypes.Byte, bHttps);
+                        ProtocolHttp.ResponseTypes.ByteArray, bHttps);
 
                     szPath = string.Format("{0}.txt", strWinSaveFileName);
                     szPath = Path.Combine(strWinSavePath, szPath);
@@ -565,7 +565,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
             {
                 dtBeforeSend = DateTime.Now;
                 phttp = new ProtocolHttp(iPAddr, nHttpPortNo, strUserName, strPassword);
-                m_HttpCtrl = phttp;
+                HttpCtrl = phttp;
                 if (true == bHttps)
                 {
                     phttp.HostAddressHttps = ConvertIp.ToString(iPAddr.GetAddressBytes());
@@ -585,14 +585,14 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 //Debug用
                 Debug.WriteLine(string.Format("IP:{0} Now Sending... new setdata data! Send timeout:{1}", szIpAdr, iFileLength));
                 //追加パラメータ設定
-                contentList.Add(new HttpContent(ProtocolHttp.ContentType.FILE, "setdata_pics", Path.GetFileName(strExtentionFile), ProtocolHttp.EncryptType.NoEncryption));
-                contentList.Add(new HttpContent(ProtocolHttp.ContentType.STRING, "datascorp", 0, ProtocolHttp.EncryptType.NoEncryption));
-                contentList.Add(new HttpContent(ProtocolHttp.ContentType.STRING, "kind", "setupdata", ProtocolHttp.EncryptType.NoEncryption));
+                contentList.Add(new HttpContent(ProtocolHttp.ContentType.FILE, "setdata_pics", Path.GetFileName(strExtentionFile), ProtocolHttp.EncryptType.NONE));
+                contentList.Add(new HttpContent(ProtocolHttp.ContentType.STRING, "datascorp", 0, ProtocolHttp.EncryptType.NONE));
+                contentList.Add(new HttpContent(ProtocolHttp.ContentType.STRING, "kind", "setupdata", ProtocolHttp.EncryptType.NONE));
 
                 nRet = phttp.HttpPostOld(
                     "/cgi-bin/data_upload",
                     new System.Collections.ObjectModel.ReadOnlyCollection<HttpContent>(contentList),
-                    strExtentionFile, ref nStatusCode, ref strRes, bAuth, ProtocolHttp.PostType.NotHashing, 1);
+                    strExtentionFile, ref nStatusCode, ref strRes, bAuth, ProtocolHttp.PostType.MULTIPART_FORMDATA, 1);
                 if (!phttp.IsSuccess(nRet))
                 {
                     SharedInstance.AppLog.WriteOld(

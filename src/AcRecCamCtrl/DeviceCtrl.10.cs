@@ -21,7 +21,7 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Lorvolin.Bus.AdminConsole.AcCommon;
-using Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin;
+using static Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin;
 using Lorvolin.Bus.AdminConsole.AcForms;
 using Lorvolin.Bus.AdminConsole.AcProtocol;
 using Lorvolin.Bus.AdminConsole.AcFileIO;
@@ -84,7 +84,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 strCgi = "/cgi-bin/get_capability";
                 // The body is requested as raw bytes and is decoded below only when the status
                 // counts as a success.
-                WebResult rslt = _protocolHttp.HttpGet(strCgi, StdProtocolCommon.ResponseTypes.ByteData, bHttps);
+                WebResult rslt = _protocolHttp.HttpGet(strCgi, StdProtocolCommon.ResponseTypes.ByteArray, bHttps);
                 if (rslt.Headers != null)
                 {
                     resHeaders = rslt.Headers.AllKeys;
@@ -246,7 +246,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 
                 #region Interface再生
                 //インジケーター（動作中の対象機器：アイコン非表示、LED表示）
-                _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.STATE_PROGRESS;
+                _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Processing;
                 // Each state change is pushed to the caller through this callback. Every early
                 // exit below sets DeviceState and Result first and then calls it once more before
                 // returning.
@@ -268,7 +268,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     // can tell a ping failure apart from later CGI failures.
                     if (false == PingControl.IsSuccess(_devInfo.Result))
                     {
-                        _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.STATE_ERROR;
+                        _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                         _devInfo.ExistPingErr = true;
                         _devInfo.Result = 131286612;
                         _delChanged(_devInfo);
@@ -278,7 +278,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 // キャンセル有
                 if (IsCanceled(_cancel, _devInfo))
                 {
-                    _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.STATE_ERROR;
+                    _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                     _devInfo.Result = 1179718596;
                     _delChanged(_devInfo);
                     return;
@@ -294,7 +294,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 devSettingData.GetItemValue(DevSettingData.DeviceProperty.MAX_SIZE_AUDIO_FILE, ref pParamValue);
                 if (_nFileNo > (Int32)pParamValue)
                 {
-                    _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.STATE_ERROR;
+                    _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                     _devInfo.Result = 589960162;
                     _delChanged(_devInfo);
                     return;
@@ -311,7 +311,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     // file must exist and its extension must be allowed.
                     if (false == File.Exists(_strLocalPath))
                     {
-                        _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.STATE_ERROR;
+                        _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                         _devInfo.Result = 589960164;
                         _delChanged(_devInfo);
                         return;
@@ -323,7 +323,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     // text. For example, "clip.wav" passes if the filter contains "wav" anywhere.
                     if (false == ((string)pParamValue).Contains(Path.GetExtension(_strLocalPath).TrimStart('.')))
                     {
-                        _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.STATE_ERROR;
+                        _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                         _devInfo.Result = 589960163;
                         _delChanged(_devInfo);
                         return;
@@ -353,7 +353,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         && (nSizeResult != 25000)
                         && (nSizeResult != 28000))
                     {
-                        _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.STATE_ERROR;
+                        _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                         _delChanged(_devInfo);
                         return;
                     }
@@ -368,7 +368,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         //アップロードの場合は残量チェック
                         if (new FileInfo(_strLocalPath).Length * 1.0 / 1024.0 > nDownloadByteSize + nAvailableByteSize)
                         {
-                            _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.STATE_ERROR;
+                            _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                             _devInfo.Result = 589960165;
                             _delChanged(_devInfo);
                             return;
@@ -395,7 +395,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                             && (_nRet2 != 25000)
                             && (_nRet2 != 28000))
                         {
-                            _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.STATE_ERROR;
+                            _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                             _devInfo.Result = 589960166;
                             _delChanged(_devInfo);
                             return;
@@ -419,7 +419,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                             && (_nRet3 != 25000)
                             && (_nRet3 != 28000))
                         {
-                            _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.STATE_ERROR;
+                            _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                             _devInfo.Result = 589960167;
                             _delChanged(_devInfo);
                             return;
@@ -428,7 +428,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     }
                     else
                     {
-                        _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.STATE_ERROR;
+                        _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                         _devInfo.Result = 589960076;
                         _delChanged(_devInfo);
                         return;
@@ -453,7 +453,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         && (_nRet != 25000)
                         && (_nRet != 28000))
                     {
-                        _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.STATE_ERROR;
+                        _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                         _devInfo.Result = 589960168;
                         _delChanged(_devInfo);
                         return;
@@ -488,7 +488,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 {
                     // A failed read-back reports an error but keeps the status from GetDataByKey
                     // as Result.
-                    _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.STATE_ERROR;
+                    _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                     _delChanged(_devInfo);
                 }
                 else
@@ -502,7 +502,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         //ファイル名が一致しない場合はエラー
                         if (false == String.Equals(GetValueForGetData(_cgiKey[2], strAudio), Path.GetFileName(_strLocalPath)))
                         {
-                            _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.STATE_ERROR;
+                            _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                             _devInfo.Result = 589960166;
                             _delChanged(_devInfo);
                             return;
@@ -512,7 +512,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         if (false == ((true == String.Equals(GetValueForGetData(_cgiKey[0], strAudio), _strLocalPref)) &&
                                       (true == String.Equals(GetValueForGetData(_cgiKey[1], strAudio), _strLocalComment))))
                         {
-                            _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.STATE_ERROR;
+                            _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                             _devInfo.Result = 589960167;
                             _delChanged(_devInfo);
                             return;
@@ -526,7 +526,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                             (false == String.Equals(GetValueForGetData(_cgiKey[0], strAudio), String.Empty)) ||
                             (false == String.Equals(GetValueForGetData(_cgiKey[1], strAudio), String.Empty)))
                         {
-                            _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.STATE_ERROR;
+                            _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                             _devInfo.Result = 589960168;
                             _delChanged(_devInfo);
                             return;
@@ -535,7 +535,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 
                     }
 
-                    _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.STATE_ERROR;
+                    _devInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                     _delChanged(_devInfo);
                 }
                 #endregion
@@ -835,8 +835,8 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         // The model is derived from each file name with ChangeModelNo. A file
                         // counts if it matches the device's model or is a friend of it. The
                         // selected file itself is skipped by comparing names.
-                        int deviceType2 = DeviceInfoBasic.ChangeModelNo(SystemAdmin.eSaDeviceKinds.PTZ_CAMERA, fileNameFromDir);
-                        bool isFriend = IsFriendFirmwareType(SystemAdmin.eSaDeviceKinds.PTZ_CAMERA, devInfo.ModelNo, deviceType2);
+                        int deviceType2 = DeviceInfoBasic.ChangeModelNo(SystemAdmin.eSaDeviceKinds.Camera, fileNameFromDir);
+                        bool isFriend = IsFriendFirmwareType(SystemAdmin.eSaDeviceKinds.Camera, devInfo.ModelNo, deviceType2);
                         if (fileNameFromDir.CompareTo(Path.GetFileName(_fullPath)) != 0)  //対象バイナリを除く
                         {
                             if ((devInfo.ModelNo == deviceType2) || (true == isFriend))

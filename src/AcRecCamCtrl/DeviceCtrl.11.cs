@@ -20,7 +20,6 @@ using Lorvolin.Bus.AdminConsole.AcSettingCtrl;
 using Lorvolin.Bus.AdminConsole.AcRecCtrl;
 using Lorvolin.Bus.AdminConsole.AcForms;
 using SystemAdmin = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin;
-using SaNM = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.NetworkManagement;
 
 namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 {
@@ -233,7 +232,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             // The capture-mode flag is copied before the first callback, so the busy report
             // already carries it.
             TmpTargetDevice.ImageCaptureModeChanged = DevSType.ImageCaptureModeChangeFlag;
-            TmpTargetDevice.DeviceState = SystemAdmin.eProgressDeviceStates.StateBusy;
+            TmpTargetDevice.DeviceState = SystemAdmin.eProgressDeviceStates.Processing;
             DelegateFunc(TmpTargetDevice);
 
             // Reachability is tested only for firmware updates. A failed ping ends the thread with
@@ -249,7 +248,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 s_DevCtrl.PingDevices(TmpTargetDevice);
                 if (PingControl.IsSuccess(TmpTargetDevice.Result) == false)
                 {
-                    TmpTargetDevice.DeviceState = SystemAdmin.eProgressDeviceStates.StateCompleted;
+                    TmpTargetDevice.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                     TmpTargetDevice.ExistPingErr = true;
                     DelegateFunc(TmpTargetDevice);
                     return;
@@ -260,7 +259,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             // RES_ERR_FTP_CHECK, and no device access is made.
             if (IsCanceled(cts, TmpTargetDevice))
             {
-                TmpTargetDevice.DeviceState = SystemAdmin.eProgressDeviceStates.StateCompleted;
+                TmpTargetDevice.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                 TmpTargetDevice.Result = (int)eNetworkManagement.RES_ERR_FTP_CHECK;
                 DelegateFunc(TmpTargetDevice);
             }
@@ -271,7 +270,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 // Results are packed as a return-code category in the upper 16 bits and a detail
                 // in the lower 16 bits. For example, a value of 5000 << 16 shifts back down to
                 // 5000 and matches DLL_OK below. Any other category goes to the default branch.
-                TmpTargetDevice.Result = GetInfo(TmpTargetDevice, out TmpStGetInfo);
+                TmpTargetDevice.Result = GetInfo(TmpTargetDevice, ref TmpStGetInfo);
                 TmpTargetDevice.Result1 = true;
                 // A break inside any nested block below leaves this switch, and that ends the
                 // thread because nothing follows the switch.
@@ -290,18 +289,18 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                             bool IsNoPciveApp = true;
 
                             // When the reported names map to no known model, a non-BB model is
-                            // handled as a generic camera (DevType 1, AnyCamera). A BB model ends
+                            // handled as a generic camera (DevType 1, MODEL_CAMERA_132). A BB model ends
                             // the thread with ERROR_ERR_ABORT_THIS_THREAD.
-                            if (false == TargetDeviceInfo.ChangeModelNo(TmpStGetInfo.name, TmpStGetInfo.altname, out iDevType_New, out iModelNo_New))
+                            if (false == DeviceInfoBasic.ChangeModelNo(TmpStGetInfo.name, TmpStGetInfo.altname, ref iDevType_New, ref iModelNo_New))
                             {
-                                if (false == TargetDeviceInfo.IsModelCameraBB((SystemAdmin.ModelCamera)iModelNo_New))
+                                if (false == DeviceInfoBasic.IsModelCameraBB((SystemAdmin.ModelCamera)iModelNo_New))
                                 {
                                     TmpTargetDevice.DevType = 1;
-                                    TmpTargetDevice.ModelNo = (int)SaNM.eAnyDevice.AnyCamera;
+                                    TmpTargetDevice.ModelNo = (int)SystemAdmin.ModelCamera.MODEL_CAMERA_132;
                                 }
                                 else
                                 {
-                                    TmpTargetDevice.DeviceState = SystemAdmin.eProgressDeviceStates.StateCompleted;
+                                    TmpTargetDevice.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                                     TmpTargetDevice.Result = (int)eNetworkManagement.ERROR_ERR_ABORT_THIS_THREAD;
                                     DelegateFunc(TmpTargetDevice);
                                     break;
@@ -315,7 +314,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                 string newModelNameL2 = TmpTargetDevice.ModelName + TmpStGetInfo.suffix;
                                 int newDevTypeL2 = -1;
                                 int newModelNoL2 = -1;
-                                TargetDeviceInfo.ChangeModelNo(newModelNameL2, out newDevTypeL2, out newModelNoL2);
+                                DeviceInfoBasic.ChangeModelNo(newModelNameL2, ref newDevTypeL2, ref newModelNoL2);
 
                                 // The device is flagged as inconsistent when the device type
                                 // changed, or when neither lookup reproduces the new model number.
@@ -350,7 +349,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                 // fetched. If the call leaves the value untouched, the state stays
                                 // at -1.
                                 if (0 == TmpTargetDevice.DevType &&
-                                      TargetDeviceInfo.IsModelRecorderNx((SystemAdmin.ModelRecorder)TmpTargetDevice.ModelNo) == true)
+                                      DeviceInfoBasic.IsModelRecorderNx((SystemAdmin.ModelRecorder)TmpTargetDevice.ModelNo) == true)
                                 {
                                     //  推奨、代替の情報を取得
                                     var recCtrl = new RecCtrl();
@@ -363,7 +362,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                             else
                             {
                                 /* アプリ不正 */
-                                TmpTargetDevice.DeviceState = SystemAdmin.eProgressDeviceStates.StateCompleted;
+                                TmpTargetDevice.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                                 // An inconsistent device is reported as completed with
                                 // ERR_CGI_MODEL_NO, and nothing is sent to it.
                                 TmpTargetDevice.Result = (int)eNetworkManagement.ERR_CGI_MODEL_NO;
@@ -379,7 +378,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         {
                             /* アプリ不正 */
                             TmpTargetDevice.Result = (int)eNetworkManagement.ERROR_ERR_ABORT_THIS_THREAD;
-                            TmpTargetDevice.DeviceState = SystemAdmin.eProgressDeviceStates.StateCompleted;
+                            TmpTargetDevice.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                             DelegateFunc(TmpTargetDevice);
                             break;
                         }
@@ -387,7 +386,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         // The settings object is marked Ready for a POST send, and the save path
                         // is attached, before any send method reads it.
                         DevSType.ExecuteInfo = (int)DevSettingData.eExecuteInfo.Ready;
-                        DevSType.HttpMethodsType = (int)WebApi.EthHttpSend.eHttpMethodsType.Post;
+                        DevSType.HttpMethodsType = (int)HttpMethods.Post;
 						DevSType.SaveFilePath = sSaveFilePath;
                         try
                         {
@@ -398,7 +397,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                             // the finally block, which sends the completion report.
                             if (IsCanceled(cts, TmpTargetDevice))
                             {
-                                TmpTargetDevice.DeviceState = SystemAdmin.eProgressDeviceStates.StateCompleted;
+                                TmpTargetDevice.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                                 TmpTargetDevice.Result = (int)eNetworkManagement.RES_ERR_FTP_CHECK;
                                 DelegateFunc(TmpTargetDevice);
                                 break;
@@ -411,7 +410,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                 // is logged and raised as an AdminConsoleException carrying the
                                 // category DLL_COMMON_ERR_ANY_ERR, which the catch below turns
                                 // into the Result.
-                                res = CreateInstance((SystemAdmin.eSaDeviceKinds)TmpTargetDevice.DevType, TmpTargetDevice.ModelNo, FindVersion.IsMatchOrLater, TmpStGetInfo.ver, out TmpDevAccess);
+                                res = CreateInstance((SystemAdmin.eSaDeviceKinds)TmpTargetDevice.DevType, TmpTargetDevice.ModelNo, FindVersion.IsMatchOrLater, TmpStGetInfo.ver, ref TmpDevAccess);
                                 switch (res >> 16)
                                 {
                                     case (int)eDLLReturnCode.DLL_OK:                // 5000
@@ -437,7 +436,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                 // authentication error. Any other failure is ignored, and
                                 // processing continues.
                                 res = GetSerialNo((SystemAdmin.eSaDeviceKinds)TmpTargetDevice.DevType, TmpTargetDevice.ModelNo, TmpStGetInfo.ver,
-                                                   TmpTargetDevice.IpAddress, TmpTargetDevice.HttpPort, TmpTargetDevice.UserName, TmpTargetDevice.Password, out TmpStGetInfo.serialNo, TmpTargetDevice.Https);
+                                                   TmpTargetDevice.IpAddress, TmpTargetDevice.HttpPort, TmpTargetDevice.UserName, TmpTargetDevice.Password, ref TmpStGetInfo.serialNo, TmpTargetDevice.Https);
                                 // The result is shifted as unsigned so that a negative result
                                 // still yields its full upper 16 bits as the category.
                                 TmpuResultInfo = (uint)res >> 16;
@@ -495,7 +494,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 
 								// BB cameras are refused after the serial query, with
 								// RES_ERR_MODEL_BB_CAMERA as the detail of the exception.
-								if (TargetDeviceInfo.IsModelCameraBB((SystemAdmin.ModelCamera)TmpTargetDevice.ModelNo) == true)
+								if (DeviceInfoBasic.IsModelCameraBB((SystemAdmin.ModelCamera)TmpTargetDevice.ModelNo) == true)
                                 {
                                     var message = "";
 									SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Error, TmpTargetDevice.ModelName,
@@ -559,7 +558,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                             }
                             else if (0 == TmpTargetDevice.DevType)
                             {
-                                TmpTargetDevice.DeviceState = SystemAdmin.eProgressDeviceStates.StateCompleted;
+                                TmpTargetDevice.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                                 TmpTargetDevice.Result = (int)eNetworkManagement.RES_WRN_OSD_STAMP_INSET_PRE_STATION;
                                 DelegateFunc(TmpTargetDevice);
                             }
@@ -600,7 +599,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         {
                             // Every path through the try ends here as completed, and the latest
                             // serial number is copied onto the device.
-                            TmpTargetDevice.DeviceState = SystemAdmin.eProgressDeviceStates.StateCompleted;
+                            TmpTargetDevice.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                             if (null != TmpStGetInfo)
                             {
                                 TmpTargetDevice.SerialNo = TmpStGetInfo.serialNo;
@@ -629,20 +628,20 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         if ((TmpTargetDevice.Result & 0xFFFF) == (int)eNetworkManagement.ERROR_ERR_NO_AUTH)
                         {
                             TmpTargetDevice.Result = ((int)eDLLReturnCode.DLL_COMMON_ERR_ANY_ERR << 16) | (int)eNetworkManagement.ERROR_ERR_NO_AUTH;
-                            TmpTargetDevice.DeviceState = SystemAdmin.eProgressDeviceStates.StateCompleted;
+                            TmpTargetDevice.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                             DelegateFunc(TmpTargetDevice);
                         }
                         else if ((TmpTargetDevice.Result & 0xFFFF) == 403)
                         {
                             TmpTargetDevice.Result = ((int)eDLLReturnCode.DLL_COMMON_ERR_ANY_ERR << 16) | 403;
-                            TmpTargetDevice.DeviceState = SystemAdmin.eProgressDeviceStates.StateCompleted;
+                            TmpTargetDevice.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                             DelegateFunc(TmpTargetDevice);
                         }
                         else
                         {
                             int errDetail = TmpTargetDevice.Result & 0xFFFF;
                             TmpTargetDevice.Result = ((int)eDLLReturnCode.DLL_COMMON_ERR_ANY_ERR << 16) | errDetail;
-                            TmpTargetDevice.DeviceState = SystemAdmin.eProgressDeviceStates.StateCompleted;
+                            TmpTargetDevice.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                             // For these two detail codes only, the certificate expiry date is also
                             // copied from the query result before the report.
                             if (errDetail == 28057 || errDetail == 28058)

@@ -77,7 +77,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 {
                     // On a ping failure, Result keeps the value PingDevices wrote, and
                     // ExistPingErr lets the listener tell this end apart from a get_info failure.
-                    oDeviceData.DeviceState = SystemAdmin.eProgressDeviceStates.End;
+                    oDeviceData.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                     oDeviceData.ExistPingErr = true;
                     oProgress(oDeviceData);
                     return;
@@ -88,7 +88,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             if (true == IsCanceled(cancelTokenSrc, oDeviceData))
             {
                 // 終了状態を報告
-                oDeviceData.DeviceState = SystemAdmin.eProgressDeviceStates.End;
+                oDeviceData.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                 // Cancellation ends the device with a fixed result code and skips the setting-flag
                 // cleanup at the bottom.
                 oDeviceData.Result = 1179718596;
@@ -109,7 +109,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             nCgiRet = -1;
 
             // CGI(/cgi-bin/get_info)iを実行する
-            oDeviceData.Result = GetInfo(oDeviceData, out getInfo);
+            oDeviceData.Result = GetInfo(oDeviceData, ref getInfo);
             // Result1 is set after get_info whatever GetInfo returned.
             oDeviceData.Result1 = true;
             
@@ -132,7 +132,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 ((oDeviceData.Result & 0xFFFF) == 401))
             {
                 oDeviceData.Result = 328008081;
-                oDeviceData.DeviceState = SystemAdmin.eProgressDeviceStates.End;
+                oDeviceData.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                 oProgress(oDeviceData);
                 return;
             }
@@ -140,7 +140,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             if (null != getInfo)
             {
                 // decide recoder or camera
-                if (ChangeModelNo(getInfo.name ,getInfo.altname ,out nRs , out nRet))
+                if (ChangeModelNo(getInfo.name ,getInfo.altname ,ref nRs , ref nRet))
                 {
                     oDeviceData.DevType = nRs;
                     oDeviceData.ModelNo = nRet;
@@ -148,7 +148,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 else if (true == IsModelCameraBB((ModelCamera)nRet))
                 {
                     oDeviceData.Result = 328010695;
-                    oDeviceData.DeviceState = SystemAdmin.eProgressDeviceStates.End;
+                    oDeviceData.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                     oProgress(oDeviceData);
                     return;
                 }
@@ -179,7 +179,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 {
                     RecCtrl recCtrl = new RecCtrl();
                     int iFailOverState = -1;
-                    recCtrl.FailOverStateGet(oDeviceData.IpAddress, oDeviceData.HttpPort, oDeviceData.UserName, oDeviceData.Password, oDeviceData.Https, out iFailOverState);
+                    recCtrl.FailOverStateGet(oDeviceData.IpAddress, oDeviceData.HttpPort, oDeviceData.UserName, oDeviceData.Password, oDeviceData.Https, ref iFailOverState);
                     oDeviceData.FailOverState = iFailOverState;
                 }
             }
@@ -192,7 +192,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             {
                 // カメラでも録画装置でもない場合はその旨を表すエラーコードを設定
                 oDeviceData.Result = 328010695;
-                oDeviceData.DeviceState = SystemAdmin.eProgressDeviceStates.End;
+                oDeviceData.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                 oProgress(oDeviceData);
                 return;
             }
@@ -200,7 +200,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             oProgress(oDeviceData);
 
             // The sheet is set to basic logging and the HTTP PUT method before the upload uses it.
-            settingSheet.ExecuteInfo = (int)SettingSheet.SettingSheet.LogType.Basic;
+            settingSheet.ExecuteInfo = (int)SettingSheet.LogType.Basic;
             settingSheet.HttpMethodsType = (int)DevSettingData.HTTP_METHODS_OPTION.PUT;
 
             try
@@ -213,7 +213,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 if (true == IsCanceled(cancelTokenSrc, oDeviceData))
                 {
                     // 終了状態を報告
-                    oDeviceData.DeviceState = SystemAdmin.eProgressDeviceStates.End;
+                    oDeviceData.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                     oDeviceData.Result = 1179718596;
                     oProgress(oDeviceData);
                     return;
@@ -231,7 +231,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                             oDeviceData.ModelNo,
                             DeviceCtrl.FindVersion.IsMatchOrLater,
                             getInfo.ver,
-                            out amCtrl);
+                            ref amCtrl);
                     int iFlag = nRs >> 16;
                     if (5000 != iFlag
                         && 200 != iFlag
@@ -255,7 +255,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         oDeviceData.HttpPort,
                         oDeviceData.UserName,
                         oDeviceData.Password,
-                        out getInfo.serialNo,
+                        ref getInfo.serialNo,
                         oDeviceData.Https);
 
                     uint ret = (uint)(nRs >> 16);
@@ -287,7 +287,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         oDeviceData.FtpPort,
                         settingSheet,
                         null,
-                        out getInfo,
+                        ref getInfo,
                         oDeviceData.Https);
 
                     int flag1 = nCgiRet >> 16;
@@ -315,7 +315,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     // 録画装置の場合は、一括設定、一括保存をサポートしてない
 
                     // 終了状態を報告
-                    oDeviceData.DeviceState = SystemAdmin.eProgressDeviceStates.End;
+                    oDeviceData.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                     // Recorders report End here and then again from the finally block, so the
                     // listener receives two End reports.
                     oDeviceData.Result = 1638425000;
@@ -362,7 +362,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             {
                 // This block runs on every path out of the try block, including its returns, so
                 // each device always gets a final End report.
-                oDeviceData.DeviceState = SystemAdmin.eProgressDeviceStates.End;
+                oDeviceData.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                 if (null != getInfo)
                 {
                     // When getInfo is non-null, its serial number is copied into the device data.

@@ -11,7 +11,7 @@ using System.Threading;
 using Lorvolin.Bus.AdminConsole.AcCommon;
 using Lorvolin.Bus.AdminConsole.AcSettingCtrl;
 using Lorvolin.Bus.AdminConsole.AcRecCtrl;
-using Lorvolin.Bus.AdminConsole.AcProtocol.Http;
+using Lorvolin.Bus.AdminConsole.AcProtocol;
 using Lorvolin.Bus.AdminConsole.AcDocument;
 using Lorvolin.Bus.AdminConsole.AcForms;
 
@@ -48,7 +48,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 
       // The callback gets the same TargetDeviceInfo object each time, so it sees the latest state
       // and Result at the moment of the call.
-      aDevInfo.DeviceState = SystemAdmin.eProgressDeviceStates.PROCESS_START;
+      aDevInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Processing;
 			delegateFunc( aDevInfo );
 
 
@@ -66,7 +66,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
         // in place instead of putting in an error code.
         if( false == PingControl.IsSuccess( aDevInfo.Result ) )
         {
-          aDevInfo.DeviceState = SystemAdmin.eProgressDeviceStates.PROCESS_END;
+          aDevInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
           aDevInfo.ExistPingErr = true;
           delegateFunc( aDevInfo );
           return;
@@ -78,7 +78,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
       {
         // Cancellation is checked only at fixed points. Here it stops the run before any request
         // reaches the device.
-        aDevInfo.DeviceState = SystemAdmin.eProgressDeviceStates.PROCESS_END;
+        aDevInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
         aDevInfo.Result = 0x465113C4;
 				delegateFunc( aDevInfo );
         return;
@@ -116,7 +116,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
           {
             // 認証エラー = 401
             aDevInfo.Result  = 0x138D0191;     // 機器情報取得失敗 ユーザー名かパスワードが違います
-            aDevInfo.DeviceState = SystemAdmin.eProgressDeviceStates.PROCESS_END;
+            aDevInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
             delegateFunc( aDevInfo );
             return;
           }
@@ -124,7 +124,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
           {
             // DNS リバインディング攻撃対策 = 403
             aDevInfo.Result  = 0x138D0193;     // 機器情報取得失敗 接続が許可されていません
-            aDevInfo.DeviceState = SystemAdmin.eProgressDeviceStates.PROCESS_END;
+            aDevInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
             delegateFunc( aDevInfo );
             return;
           }
@@ -136,8 +136,8 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
           {
             int Result = (int)aDevInfo.Result;
 
-            ((DeviceInfoBasic)aDevInfo).Result = (Result & 0x0000ffff) | 0x138D0000;     // エラー 証明書が不正
-            aDevInfo.DeviceState  = SystemAdmin.eProgressDeviceStates.PROCESS_END;
+            aDevInfo.Result = (Result & 0x0000ffff) | 0x138D0000;     // エラー 証明書が不正
+            aDevInfo.DeviceState  = SystemAdmin.eProgressDeviceStates.Finished;
             aDevInfo.CertExpiratDate = aGetInfo.certExpiratDate;
             delegateFunc( aDevInfo );
             return;
@@ -148,8 +148,8 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             // the certificate case.
             int Result = (int)aDevInfo.Result;
 
-            ((DeviceInfoBasic)aDevInfo).Result = (Result & 0x0000ffff) | 0x138D0000;     // エラー
-            aDevInfo.DeviceState = SystemAdmin.eProgressDeviceStates.PROCESS_END;
+            aDevInfo.Result = (Result & 0x0000ffff) | 0x138D0000;     // エラー
+            aDevInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
             delegateFunc( aDevInfo );
             return;
           }
@@ -166,18 +166,18 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
           int iDevTypeTmp = -1;
           int iModelNoTmp = -1; 
           // When the returned names do not map to a known model, a device outside the BB camera
-          // set is still handled as a generic camera with model BB_NONE. A BB camera is refused.
-          if(DeviceInfoBasic.ChangeModelNo(aGetInfo.name, aGetInfo.altname, out iDevTypeTmp, out iModelNoTmp) != true)
+          // set is still handled as a generic camera with model MODEL_CAMERA_132. A BB camera is refused.
+          if(DeviceInfoBasic.ChangeModelNo(aGetInfo.name, aGetInfo.altname, ref iDevTypeTmp, ref iModelNoTmp) != true)
           {
             // 取得したモデル名が不明
             if(DeviceInfoBasic.IsModelCameraBB((SystemAdmin.ModelCamera)iModelNoTmp) != true)
             {
-              aDevInfo.DevType  = (int)SystemAdmin.eSaDeviceKinds.CAMERA;
-              aDevInfo.ModelNo  = ((int)SystemAdmin.ModelRecorder.BB_NONE);
+              aDevInfo.DevType  = (int)SystemAdmin.eSaDeviceKinds.Camera;
+              aDevInfo.ModelNo  = ((int)SystemAdmin.ModelCamera.MODEL_CAMERA_132);
             }
             else
             {
-              aDevInfo.DeviceState = SystemAdmin.eProgressDeviceStates.PROCESS_END;
+              aDevInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
               aDevInfo.Result = 0x138D0BC7;     // 設定の初期化 失敗(この機種はカメラ初期化CDでは初期化できません)
               delegateFunc( aDevInfo );
               return;
@@ -189,7 +189,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             string strModelName = aDevInfo.ModelName + aGetInfo.suffix;
             int iDevTypeTmp2 = -1;
             int iModelNoTmp2 = -1; 
-            DeviceInfoBasic.ChangeModelNo(strModelName,     out iDevTypeTmp2, out iModelNoTmp2);
+            DeviceInfoBasic.ChangeModelNo(strModelName,     ref iDevTypeTmp2, ref iModelNoTmp2);
             // A mismatch is either a different device type, or a different model number where the
             // suffixed name does not give the same number either. For example, with stored model
             // 10, a name-derived 12 and a suffix-derived 12, the check passes. The looked-up type
@@ -221,7 +221,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
           delegateFunc( aDevInfo );
           // For NX recorders the failover state is also read and stored, after the details have
           // already been reported.
-          if( aDevInfo.DevType == (int)SystemAdmin.eSaDeviceKinds.RECODER && aDevInfo.DevType == (int)SystemAdmin.eSaDeviceKinds.RECODER &&
+          if( aDevInfo.DevType == (int)SystemAdmin.eSaDeviceKinds.Recorder && aDevInfo.DevType == (int)SystemAdmin.eSaDeviceKinds.Recorder &&
             DeviceInfoBasic.IsModelRecorderNx((SystemAdmin.ModelRecorder)aDevInfo.ModelNo) == FLAG_TRUE )
           {
             RecCtrl objRecCtrl = new RecCtrl();
@@ -233,7 +233,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
         }
         else
         {
-          aDevInfo.DeviceState = SystemAdmin.eProgressDeviceStates.PROCESS_END;
+          aDevInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
           aDevInfo.Result = 0x138D138F;     // 設定の初期化 失敗(機種名が違います)
           delegateFunc( aDevInfo );
           return;
@@ -242,13 +242,13 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 
       // Only a camera, a recorder or an unresolved type of -1 goes further. A type of -1 reaches
       // the later switch and falls to its default branch, which does nothing.
-      if( aDevInfo.DevType != (int)SystemAdmin.eSaDeviceKinds.CAMERA &&
+      if( aDevInfo.DevType != (int)SystemAdmin.eSaDeviceKinds.Camera &&
           aDevInfo.DevType != -1 &&
-          aDevInfo.DevType !=(int)SystemAdmin.eSaDeviceKinds.RECODER
+          aDevInfo.DevType !=(int)SystemAdmin.eSaDeviceKinds.Recorder
         )
       {
         aDevInfo.Result = 0x138D0BC7;     // 設定の初期化 失敗(この機種はカメラ初期化CDでは初期化できません)
-        aDevInfo.DeviceState = SystemAdmin.eProgressDeviceStates.PROCESS_END;
+        aDevInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
         delegateFunc( aDevInfo );
         return;
       }
@@ -274,7 +274,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
           // This second cancellation check sits inside the try, so the finally block still runs on
           // return and calls the callback a second time with PROCESS_END. The write-back after the
           // finally is not reached on this path.
-          aDevInfo.DeviceState = SystemAdmin.eProgressDeviceStates.PROCESS_END;
+          aDevInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
           aDevInfo.Result = 0x465113C4;
           delegateFunc( aDevInfo );
           return;
@@ -284,9 +284,9 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
         // block reports it again.
         switch( (SystemAdmin.eSaDeviceKinds)aDevInfo.DevType )
         {
-          case SystemAdmin.eSaDeviceKinds.CAMERA:
+          case SystemAdmin.eSaDeviceKinds.Camera:
             pobjDevCtrlTmp = null;
-            iRetCode = CreateInstance( (SystemAdmin.eSaDeviceKinds)aDevInfo.DevType, aDevInfo.ModelNo, FindVersion.IsMatchOrLater, aGetInfo.ver, out pobjDevCtrlTmp );
+            iRetCode = CreateInstance( (SystemAdmin.eSaDeviceKinds)aDevInfo.DevType, aDevInfo.ModelNo, FindVersion.IsMatchOrLater, aGetInfo.ver, ref pobjDevCtrlTmp );
 
             // A failure to create the model- and version-specific controller stops the camera path
             // by throwing. The catch block turns that into the Result code.
@@ -306,7 +306,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             iRetCode = GetSerialNo( (SystemAdmin.eSaDeviceKinds)aDevInfo.DevType, aDevInfo.ModelNo , aGetInfo.ver,
                                             aDevInfo.IpAddress, aDevInfo.HttpPort,
                                             aDevInfo.UserName, aDevInfo.Password,
-                                            out aGetInfo.serialNo, aDevInfo.Https);
+                                            ref aGetInfo.serialNo, aDevInfo.Https);
             // After reading the serial number, only the two low-word details 0x61AF and 0x191 end
             // the run. Other failing codes let the upload go ahead.
             uiDllErrorType = (uint)iRetCode >> 16;
@@ -337,7 +337,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
               // The upload writes its output into aGetInfo, replacing the buffer filled by
               // GetInfo. The finally block takes the serial number from this new value.
               iRetCode = pobjDevCtrlTmp.UploadPropertySendCameraCGI(aDevInfo.IpAddress, aDevInfo.HttpPort, aDevInfo.FtpPort,
-                                                                          aSetData, null, out aGetInfo, aDevInfo.Https);
+                                                                          aSetData, null, ref aGetInfo, aDevInfo.Https);
               iRetTmp = (int)((uint)iRetCode >> 16);
               if( 5000  != iRetTmp && 
                 200   != iRetTmp && 3000  != iRetTmp && 
@@ -352,8 +352,8 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             // 動作正常 カメラ機器による設定 成功
             aDevInfo.Result = 0x138861A8;   // 設定の初期化 成功
             break;
-          case SystemAdmin.eSaDeviceKinds.RECODER:
-            aDevInfo.DeviceState = SystemAdmin.eProgressDeviceStates.PROCESS_END;
+          case SystemAdmin.eSaDeviceKinds.Recorder:
+            aDevInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
             aDevInfo.Result = 0x61A861A8;
             delegateFunc( aDevInfo );
             break;
@@ -376,7 +376,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
       {
         // Controlled errors carry their own code, which becomes the Result without change.
         pobjConsoleException = objConsoleException;
-        SharedInstance.AppLog.Write( AppLogCtrl.LogLevel.ERROR, aDevInfo.ModelName ,ConvertIp.ToString(aDevInfo.IpAddress.GetAddressBytes()),
+        SharedInstance.AppLog.Write( AppLogCtrl.LogLevel.Error, aDevInfo.ModelName ,ConvertIp.ToString(aDevInfo.IpAddress.GetAddressBytes()),
                                      "設定の初期化", "ThreadEIExecCgiSend", "AdminConsoleException", pobjConsoleException.ToString()  , ""    );
         
         if (null != aDevInfo)
@@ -388,7 +388,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
       catch( Exception objException )
       {
         pobjException = objException;
-        SharedInstance.AppLog.Write( AppLogCtrl.LogLevel.ERROR, aDevInfo.ModelName ,ConvertIp.ToString(aDevInfo.IpAddress.GetAddressBytes()),
+        SharedInstance.AppLog.Write( AppLogCtrl.LogLevel.Error, aDevInfo.ModelName ,ConvertIp.ToString(aDevInfo.IpAddress.GetAddressBytes()),
                                     "設定の初期化", "ThreadEIExecCgiSend", "Exception",     pobjException.ToString()  , ""    );
         // Any other exception is logged and replaced with one fixed error code, so no exception
         // ever leaves the thread.
@@ -401,7 +401,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
       {
         // This runs on every path inside the try, including the returns, so the caller always gets
         // a final PROCESS_END call with the last Result.
-        aDevInfo.DeviceState = SystemAdmin.eProgressDeviceStates.PROCESS_END;
+        aDevInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
         
         if( null != aGetInfo )
         {

@@ -13,7 +13,7 @@ using System.Threading;
 using Ionic.Zip;
 using System.Windows.Forms;
 using Lorvolin.Bus.AdminConsole.AcCommon;
-using Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin;
+using static Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin;
 using Lorvolin.Bus.AdminConsole.AcSettingCtrl;
 using Lorvolin.Bus.AdminConsole.AcForms;
 using Lorvolin.Bus.AdminConsole.AcRecCtrl;
@@ -55,7 +55,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             executeWay = (string)data[6];
 
             // The first callback reports START before any network call is made.
-            target.DeviceState = eProgressDeviceStates.START;
+            target.DeviceState = eProgressDeviceStates.Processing;
             callBackChangedProgress(target);
 
             if (ON == pingFlag)
@@ -71,7 +71,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 // read nor the upload is tried.
                 if (!PingControl.IsSuccess(target.Result))
                 {
-                    target.DeviceState = eProgressDeviceStates.END;
+                    target.DeviceState = eProgressDeviceStates.Finished;
                     target.ExistPingErr = true;
                     callBackChangedProgress(target);
                     return;
@@ -82,7 +82,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             // END.
             if (ON == IsCanceled(cancellationTokenSource, target))
             {
-                target.DeviceState = eProgressDeviceStates.END;
+                target.DeviceState = eProgressDeviceStates.Finished;
                 target.Result = 1179718596;
                 callBackChangedProgress(target);
             }
@@ -108,7 +108,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     && (0xFFFF & target.Result) == 401)
                 {
                     target.Result = 328008081;
-                    target.DeviceState = eProgressDeviceStates.END;
+                    target.DeviceState = eProgressDeviceStates.Finished;
                     callBackChangedProgress(target);
                     return;
                 }
@@ -128,7 +128,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         }
                         else
                         {
-                            target.DeviceState = eProgressDeviceStates.END;
+                            target.DeviceState = eProgressDeviceStates.Finished;
                             target.Result = 328010695;                                
                             callBackChangedProgress(target);
                             return;
@@ -172,22 +172,22 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     if (DeviceInfoBasic.IsModelCameraBB((ModelCamera)target.ModelNo))
                     {
                         target.Result = 328010695;
-                        target.DeviceState = eProgressDeviceStates.END;
+                        target.DeviceState = eProgressDeviceStates.Finished;
                         callBackChangedProgress(target);
                         return;
                     }
                     if(DeviceInfoBasic.IsModelH265((ModelCamera)target.ModelNo))
                     {
                         target.Result = 328010695;
-                        target.DeviceState = eProgressDeviceStates.END;
+                        target.DeviceState = eProgressDeviceStates.Finished;
                         callBackChangedProgress(target);
                         return;
                     }
 
                     // The settings are marked as a camera adjustment save sent with the PUT
                     // method.
-                    devSetData.ExecuteInfo = (ushort)ExecuteInfo.EXEC_CAMERA_ADJUSTMENT_SAVE;
-                    devSetData.HttpMethodsType = (int)HTTPMethos.PUT;
+                    devSetData.ExecuteInfo = (ushort)DevSettingData.eExecuteInfo.EXEC_CAMERA_ADJUSTMENT_SAVE;
+                    devSetData.HttpMethodsType = (int)DevSettingData.HTTP_METHODS_OPTION.PUT;
                     try
                     {
                         devCtrl = new DeviceCtrl();
@@ -197,7 +197,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         // copies the serial number.
                         if (ON == IsCanceled(cancellationTokenSource, target))
                         {
-                            target.DeviceState = eProgressDeviceStates.END;
+                            target.DeviceState = eProgressDeviceStates.Finished;
                             target.Result = 1179718596;
                             callBackChangedProgress(target);
                             return;
@@ -296,7 +296,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         }
                         else if (0 == target.DevType)
                         {
-                            target.DeviceState = eProgressDeviceStates.END;
+                            target.DeviceState = eProgressDeviceStates.Finished;
                             target.Result = 1638425000;
                             callBackChangedProgress(target);
                         }
@@ -341,7 +341,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     {
                         // finally runs on success, after both catches and on the early cancel
                         // return, so END is the last state reported from the try block.
-                        target.DeviceState = eProgressDeviceStates.END;
+                        target.DeviceState = eProgressDeviceStates.Finished;
                         if (null != s)
                         {
                             // The serial that GetSerialNo may have updated is copied back even
@@ -357,7 +357,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     // Types other than 1 are refused with the same code as the BB and H.265
                     // models.
                     target.Result = 328010695;
-                    target.DeviceState = eProgressDeviceStates.END;
+                    target.DeviceState = eProgressDeviceStates.Finished;
                     callBackChangedProgress(target);
                 }
 

@@ -60,7 +60,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 
             // Reports the start state before any network work, so the caller sees the device as in
             // progress even if the ping later fails.
-            deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.EProgressDeviceStates_Progress_Start;
+            deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Processing;
             updateCallback(deviceInfo);
 
             // The ping step runs only when the caller sets param[3]; otherwise the code goes
@@ -83,7 +83,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 {
                     // On ping failure PingDevices has already put its own code in Result, so only
                     // the state and the ExistPingErr flag are set before the early return.
-                    deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.EProgressDeviceStates_Progress_ERROR_Continue;
+                    deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                     deviceInfo.ExistPingErr = true;
                     updateCallback(deviceInfo);
                     return;
@@ -93,7 +93,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             // キャンセル要求の有無を確認する
             if (bDoNick == IsCanceled(cancelToken, deviceInfo))
             {
-                deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.EProgressDeviceStates_Progress_ERROR_Continue;
+                deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                 // Cancellation is reported through this fixed Result code and the continue-error
                 // state; nothing further is sent to the device.
                 deviceInfo.Result = 1179718596;
@@ -128,7 +128,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 if ((deviceInfo.Result & 0xFFFF) == AcErrorCode.HTTPSTATUS_401)
                 {
                     deviceInfo.Result = 328008081;
-                    deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.EProgressDeviceStates_Progress_ERROR_Continue;
+                    deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                     updateCallback(deviceInfo);
                     return;
                 }
@@ -152,7 +152,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     // (it starts at -1), and that value is tested against the BB camera family.
                     if (DeviceInfoBasic.IsModelCameraBB((SystemAdmin.ModelCamera)modelNo))
                     {
-                        deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.EProgressDeviceStates_Progress_ERROR_Continue;
+                        deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                         deviceInfo.Result = 328010695;
                         updateCallback(deviceInfo);
                         return;
@@ -208,7 +208,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 if (DeviceInfoBasic.IsModelCameraBB((SystemAdmin.ModelCamera)deviceInfo.ModelNo))
                 {
                     deviceInfo.Result = 328010695;
-                    deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.EProgressDeviceStates_Progress_ERROR_Continue;
+                    deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                     updateCallback(deviceInfo);
                     return;
                 }
@@ -216,7 +216,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 {
                     // Same rejection as the BB branch above, applied to H.265 camera models.
                     deviceInfo.Result = 328010695;
-                    deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.EProgressDeviceStates_Progress_ERROR_Continue;
+                    deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                     updateCallback(deviceInfo);
                     return;
                 }
@@ -233,7 +233,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     // キャンセル要求の有無を確認する
                     if (bDoNick == IsCanceled(cancelToken, deviceInfo))
                     {
-                        deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.EProgressDeviceStates_Progress_ERROR_Continue;
+                        deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                         deviceInfo.Result = 1179718596;
                         updateCallback(deviceInfo);
                         return;
@@ -351,7 +351,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     else if (0 == deviceInfo.DevType)
                     {
                         // 非該当
-                        deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.EProgressDeviceStates_Progress_ERROR_Continue;
+                        deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                         // 1638425000 is 25000 << 16 plus 25000. The finally block reports the
                         // device a second time after this callback.
                         deviceInfo.Result = 1638425000;
@@ -399,7 +399,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     // This runs on every path through the try, including success and the cancel
                     // return. DeviceState is always the continue-error state afterwards, so
                     // callers must use Result to tell success from failure.
-                    deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.EProgressDeviceStates_Progress_ERROR_Continue;
+                    deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                     if (stGetInfo != null)
                     {
                         // Copies back the serial number that GetSerialNo may have written into
@@ -414,7 +414,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 // Devices whose DevType is not the camera value are rejected with the same Result
                 // as unsupported camera models.
                 deviceInfo.Result = 328010695;
-                deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.EProgressDeviceStates_Progress_ERROR_Continue;
+                deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                 updateCallback(deviceInfo);
             }
         }
@@ -457,7 +457,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 
             // Progress codes in this method all have 200 as their upper 16 bits, so they pass the
             // success test. 13135227 is 13107200 (200 << 16) plus 28027.
-            deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.EProgressDeviceStates_Progress_Start;
+            deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Processing;
             updateCallback(deviceInfo);
 
             if (bDoNick == bPingExec)
@@ -481,7 +481,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 {
                     // A failed ping ends the thread, and Result keeps the code that PingDevices
                     // stored.
-                    deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.EProgressDeviceStates_Progress_ERROR_Continue;
+                    deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                     deviceInfo.ExistPingErr = true;
                     updateCallback(deviceInfo);
                     return;
@@ -492,7 +492,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             if (bDoNick == IsCanceled(cancelToken, deviceInfo))
             {
                 // Cancellation ends the thread with the same fixed code as in the backup thread.
-                deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.EProgressDeviceStates_Progress_ERROR_Continue;
+                deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                 deviceInfo.Result = 1179718596;
                 updateCallback(deviceInfo);
                 return;
@@ -530,7 +530,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 if ((deviceInfo.Result & 0xFFFF) == AcErrorCode.HTTPSTATUS_401)
                 {
                     deviceInfo.Result = 328008081;
-                    deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.EProgressDeviceStates_Progress_ERROR_Continue;
+                    deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                     updateCallback(deviceInfo);
                     return;
                 }
@@ -539,7 +539,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 if ((deviceInfo.Result & 0xFFFF) == AcErrorCode.HTTPSTATUS_403)
                 {
                     deviceInfo.Result = 328008083;
-                    deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.EProgressDeviceStates_Progress_ERROR_Continue;
+                    deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                     updateCallback(deviceInfo);
                     return;
                 }
@@ -554,7 +554,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     // Replaces the upper half with 5005 and keeps the low half. For example, 28057
                     // gives 328007680 + 28057 = 328035737.
                     deviceInfo.Result = (iWk & 0xFFFF) | 328007680;
-                    deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.EProgressDeviceStates_Progress_ERROR_Continue;
+                    deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                     // The certificate expiry date from GetInfo is copied so that the callback can
                     // show it with this error.
                     deviceInfo.CertExpiratDate = stGetInfo.certExpiratDate;
@@ -573,7 +573,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 {
                     if (DeviceInfoBasic.IsModelCameraBB((SystemAdmin.ModelCamera)modelNo))
                     {
-                        deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.EProgressDeviceStates_Progress_ERROR_Continue;
+                        deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                         deviceInfo.Result = 328010695;
                         updateCallback(deviceInfo);
                         return;
@@ -649,7 +649,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 {
                     // A mismatch between the expected and the detected model ends the thread with
                     // 5005 << 16 plus 5007 (328012687).
-                    deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.EProgressDeviceStates_Progress_ERROR_Continue;
+                    deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                     deviceInfo.Result = 328012687;
                     updateCallback(deviceInfo);
                     return;
@@ -672,7 +672,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 {
                     // Returning here still runs the finally block, so the device is reported once
                     // more, and the response save at the end is skipped.
-                    deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.EProgressDeviceStates_Progress_ERROR_Continue;
+                    deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                     deviceInfo.Result = 1179718596;
                     updateCallback(deviceInfo);
                     return;
@@ -744,7 +744,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 // Failures are logged with the model name and IP so that the entries of parallel
                 // devices can be told apart.
                 SharedInstance.AppLog.Write(
-                    AppLogCtrl.LogLevel.LEVEL_ERR_L2,
+                    AppLogCtrl.LogLevel.Level_2,
                     deviceInfo.ModelName,
                     ConvertIp.ToString(deviceInfo.IpAddress.GetAddressBytes()),
                     "CGIリスト送信",
@@ -764,7 +764,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 // Unexpected exceptions are logged the same way and map to the same fixed Result
                 // as in the backup thread.
                 SharedInstance.AppLog.Write(
-                    AppLogCtrl.LogLevel.LEVEL_ERR_L2,
+                    AppLogCtrl.LogLevel.Level_2,
                     deviceInfo.ModelName,
                     ConvertIp.ToString(deviceInfo.IpAddress.GetAddressBytes()),
                     "CGIリスト送信",
@@ -783,7 +783,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             {
                 // As in the backup thread, the state always ends as the continue-error state and
                 // success is shown only through Result.
-                deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.EProgressDeviceStates_Progress_ERROR_Continue;
+                deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                 if (stGetInfo != null)
                 {
                     deviceInfo.SerialNo = stGetInfo.serialNo;

@@ -18,8 +18,7 @@ using System.Windows.Forms;
 using Lorvolin.Bus.AdminConsole.AcCommon.HTTPHist;
 using Ionic.Zip;
 using Lorvolin.Bus.AdminConsole.AcCamCtrl;
-using Lorvolin.Bus.AdminConsole.AcCommon.AppLogCtrlSystem;
-using Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin;
+using static Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin;
 
 namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 {
@@ -58,7 +57,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             DeviceCtrl.DelegateCallbackChangedExecuteState m_CallbackChangedExecuteState = (DeviceCtrl.DelegateCallbackChangedExecuteState)parms[4];
             CancellationTokenSource cancelToken = (CancellationTokenSource)parms[5];
 
-            target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.PROGRESSING;
+            target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.Processing;
             m_CallbackChangedExecuteState(target);
 
             // 事前にPingテスト
@@ -76,7 +75,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 // communication failure from other outcomes.
                 if (Lorvolin.Bus.AdminConsole.AcForms.PingControl.IsSuccess(target.Result) == false)
                 {
-                    target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.SUCCESS;
+                    target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                     target.ExistPingErr = true; // 機器で通信障害発生あり
                     m_CallbackChangedExecuteState(target);
                     return;
@@ -87,7 +86,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             // the device.
             if (IsCanceled(cancelToken, target))
             {
-                target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.SUCCESS;
+                target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                 target.Result = (18001 << 16) | 5060;
                 m_CallbackChangedExecuteState(target);
                 return;
@@ -131,13 +130,13 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         // 型式名が機器仕様一覧に存在しない場合でも「カメラ」として扱う
                         if (Lorvolin.Bus.AdminConsole.AcCommon.DeviceInfoBasic.IsModelCameraBB((Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.ModelCamera)nowModelNo) == false)
                         {
-                            target.DevType = (int)Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eSaDeviceType.Camera;
-                            target.ModelNo = (int)Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.ModelCamera.Generic;
+                            target.DevType = (int)Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eSaDeviceKinds.Camera;
+                            target.ModelNo = (int)Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.ModelCamera.MODEL_CAMERA_132;
                             bGenericCamera = true;
                         }
                         else
                         {
-                            target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.SUCCESS;
+                            target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                             target.Result = (5005 << 16) | 3015; // 無効なモデル
                             m_CallbackChangedExecuteState(target);
                             return;
@@ -194,7 +193,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     }
                     else
                     {
-                        target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.SUCCESS;
+                        target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                         target.Result = (5005 << 16) | 5007; // 接続先の機器が異なっている
                         m_CallbackChangedExecuteState(target);
                         return;
@@ -205,7 +204,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 if (Lorvolin.Bus.AdminConsole.AcCommon.DeviceInfoBasic.IsModelCameraBB((Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.ModelCamera)target.ModelNo) == true)
                 {
                     target.Result = (5005 << 16) | 3015;
-                    target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.SUCCESS;
+                    target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                     m_CallbackChangedExecuteState(target);
                 }
                 else if ((target.DevType != (int)Defines.DEVICE_TYPE.CAMERA)
@@ -213,7 +212,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                          && (target.DevType != (int)Defines.DEVICE_TYPE.RECORDER))
                 {
                     target.Result = (5005 << 16) | 3015; // カメラと異なるタイプ
-                    target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.SUCCESS;
+                    target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                     m_CallbackChangedExecuteState(target);
                 }
                 else
@@ -223,7 +222,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 
                     // 追加設定(Authentication等)のデータアップロード
                     dsd.ExecuteInfo = (int)Defines.DEV_SETTING_SELECT.IEEE802_EAP;
-                    dsd.HttpMethodsType = (int)HTTP_METHOD_TYPE.PUT;
+                    dsd.HttpMethodsType = (int)DevSettingData.HTTP_METHODS_OPTION.PUT;
 
                     try
                     {
@@ -233,7 +232,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         // キャンセル確認
                         if (IsCanceled(cancelToken, target))
                         {
-                            target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.SUCCESS;
+                            target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                             target.Result = (18001 << 16) | 5060;
                             m_CallbackChangedExecuteState(target);
                             return;
@@ -326,7 +325,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         {
                             // A recorder gets no upload; it finishes at once with this result. The
                             // finally block then reports again with the same code.
-                            target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.SUCCESS;
+                            target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                             target.Result = (25000 << 16) | 25000; // 有効でない機器に対して書き込みを行った
                             m_CallbackChangedExecuteState(target);
                         }
@@ -374,7 +373,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         // This finally runs after success, both catches and the early return on
                         // cancellation, so the caller always receives a last callback with a
                         // finished state.
-                        target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.SUCCESS;
+                        target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                         if (null != getInfo)
                         {
                             target.SerialNo = getInfo.serialNo;
@@ -390,13 +389,13 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 if ((target.Result & 0x0000ffff) == 401)
                 {
                     target.Result = (5005 << 16) | 401;
-                    target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.SUCCESS;
+                    target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                     m_CallbackChangedExecuteState(target);
                 }
                 else if ((target.Result & 0x0000ffff) == 403)
                 {
                     target.Result = (5005 << 16) | 403;
-                    target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.SUCCESS;
+                    target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                     m_CallbackChangedExecuteState(target);
                 }
                 else
@@ -407,14 +406,14 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     if (28057 == detail || 28058 == detail)
                     {
                         target.Result = (target.Result & 0x0000ffff) | (5005 << 16);
-                        target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.SUCCESS;
+                        target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                         target.CertExpiratDate = getInfo.certExpiratDate;
                         m_CallbackChangedExecuteState(target);
                     }
                     else
                     {
                         target.Result = (target.Result & 0x0000ffff) | (5005 << 16);
-                        target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.SUCCESS;
+                        target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                         m_CallbackChangedExecuteState(target);
                     }
                 }
@@ -442,7 +441,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             CancellationTokenSource cancelToken = (CancellationTokenSource)parms[2];
             DevSettingData dsd = (DevSettingData)parms[3];
 
-            target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.PROGRESSING;
+            target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.Processing;
 
             // 表示更新
             m_CallbackChangedExecuteState(target);
@@ -451,7 +450,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             // runs to completion.
             if (IsCanceled(cancelToken, target))
             {
-                target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.SUCCESS;
+                target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                 target.Result = (18001 << 16) | 5060;
                 m_CallbackChangedExecuteState(target);
                 return;
@@ -542,7 +541,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 {
                     // The state is set to SUCCESS on every path, so the callback always closes out
                     // the device's progress display.
-                    target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.SUCCESS;
+                    target.DeviceState = Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
 
                     // 更新
                     m_CallbackChangedExecuteState(target);

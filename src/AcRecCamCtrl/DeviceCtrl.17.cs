@@ -64,7 +64,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 
             // The Start report goes out before the cancellation check, so the UI sees every device
             // start even when it is skipped straight away.
-            objTargetDevInfo.DeviceState = eProgressDeviceStates.Start;
+            objTargetDevInfo.DeviceState = eProgressDeviceStates.Processing;
             objTargetDevInfo.Result = progressResult.Initial;
             objFuncCallBack(objTargetDevInfo);
 
@@ -73,7 +73,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             {
                 // A cancelled job still ends in Complete, with SkipByAbend telling it apart from a
                 // real result; the return skips the try block, so no device call is made.
-                objTargetDevInfo.DeviceState = eProgressDeviceStates.Complete;
+                objTargetDevInfo.DeviceState = eProgressDeviceStates.Finished;
                 objTargetDevInfo.Result = progressResult.SkipByAbend;
                 objFuncCallBack(objTargetDevInfo);
                 return;
@@ -83,7 +83,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             {
                 // A DevType that is neither Recorder nor Camera makes no device call and falls
                 // through to Success.
-                if (objTargetDevInfo.DevType == (int)TargetDeviceInfo.eDevType.Recorder)
+                if (objTargetDevInfo.DevType == (int)SystemAdmin.eSaDeviceKinds.Recorder)
                 {
                     recCtrl = new RecCtrl();
                     iReturn = recCtrl.ResolveUserAuthConfiguration(
@@ -109,14 +109,14 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         throw new AdminConsoleException(AppUICtrl.MakeDllRetCode((int)AppUICtrl.eReturnAppUi.NG_DEV_RES, AppUICtrl.GetDllErrDetail(iReturn)));
                     }
                 }
-                else if (objTargetDevInfo.DevType == (int)TargetDeviceInfo.eDevType.Camera)
+                else if (objTargetDevInfo.DevType == (int)SystemAdmin.eSaDeviceKinds.Camera)
                 {
                     // Cameras go through one of two CamCtrl entry points chosen by IsModelCameraBB
                     // on the model number; both take the same arguments and return the same packed
                     // code.
                     camCtrl = new CamCtrl();
                     // モデル名を判別し、認証処理を分ける
-                    if (TargetDeviceInfo.IsModelCameraBB((ModelCamera)objTargetDevInfo.ModelNo) == true)
+                    if (DeviceInfoBasic.IsModelCameraBB((ModelCamera)objTargetDevInfo.ModelNo) == true)
                     {
                         iReturn = camCtrl.ResolveUserAuthConfiguration_BB(
                             objTargetDevInfo.IpAddress,
@@ -186,7 +186,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 {
                     // Complete is set on every path through the try block, including exceptions,
                     // so the caller always sees the device finish.
-                    objTargetDevInfo.DeviceState = eProgressDeviceStates.Complete;
+                    objTargetDevInfo.DeviceState = eProgressDeviceStates.Finished;
 
                     // The closing callback fires only when the high 16 bits of Result match none
                     // of the listed categories; when they match one, DeviceState is set to
@@ -242,12 +242,12 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 
             // Result is not reset here, unlike in ThreadResolveUserAuthConfiguration, so it keeps
             // the caller's value until the try block sets it.
-            objTargetDevInfo.DeviceState = eProgressDeviceStates.Start;
+            objTargetDevInfo.DeviceState = eProgressDeviceStates.Processing;
             objFuncCallBack(objTargetDevInfo);
             // キャンセル情報確認
             if (IsCanceled(objCancelSource, objTargetDevInfo) == TASK_END)
             {
-                objTargetDevInfo.DeviceState = eProgressDeviceStates.Complete;
+                objTargetDevInfo.DeviceState = eProgressDeviceStates.Finished;
                 objTargetDevInfo.Result = progressResult.SkipByAbend;
                 objFuncCallBack(objTargetDevInfo);
                 return;
@@ -259,7 +259,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 int iResultNum;
                 int iRetErrCode;
 
-                if (objTargetDevInfo.DevType == (int)TargetDeviceInfo.eDevType.Camera)
+                if (objTargetDevInfo.DevType == (int)SystemAdmin.eSaDeviceKinds.Camera)
                 {
                     // Only camera jobs create the output directory; CreateDirectory also creates
                     // any missing parent folders.
@@ -296,7 +296,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     bool bContainsEdgePeriodically = devSetData.IsSupportEdgeContainerEqualsOn();
                     object objExtAppInfo = new object();
                     //設定情報を取得　bContainsEdge=False:	355:拡張アプリ情報。 bContainsEdge=true:	360:拡張アプリ情報。
-                    devSetData.GetItemValue(DevSettingData.DeviceProperty.DEV_SETTING_EXTAPPINFO_INDEX + (bContainsEdgePeriodically ? 5 : 0), ref objExtAppInfo);
+                    devSetData.GetItemValue(DevSettingData.DeviceProperty.ExtensionAppInfo + (bContainsEdgePeriodically ? 5 : 0), ref objExtAppInfo);
                     // When the array is missing, the method logs and returns from inside the try
                     // block; the finally block still reports Complete, but Result is never set to
                     // Success.
@@ -460,7 +460,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 {
                     // Unlike ThreadResolveUserAuthConfiguration, this method always sends the
                     // final Complete callback, whatever the result code.
-                    objTargetDevInfo.DeviceState = eProgressDeviceStates.Complete;
+                    objTargetDevInfo.DeviceState = eProgressDeviceStates.Finished;
                     objFuncCallBack(objTargetDevInfo);
                 }
 

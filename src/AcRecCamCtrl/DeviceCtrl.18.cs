@@ -54,7 +54,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 			CancellationTokenSource cts = (CancellationTokenSource)aTmp[4];
 
 			//装置更新開始
-			t.DeviceState = (SystemAdmin.eProgressDeviceStates.DeviceConnecting);
+			t.DeviceState = (SystemAdmin.eProgressDeviceStates.Processing);
 			// The same TargetDeviceInfo instance is passed on every call, so the callback sees it
 			// change between calls.
 			updateDevInfo(t);
@@ -80,7 +80,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 					//PING応答なしの場合
 
 					//装置更新終了
-					t.DeviceState = SystemAdmin.eProgressDeviceStates.Done;
+					t.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
 					t.ExistPingErr = true;
 					// With no ping reply the thread ends here with a fixed code and ExistPingErr
 					// set, and GetInfo is never called.
@@ -96,7 +96,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 			// request to the camera.
 			if (IsCanceled(cts, t) == true)
 			{
-				t.DeviceState = SystemAdmin.eProgressDeviceStates.Done;
+				t.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
 				t.Result = 0x465113C4;
 				updateDevInfo(t);
 				return;
@@ -131,7 +131,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 					//認証エラー
 					t.Result = 0x138D0191;
 					//装置更新終了
-					t.DeviceState = SystemAdmin.eProgressDeviceStates.Done;
+					t.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
 					updateDevInfo(t);
 					return;
 				}
@@ -140,7 +140,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 					//認可失敗
 					t.Result = 0x138D0193;
 					//装置更新終了
-					t.DeviceState = SystemAdmin.eProgressDeviceStates.Done;
+					t.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
 					updateDevInfo(t);
 					return;
 				}
@@ -154,7 +154,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 					//資産ライセンスの期限切れ
 					t.Result = 0x138D0000 | ((t.Result) & 0xffff);
 					//装置更新終了
-					t.DeviceState = SystemAdmin.eProgressDeviceStates.Done;
+					t.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
 					t.CertExpiratDate = stGetInfo.certExpiratDate;
 					updateDevInfo(t);
 					return;
@@ -165,7 +165,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 					//機器から正常値不返却エラー
 					t.Result = 0x138D0000 | ((t.Result) & 0xffff);
 					//装置更新終了
-					t.DeviceState = SystemAdmin.eProgressDeviceStates.Done;
+					t.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
 					updateDevInfo(t);
 					return;
 				}
@@ -184,7 +184,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 					if (DeviceInfoBasic.ChangeModelNo(stGetInfo.name, stGetInfo.altname, ref iSlaveModelNo, ref iModelNo) == false)
 					{
 						//装置更新終了
-						t.DeviceState = SystemAdmin.eProgressDeviceStates.Done;
+						t.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
 						t.Result = 0x6D700BC7;
 						updateDevInfo(t);
 						return;
@@ -232,7 +232,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 					else
 					{
 						//装置更新終了
-						t.DeviceState = SystemAdmin.eProgressDeviceStates.Done;
+						t.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
 						t.Result = 0x138D138F;
 						updateDevInfo(t);
 						return;
@@ -243,7 +243,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 				{
 					//カメラ応答不正
 					//装置更新終了
-					t.DeviceState = SystemAdmin.eProgressDeviceStates.Done;
+					t.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
 					t.Result = 0x138D0BC7;
 					updateDevInfo(t);
 					return;
@@ -255,7 +255,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 					Dictionary<string, List<string>> dic = null;
 					// GetExtensionApiInfo returns a code packed like GetInfo's, and its upper half
 					// is checked against the same eight values.
-					iRet = GetExtensionApiInfo(t, devSetting, ref dic);
+					iRet = GetExtensionApiInfo(t, devSetting, out dic);
 
 					iErrCode = (int)((uint)iRet >> 16);
 					if ((5000 != iErrCode) && (200 != iErrCode) && (3000 != iErrCode) && (13000 != iErrCode) && (18000 != iErrCode) && (19000 != iErrCode) && (25000 != iErrCode) && (28000 != iErrCode))
@@ -298,7 +298,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 					if (null != t)
 					{
 						//装置更新終了
-						t.DeviceState = SystemAdmin.eProgressDeviceStates.Done;
+						t.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
 						if (null != updateDevInfo)
 						{
 							updateDevInfo(t);
@@ -340,7 +340,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 			object tmpObj;
 
 			//装置更新開始
-			t.DeviceState = (SystemAdmin.eProgressDeviceStates.DeviceConnecting);
+			t.DeviceState = (SystemAdmin.eProgressDeviceStates.Processing);
 			updateDevInfo(t);
 
 			strApiName = "解除キーの発行";
@@ -352,7 +352,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 			tmpObj = new object();
 			// GetItemValue fills tmpObj by reference, and the cast expects the MprId property to
 			// hold a string or null.
-			devSetting.GetItemValue(DevSettingData.DeviceProperty.CommonMprId, ref tmpObj);
+			devSetting.GetItemValue(DevSettingData.DeviceProperty.MprId, ref tmpObj);
 			mprID = (string)tmpObj;
 #pragma warning restore IDE1006 // 命名スタイル
 			// MprId, user name and password must all be non-empty; otherwise the final else
@@ -381,7 +381,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 
 				ExtensionAppInfo[] pExtAppInfos = null;
 				tmpObj = new object();
-				devSetting.GetItemValue(DevSettingData.DeviceProperty.CommonExtensionApiInfo, ref tmpObj);
+				devSetting.GetItemValue(DevSettingData.DeviceProperty.ExtensionAppInfo, ref tmpObj);
 				// If the setting is null no app fields are added, the request carries only
 				// credentials and mpr_id, and pExtAppInfos stays null when handed to
 				// AnalyzeKmsRes.
@@ -431,7 +431,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 				if (IsCanceled(cts, t) == true)
 				{
 					//装置更新終了
-					t.DeviceState = SystemAdmin.eProgressDeviceStates.Done;
+					t.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
 					// This is the last cancellation check; once posting starts, a cancel is no
 					// longer seen.
 					t.Result = 0x465113C4;
@@ -484,7 +484,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 							if ((4 == (iDllRet / 100)) || (5 == (iDllRet / 100)))
 							{
 								// 装置更新終了
-								t.DeviceState = SystemAdmin.eProgressDeviceStates.Done;
+								t.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
 								t.Result = 0x6D636D67;
 
 								// 装置更新終了
@@ -499,7 +499,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 							else
 							{
 								// 装置更新終了
-								t.DeviceState = SystemAdmin.eProgressDeviceStates.Done;
+								t.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
 								t.Result = 0x6D626D67;
 								// 装置更新終了
 								updateDevInfo(t);
@@ -531,7 +531,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 							if ((4 == (iDllRet / 100)) || (5 == (iDllRet / 100)))
 							{
 								// 装置更新終了
-								t.DeviceState = SystemAdmin.eProgressDeviceStates.Done;
+								t.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
 								t.Result = 0x6D636D67;
 								// 装置更新終了
 								updateDevInfo(t);
@@ -544,7 +544,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 							else
 							{
 								// 装置更新終了
-								t.DeviceState = SystemAdmin.eProgressDeviceStates.Done;
+								t.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
 								t.Result = 0x6D626D67;
 								// 装置更新終了
 								updateDevInfo(t);
@@ -566,7 +566,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 							int iApiErrCode = (iDllRet & 0xffff);
 
 							// 装置更新終了
-							t.DeviceState = SystemAdmin.eProgressDeviceStates.Done;
+							t.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
 							t.Result = 0x6D636D68;
 							t.ResultExt = iApiErrCode;
 
@@ -581,7 +581,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 
 					// The app array is written back only on this path; every failure path returns
 					// or throws before it.
-					devSetting.SetItemValue(DevSettingData.DeviceProperty.CommonExtensionApiInfo, (object)pExtAppInfos);
+					devSetting.SetItemValue(DevSettingData.DeviceProperty.ExtensionAppInfo, (object)pExtAppInfos);
 
 					// The same success code as the extension info load is used.
 					t.Result = 0x13881388;
@@ -623,7 +623,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 					if (null != t)
 					{
 						//装置更新終了
-						t.DeviceState = SystemAdmin.eProgressDeviceStates.Done;
+						t.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
 						if (null != updateDevInfo)
 						{
 							updateDevInfo(t);
@@ -634,7 +634,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 			else
 			{
 				// 装置更新終了
-				t.DeviceState = SystemAdmin.eProgressDeviceStates.Done;
+				t.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
 				// Missing credentials end the thread with a fixed code, and the log names the
 				// three values without their contents.
 				t.Result = 0x6D706D6A;

@@ -104,7 +104,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
 
             // Running is reported before any network traffic, so the caller shows the device as
             // busy while the ping and the reads are in progress.
-            targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Running;
+            targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Processing;
             changedExecuteState(targetDeviceInfo);
 
             #endregion
@@ -134,7 +134,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                     // Unreachable device: marks the ping error, clears FirmUpdate, reports and
                     // returns. This path is outside the try block, so the finally handler's last
                     // report does not run.
-                    targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Error;
+                    targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                     targetDeviceInfo.ExistPingErr = true;
                     targetDeviceInfo.Result = 0x7D34654;
                     targetDeviceInfo.FirmUpdate = false;
@@ -147,7 +147,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
             {
                 // Cancelled before the device was queried: an error is reported and the else
                 // branch is skipped, so nothing more happens.
-                targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Error;
+                targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                 targetDeviceInfo.Result = 0x465113C4;
                 changedExecuteState(targetDeviceInfo);
             }
@@ -168,7 +168,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                 int nModelNo = -1;
 
                 // デバイス情報取得
-                targetDeviceInfo.Result = GetInfo(targetDeviceInfo, out info);
+                targetDeviceInfo.Result = GetInfo(targetDeviceInfo, ref info);
                 // Result1 is set true whatever GetInfo returned.
                 targetDeviceInfo.Result1 = true;
 
@@ -196,14 +196,14 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                         // The 401 and 403 cases each replace Result with their own fixed code, and
                         // the lower half is not kept.
                         targetDeviceInfo.Result = 0x6D700191;
-                        targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Error;
+                        targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                         changedExecuteState(targetDeviceInfo);
                     }
                     //管理者権限無し
                     else if ((targetDeviceInfo.Result & 0xFFFF) == 403)
                     {
                         targetDeviceInfo.Result = 0x6D700193;
-                        targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Error;
+                        targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                         changedExecuteState(targetDeviceInfo);
                     }
                     //決められてないIDとPASだと上記にたどり着かない
@@ -212,7 +212,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                         // Keeps the lower 16 bits and ORs in a fixed upper half, so a detail of
                         // 28057 is still 28057 in the reported Result.
                         targetDeviceInfo.Result = (targetDeviceInfo.Result & 0xFFFF) | 0x138D0000;
-                        targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Error;
+                        targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                         // Only this branch copies the certificate expiry date from info onto the
                         // target before reporting.
                         targetDeviceInfo.CertExpiratDate = info.certExpiratDate;
@@ -221,7 +221,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                     else
                     {
                         targetDeviceInfo.Result = (targetDeviceInfo.Result & 0xFFFF) | 0x138D0000;
-                        targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Error;
+                        targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                         changedExecuteState(targetDeviceInfo);
                     }
                 }
@@ -238,11 +238,11 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                         bool bErr = true;
 
                         //!< DevType, ModelName, MACの整合性を再確認
-                        if (!DeviceInfoBasic.ChangeModelNo(info.name, info.altname, out nDevType, out nModelNo))
+                        if (!DeviceInfoBasic.ChangeModelNo(info.name, info.altname, ref nDevType, ref nModelNo))
                         {
                             // Name and altname that ChangeModelNo cannot map end the run with a
                             // fixed error code.
-                            targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Error;
+                            targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                             targetDeviceInfo.Result = 0x6D700BC7;
                             changedExecuteState(targetDeviceInfo);
                             return;
@@ -256,7 +256,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                         int modelNo = -1;
                         // The return value of this overload is not checked; only modelNo feeds the
                         // comparison below.
-                        DeviceInfoBasic.ChangeModelNo(modelName, out devType, out modelNo);
+                        DeviceInfoBasic.ChangeModelNo(modelName, ref devType, ref modelNo);
 
                         // A mismatch is a different DevType, or a ModelNo that differs from both
                         // the stored value and the suffix-based value. Example: stored ModelNo 10,
@@ -290,7 +290,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                         }
                         else
                         {
-                            targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Error;
+                            targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                             targetDeviceInfo.Result = 0x6D70138F;
                             changedExecuteState(targetDeviceInfo);
                             return;
@@ -303,7 +303,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                     // nModelNo, which is -1 if no info was read.
                     if (!DeviceInfoBasic.IsModelKMS((SystemAdmin.ModelCamera)nModelNo))
                     {
-                        targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Error;
+                        targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                         targetDeviceInfo.Result = 0x6D700BC7;
                         changedExecuteState(targetDeviceInfo);
                         return;
@@ -339,13 +339,13 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                             && (28000 != uiErr))
                         {
                             //基本のCGI通信処理を抜けた場合
-                            targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Error;
+                            targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                             // The lower 16 bits of retVal are kept under a fixed upper half. The
                             // raw retVal is written to the log so the full value is not lost.
                             targetDeviceInfo.Result = (retVal & 0xFFFF) | 0x6D700000;
                             changedExecuteState(targetDeviceInfo);
                             int error = retVal;
-                            SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Errors, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject, strMethodName, "機能拡張ソフトウェア情報取得失敗",
+                            SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Error, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject, strMethodName, "機能拡張ソフトウェア情報取得失敗",
                                 "エラーコード:" + error.ToString(), "");
                             return;
                         }
@@ -369,12 +369,12 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                             (!string.IsNullOrEmpty(strNewMPRId)) &&
                             ((0 != targetDeviceInfo.MprId.CompareTo(strNewMPRId))))
                         {
-                            targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Error;
+                            targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                             targetDeviceInfo.Result = 0x6D706D6A;
                             changedExecuteState(targetDeviceInfo);
 
                             string strComment = "";
-                            SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Errors, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject, strMethodName, "MPRIDが不一致", strComment, strComment);
+                            SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Error, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject, strMethodName, "MPRIDが不一致", strComment, strComment);
                             return;
                         }
                         #endregion
@@ -407,7 +407,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
 
                         if (false == bRegistKey)
                         {
-                            targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Error;
+                            targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                             targetDeviceInfo.Result = 0x6D70138F;
                             changedExecuteState(targetDeviceInfo);
                             return;
@@ -480,12 +480,12 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                                             (extensionAppInfos[i].PartnerRegKeyState != 2 &&
                                             extensionAppInfos[i].PartnerRegKeyState != 0))
                                         {
-                                            targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Error;
+                                            targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                                             targetDeviceInfo.Result = 0x6D706D70;
                                             changedExecuteState(targetDeviceInfo);
 
                                             string strComment = "";
-                                            SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Errors, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()),
+                                            SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Error, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()),
                                                 strSubject, strMethodName, "FuncID未指定", strComment, strComment);
                                             return;
                                         }
@@ -498,12 +498,12 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                                             // stored, so the run stops.
                                             if ((null != dicKey) && (0 < dicKey.Count))
                                             {
-                                                targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Error;
+                                                targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                                                 targetDeviceInfo.Result = 0x6D706D7A;
                                                 changedExecuteState(targetDeviceInfo);
 
                                                 string strComment = "";
-                                                SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Errors, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()),
+                                                SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Error, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()),
                                                     strSubject, strMethodName, "HiSiliconで既に別アプリの解除キーが登録済み", strComment, strComment);
                                                 return;
                                             }
@@ -521,12 +521,12 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                                             // treated as corrupt key-list data.
                                             if (listFuncId.Count <= 0)
                                             {
-                                                targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Error;
+                                                targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                                                 targetDeviceInfo.Result = 0x6D706D71;
                                                 changedExecuteState(targetDeviceInfo);
 
                                                 string strComment = "";
-                                                SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Errors, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject,
+                                                SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Error, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject,
                                                     strMethodName, "アプリケーション無し解除キーリストが存在するが、解除キーが存在しない(解除Key一覧データ異常)", strComment, strComment);
                                                 return;
                                             }
@@ -537,24 +537,24 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                                             {
                                                 if (0 == myKey.CompareTo(listFuncId[j]))
                                                 {
-                                                    targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Error;
+                                                    targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                                                     targetDeviceInfo.Result = 0x6D706D71;
                                                     changedExecuteState(targetDeviceInfo);
 
                                                     string strComment = "";
-                                                    SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Errors, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject,
+                                                    SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Error, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject,
                                                         strMethodName, "送信する解除Keyが既に登録されている", strComment, strComment);
                                                     return;
                                                 }
 
                                                 if (0 == partnerKey.CompareTo(listFuncId[j]))
                                                 {
-                                                    targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Error;
+                                                    targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                                                     targetDeviceInfo.Result = 0x6D706D71;
                                                     changedExecuteState(targetDeviceInfo);
 
                                                     string strComment = "";
-                                                    SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Errors, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject, strMethodName, "送信する解除Keyが既に登録されている" ,strComment, strComment);
+                                                    SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Error, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject, strMethodName, "送信する解除Keyが既に登録されている" ,strComment, strComment);
                                                     return;
                                                 }
                                             }
@@ -570,7 +570,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                                             // the target's credentials; the session ID that comes
                                             // back is not used.
                                             retVal = AddRegKey(targetDeviceInfo.IpAddress, targetDeviceInfo.HttpPort, targetDeviceInfo.UserName, targetDeviceInfo.Password
-                                                , myKey, out strSessionId, out sFaultCode, targetDeviceInfo.Https, bUseDoubleQuotes);
+                                                , myKey, ref strSessionId, ref sFaultCode, targetDeviceInfo.Https, bUseDoubleQuotes);
                                             // Only upper halves 5000 and 28000 count as success
                                             // here. On failure, an empty fault code keeps the
                                             // lower 16 bits of retVal under a fixed upper half,
@@ -583,11 +583,11 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                                                 //基本のCGI通信処理を抜けた場合
                                                 if (true == string.IsNullOrEmpty(sFaultCode))
                                                 {
-                                                    targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Error;
+                                                    targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                                                     targetDeviceInfo.Result = (retVal & 0xFFFF) | 0x6D700000;
                                                     changedExecuteState(targetDeviceInfo);
 
-                                                    SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Errors, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject,
+                                                    SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Error, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject,
                                                         strMethodName, "解除キーの登録に失敗", "FaultCode:" + sFaultCode, "");
                                                     return;
                                                 }
@@ -596,22 +596,22 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                                                     //解除キーの誤りの場合
                                                     if (6 == int.Parse(sFaultCode))
                                                     {
-                                                        targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Error;
+                                                        targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                                                         targetDeviceInfo.Result = 0x6D706D6D;
                                                         changedExecuteState(targetDeviceInfo);
 
                                                         //解除キーの誤りの場合
-                                                        SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Errors, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject,
+                                                        SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Error, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject,
                                                             strMethodName, "解除キーが間違っている、または異なる解除キーが既に登録されています", "FaultCode:" + sFaultCode, "");
                                                         return;
                                                     }
                                                     else
                                                     {
-                                                        targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Error;
+                                                        targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                                                         targetDeviceInfo.Result = 0x6D706D71;
                                                         changedExecuteState(targetDeviceInfo);
 
-                                                        SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Errors, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject,
+                                                        SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Error, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject,
                                                             strMethodName, "解除キーの登録に失敗", "FaultCode:" + sFaultCode, "");
                                                         return;
                                                     }
@@ -630,18 +630,18 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                                                 string strPartnerFaultCode = string.Empty;
                                                 string strPartnerSessionId = string.Empty;
                                                 retVal = AddRegKey(targetDeviceInfo.IpAddress, targetDeviceInfo.HttpPort, targetDeviceInfo.UserName, targetDeviceInfo.Password
-                                                    , partnerKey, out strPartnerSessionId, out strPartnerFaultCode, targetDeviceInfo.Https, bUseDoubleQuotes);
+                                                    , partnerKey, ref strPartnerSessionId, ref strPartnerFaultCode, targetDeviceInfo.Https, bUseDoubleQuotes);
                                                 uint uiCode = (uint)retVal >> 16;
                                                 if ((5000 != uiCode) && (28000 != uiCode))
                                                 {
                                                     //基本のCGI通信処理を抜けた場合
                                                     if (true == string.IsNullOrEmpty(strPartnerFaultCode))
                                                     {
-                                                        targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Error;
+                                                        targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                                                         targetDeviceInfo.Result = (retVal & 0xFFFF) | 0x6D700000;
                                                         changedExecuteState(targetDeviceInfo);
 
-                                                        SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Errors, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject,
+                                                        SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Error, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject,
                                                             strMethodName, "解除キーの登録に失敗", "FaultCode:" + strPartnerFaultCode, "");
                                                         return;
                                                     }
@@ -650,22 +650,22 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                                                         //解除キーの誤りの場合
                                                         if (6 == int.Parse(strPartnerFaultCode))
                                                         {
-                                                            targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Error;
+                                                            targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                                                             targetDeviceInfo.Result = 0x6D706D6D;
                                                             changedExecuteState(targetDeviceInfo);
 
                                                             //解除キーの誤りの場合
-                                                            SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Errors, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject,
+                                                            SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Error, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject,
                                                                 strMethodName, "解除キーが間違っている、または異なる解除キーが既に登録されています", "FaultCode:" + strPartnerFaultCode, "");
                                                             return;
                                                         }
                                                         else
                                                         {
-                                                            targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Error;
+                                                            targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                                                             targetDeviceInfo.Result = 0x6D706D71;
                                                             changedExecuteState(targetDeviceInfo);
 
-                                                            SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Errors, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject,
+                                                            SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Error, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject,
                                                                 strMethodName, "解除キーの登録に失敗", "FaultCode:" + strPartnerFaultCode, "");
                                                             return;
                                                         }
@@ -695,12 +695,12 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                         if ((5000 != uiCode2) && (28000 != uiCode2))
                         {
                             //基本のCGI通信処理を抜けた場合
-                            targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Error;
+                            targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                             targetDeviceInfo.Result = (retVal & 0xFFFF) | 0x6D700000;
                             changedExecuteState(targetDeviceInfo);
 
                             int error = retVal;
-                            SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Errors, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject
+                            SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Error, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject
                                 , strMethodName, "[後処理]解除キーリスト取得失敗", "エラーコード:" + error.ToString(), "");
                             return;
                         }
@@ -709,11 +709,11 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                         // confirmation.
                         if (null == dicKey)
                         {
-                            targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Error;
+                            targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                             targetDeviceInfo.Result = 0x6D706D71;
                             changedExecuteState(targetDeviceInfo);
                             string strComment = "";
-                            SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Errors, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject, strMethodName, "[後処理]解除キーリスト取得失敗", strComment, strComment);
+                            SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Error, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject, strMethodName, "[後処理]解除キーリスト取得失敗", strComment, strComment);
                             return;
                         }
 
@@ -797,12 +797,12 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                                     // is an error.
                                     if (nRegKeyStateCount != nRegedCount)
                                     {
-                                        targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Error;
+                                        targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                                         targetDeviceInfo.Result = 0x6D706D71;
                                         changedExecuteState(targetDeviceInfo);
 
                                         string strComment = "";
-                                        SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Errors, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject,
+                                        SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Error, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject,
                                             strMethodName, "送信した解除Keyと取得した解除Keyが一致していない", strComment, strComment);
                                         return;
                                     }
@@ -815,12 +815,12 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                         // code.
                         if (nRegKeyStateCount != nRegedCount)
                         {
-                            targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Error;
+                            targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                             targetDeviceInfo.Result = 0x6D706D6D;
                             changedExecuteState(targetDeviceInfo);
 
                             string strComment = "";
-                            SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Errors, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject,
+                            SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Error, targetDeviceInfo.ModelName, ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes()), strSubject,
                                 strMethodName, "既に異なる解除キーが登録済", strComment, strComment);
                             return;
                         }
@@ -858,7 +858,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                             stripAdd = ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes());
                         }
                         m_bOnDownUploadError = true;
-                        SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Errors, strModeName, stripAdd, strSubject, strMethodName, "AdminConsoleException", ex.ToString(), "");
+                        SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Error, strModeName, stripAdd, strSubject, strMethodName, "AdminConsoleException", ex.ToString(), "");
                     }
                     catch (Exception exp)
                     {
@@ -875,7 +875,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                             stripAdd = ConvertIp.ToString(targetDeviceInfo.IpAddress.GetAddressBytes());
                         }
 
-                        SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Errors, strModeName, stripAdd, strSubject, strMethodName, "Exception", exception.ToString(), "");
+                        SharedInstance.AppLog.Write(AppLogCtrl.LogLevel.Error, strModeName, stripAdd, strSubject, strMethodName, "Exception", exception.ToString(), "");
                     }
                     finally
                     {
@@ -886,7 +886,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                         // callback skips it.
                         if (null != targetDeviceInfo)
                         {
-                            targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Error;
+                            targetDeviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
 
                             if (null != changedExecuteState)
                             {

@@ -94,6 +94,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     // CreateStaticVariables again keeps the existing table rather than building a
                     // second one.
                     CreateCtrlClassTableInstance();
+                    RegisterDeviceCtrlClasses();
                 }
 
                 #region Friend Firmware Types
@@ -1681,7 +1682,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     {
                         strModelNo = tmpModelNo;
                         //get model no
-                        modelNoKind = DeviceInfoBasic.ChangeModelNo(SystemAdmin.eSaDeviceKinds.mno, strModelNo);
+                        modelNoKind = DeviceInfoBasic.ChangeModelNo(SystemAdmin.eSaDeviceKinds.Storage, strModelNo);
                         // -1 means the name did not convert to a slot. An unknown model aborts the
                         // whole load with an exception, unlike a missing keyword list, which only
                         // skips that model.
@@ -1726,19 +1727,19 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         // The mno array is created lazily by the first model that passes every
                         // check, so an empty or fully skipped MNO section leaves the dictionary
                         // with no mno key.
-                        if (!m_xmlDeviceInformation.ContainsKey(SystemAdmin.eSaDeviceKinds.mno))
+                        if (!m_xmlDeviceInformation.ContainsKey(SystemAdmin.eSaDeviceKinds.Storage))
                         {
                             // The array has 32 slots, indexed directly by modelNoKind, so valid
                             // indexes are 0 to 31. A converted index of 3 fills slot 3 and leaves
                             // unused slots null. An index of 32 or more throws
                             // IndexOutOfRangeException, which the general catch logs and rethrows.
-                            m_xmlDeviceInformation.Add(SystemAdmin.eSaDeviceKinds.mno, new XmlDeviceInfomation[32]);
+                            m_xmlDeviceInformation.Add(SystemAdmin.eSaDeviceKinds.Storage, new XmlDeviceInfomation[32]);
                         }
                         // Stored as the base type XmlDeviceInfomation. The arguments are
                         // positional: model name, keyword list, command file, reboot command file,
                         // upload property command file, ping interval, then wait after ping OK. An
                         // entry already in the same slot is replaced.
-                        m_xmlDeviceInformation[SystemAdmin.eSaDeviceKinds.mno][modelNoKind] = new XmlDeviceInfomationMNO(tmpModelNo,
+                        m_xmlDeviceInformation[SystemAdmin.eSaDeviceKinds.Storage][modelNoKind] = new XmlDeviceInfomationMNO(tmpModelNo,
                                                                                               keywords,
                                                                                               strConfName,
                                                                                               filePathFWup,

@@ -77,7 +77,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 // sent below.
                 int statusTmp = devInfo.Result;
                 devInfo.ActiveTime = "";
-                devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.停止;
+                devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.Processing;
                 // The first notification carries the cleared flags, an empty active time and the
                 // stopped state before any network work starts.
                 callbackChangedExecuteState(devInfo);
@@ -106,7 +106,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     if (AcForms.PingControl.IsSuccess(devInfo.Result) == false)
                     {
                         // 対象カメラへのpingに失敗した場合、処理を中止する。(変数の更新もここまで)
-                        devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.エラー;
+                        devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                         // ExistPingErr marks that this run ended at the ping stage, unlike the
                         // other error endings.
                         devInfo.ExistPingErr = true;
@@ -129,7 +129,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     // キャンセルが押された場合
 
                     // ステータス表示用変数を更新
-                    devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.エラー;
+                    devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                     // Every cancel check in this method reports the same code with the error state
                     // and returns at once. Cancellation is seen only at these checkpoints, never
                     // during GetInfo or DownloadLog.
@@ -168,14 +168,14 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     {
                         // 認証エラーの場合
                         devInfo.Result = 329777553;
-                        devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.エラー;
+                        devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                         callbackChangedExecuteState(devInfo);
                     }
                     else if (403 == (devInfo.Result & 0xffff))
                     {
                         // アクセスが拒否された場合
                         devInfo.Result = 329777555;
-                        devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.エラー;
+                        devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                         callbackChangedExecuteState(devInfo);
                     }
                     else if ((28057 == (devInfo.Result & 0xffff)) ||
@@ -189,7 +189,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         // gives category 5005 with the original detail. For example, detail 28057
                         // gives 328035737, which IsNormalEndCode treats as a failure.
                         devInfo.Result = 328007680 | (nResult & 0xffff);
-                        devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.エラー;
+                        devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                         devInfo.CertExpiratDate = stGetInfo.certExpiratDate;
                         callbackChangedExecuteState(devInfo);
                     }
@@ -199,7 +199,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         int nResult = devInfo.Result;
                         // Any other failure keeps its detail code under the same category 5005.
                         devInfo.Result = 328007680 | (nResult & 0xffff);
-                        devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.エラー;
+                        devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                         callbackChangedExecuteState(devInfo);
                     }
                 }
@@ -229,7 +229,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                             else
                             {
                                 // ソフトウェアアップデートを行えない機種
-                                devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.エラー;
+                                devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                                 devInfo.Result = 329780167;
                                 callbackChangedExecuteState(devInfo);
                                 // A model accepted by IsModelCameraBB after a failed mapping ends
@@ -300,7 +300,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                     // キャンセルが押された場合
 
                                     // ステータス表示用変数を更新
-                                    devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.エラー;
+                                    devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                                     devInfo.Result = 1179718596;
 
                                     // 処理状況の変更通知
@@ -409,7 +409,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                 if (false == IsNormalEndCode(errorCode))
                                 {
                                     // ログファイルのダウンロード失敗なので、ここで処理状態を停止状態にして、処理を戻す
-                                    devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.エラー;
+                                    devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
 
                                     // 変更通知
                                     callbackChangedExecuteState(devInfo);
@@ -430,7 +430,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                         // キャンセルが押された場合
 
                                         // ステータス表示用変数を更新
-                                        devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.エラー;
+                                        devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                                         devInfo.Result = 1179718596;
 
                                         // 処理状況の変更通知
@@ -475,7 +475,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                     if (false == System.IO.File.Exists(strZipFileName))
                                     {
                                         // ファイルが見つからなかった場合は失敗させる。
-                                        devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.エラー;
+                                        devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                                         devInfo.Result = 329780171;
 
                                         // 処理状況の変更通知
@@ -484,7 +484,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                     else if (false == AcForms.CommonControl.DecompressTgz(strZipFileName, true))
                                     {
                                         // ファイルの解凍に失敗した場合
-                                        devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.エラー;
+                                        devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                                         devInfo.Result = 329782236;
 
                                         // 処理状況の変更通知
@@ -493,14 +493,14 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                     else
                                     {
                                         //unzip lower_level pflog.tgz
-                                        string strZipDmpFileName = AcForms.CommonControl.GetExtractPath(strZipFileName, true) + "\\mnt\\log\\pflog.tgz";
+                                        string strZipDmpFileName = System.IO.Path.Combine(AcForms.CommonControl.GetExtractPath(strZipFileName, true), "mnt", "log", "pflog.tgz");
                                         // The nested pflog.tgz is looked for under mnt\log in the
                                         // folder where the outer archive was unpacked.
                                         // GetExtractPath gets the same flag as the DecompressTgz
                                         // call that made that folder.
                                         if (false == System.IO.File.Exists(strZipDmpFileName))
                                         {
-                                            devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.エラー;
+                                            devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                                             devInfo.Result = 329782237;
                                             callbackChangedExecuteState(devInfo);
 
@@ -515,7 +515,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                             if (!success)
                                             {
                                                 // ファイルの解凍に失敗した場合
-                                                devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.エラー;
+                                                devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                                                 devInfo.Result = 329782236;
 
                                                 // 処理状況の変更通知
@@ -534,10 +534,10 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                                 CameraProductInfo camInfo = new CameraProductInfo();
                                                 // The sys folder comes from the outer archive's
                                                 // extraction, not from the inner one.
-                                                string strZipSysFile = AcForms.CommonControl.GetExtractPath(strZipFileName, true) + "\\mnt\\log\\log\\sys";
+                                                string strZipSysFile = System.IO.Path.Combine(AcForms.CommonControl.GetExtractPath(strZipFileName, true), "mnt", "log", "log", "sys");
                                                 if (CamLight)
                                                 {
-                                                    string strFulltestFile = System.IO.Path.Combine(strZipSysFile, "amba_stats\\1\\test_encode");
+                                                    string strFulltestFile = System.IO.Path.Combine(strZipSysFile, "amba_stats", "1", "test_encode");
                                                     // Only when the sixth parameter is true; otherwise
                                                     // IsClockRework keeps whatever value devInfo already
                                                     // held.
@@ -550,10 +550,10 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                                 // The boot history comes from the inner archive's
                                                 // extraction; without it the run ends with the same
                                                 // code as a missing pflog.tgz.
-                                                string strZipBootHist = AcForms.CommonControl.GetExtractPath(strZipDmpFileName, false) + "\\log\\boothist";
+                                                string strZipBootHist = System.IO.Path.Combine(AcForms.CommonControl.GetExtractPath(strZipDmpFileName, false), "log", "boothist");
                                                 if (false == System.IO.File.Exists(strZipBootHist))
                                                 {
-                                                    devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.エラー;
+                                                    devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                                                     devInfo.Result = 329782237;
                                                     callbackChangedExecuteState(devInfo);
                                                 }
@@ -598,7 +598,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                                     // bits are 200, a normal category.
                                                     if (IsNormalEndCode(errorCode) != test)
                                                     {
-                                                        devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.エラー;
+                                                        devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
 
                                                         // 変更通知
                                                         callbackChangedExecuteState(devInfo);
@@ -615,7 +615,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                                         callbackChangedExecuteState(devInfo);
 
                                                         // 処理状態を終了状態に変更して、処理を戻す
-                                                        devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.エラー;
+                                                        devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
 
                                                         // 変更通知
                                                         callbackChangedExecuteState(devInfo);
@@ -629,7 +629,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                             else
                             {
                                 // ソフトウェアアップデートを行えない機種
-                                devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.エラー;
+                                devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                                 // Models outside the analysed set end here with the same code as a
                                 // not-handled model in the mapping step.
                                 devInfo.Result = 329780167;
@@ -639,7 +639,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         else
                         {
                             // HW変更が検出された場合
-                            devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.エラー;
+                            devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                             // When a hardware change is found, nothing is downloaded and only the
                             // identity fields above have been updated.
                             devInfo.Result = 329782159;
@@ -651,7 +651,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     else
                     {
                         // カメラの情報が取得できなかった場合
-                        devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.エラー;
+                        devInfo.DeviceState = AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
 
                         // 変更通知
                         callbackChangedExecuteState(devInfo);

@@ -59,7 +59,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 int nRetSub = targetInfo.Result;
 
                 // 進捗状態を処理中にしてUIクラスに通知
-                targetInfo.DeviceState = SystemAdmin.eProgressDeviceStates.StatePingStop;
+                targetInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Processing;
                 // This first notification moves the device out of its idle state before any
                 // network work begins.
                 delegateCallbackChangedExecState(targetInfo);
@@ -84,7 +84,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     // apart. Processing ends here, with no identification or download.
                     if (false == AcForms.PingControl.IsSuccess(targetInfo.Result))
                     {
-                        targetInfo.DeviceState = SystemAdmin.eProgressDeviceStates.StateProcessingEnd;
+                        targetInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                         targetInfo.ExistPingErr = true;
                         targetInfo.Result = (int)AcCommon.eResultCode.SAAINGCodeDeviceExistPingErr;
                         delegateCallbackChangedExecState(targetInfo);
@@ -99,7 +99,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 if (IsCanceled(cancelSource, targetInfo))
                 {
                     // A cancel seen here ends the run before any identification traffic is sent.
-                    targetInfo.DeviceState = SystemAdmin.eProgressDeviceStates.StateProcessingEnd;
+                    targetInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                     targetInfo.Result = (int)AcCommon.eResultCode.SAAINGCodeCanceled;
                     delegateCallbackChangedExecState(targetInfo);
                     return;
@@ -131,7 +131,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 int nTempRetuenCode1 = targetInfo.Result >> (int)AcCommon.ConstNumber.Sixteen;
                 if (nTempRetuenCode1 != (int)AcCommon.eResultCode.SAAIOKCodeSuccess &&
                     nTempRetuenCode1 != (int)AcCommon.eResultCode.SAAIOKCodeHttpSuccess &&
-                    nTempRetuenCode1 != (int)SSBhttp.StdProtocolCommon.StatusCodeHttp.ProtocolHttpSuccessOKCode &&
+                    nTempRetuenCode1 != (int)StdProtocolCommon.StatusCodeHttp.ProtocolHttpSuccessOKCode &&
                     nTempRetuenCode1 != (int)SystemAdmin.eProcessCategory.GetCameraInfo &&
                     nTempRetuenCode1 != (int)SystemAdmin.eProcessCategory.GetCameraInfoAndLog &&
                     nTempRetuenCode1 != (int)SystemAdmin.eProcessCategory.SetCameraSetting &&
@@ -145,7 +145,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         targetInfo.Result = (int)AcCommon.eResultCode.SAAINGCodeDeviceCameraAuthError;
                         // A lower word of 401 replaces the whole Result with the
                         // authentication-error code, and the HTTP detail is dropped.
-                        targetInfo.DeviceState = SystemAdmin.eProgressDeviceStates.StateProcessingEnd;
+                        targetInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                         delegateCallbackChangedExecState(targetInfo);
 
                     }else if( 403 == (targetInfo.Result & (int)AcCommon.ConstNumber.FFFF) ) {
@@ -153,12 +153,12 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         targetInfo.Result = (int)AcCommon.eResultCode.SAAINGCodeDeviceCameraWeb403Error;
                         // A lower word of 403 is handled the same way, mapped to its own error
                         // code.
-                        targetInfo.DeviceState = SystemAdmin.eProgressDeviceStates.StateProcessingEnd;
+                        targetInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                         delegateCallbackChangedExecState(targetInfo);
 
                     }
-                    else if ( (int)SSBhttp.StdProtocolCommon.StatusCodeHttp.ProtocolHttpCertificateCheckError == (targetInfo.Result & (int)AcCommon.ConstNumber.FFFF) ||
-                              (int)SSBhttp.StdProtocolCommon.StatusCodeHttp.ProtocolHttpCertificateExpiredCode == (targetInfo.Result & (int)AcCommon.ConstNumber.FFFF) )
+                    else if ( (int)StdProtocolCommon.StatusCodeHttp.ProtocolHttpCertificateCheckError == (targetInfo.Result & (int)AcCommon.ConstNumber.FFFF) ||
+                              (int)StdProtocolCommon.StatusCodeHttp.ProtocolHttpCertificateExpiredCode == (targetInfo.Result & (int)AcCommon.ConstNumber.FFFF) )
                     {
                         // 証明書エラー
                         int nTempRetuenCode3 = targetInfo.Result;
@@ -166,7 +166,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         // upper code as the generic branch. Only the copied CertExpiratDate marks
                         // it as a certificate case for the UI.
                         targetInfo.Result = (nTempRetuenCode3 & (int)AcCommon.ConstNumber.FFFF) | (int)AcCommon.eResultCode.SAAINGCodeDeviceExistOutFormFormat;
-                        targetInfo.DeviceState = SystemAdmin.eProgressDeviceStates.StateProcessingEnd;
+                        targetInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                         targetInfo.CertExpiratDate = getInfo.certExpiratDate;
                         delegateCallbackChangedExecState(targetInfo);
                     }
@@ -178,7 +178,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         // SAAINGCodeDeviceExistOutFormFormat, so the UI can still show the
                         // device's own code.
                         targetInfo.Result = (nTempRetuenCode2 & (int)AcCommon.ConstNumber.FFFF) | (int)AcCommon.eResultCode.SAAINGCodeDeviceExistOutFormFormat;
-                        targetInfo.DeviceState = SystemAdmin.eProgressDeviceStates.StateProcessingEnd;
+                        targetInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                         delegateCallbackChangedExecState(targetInfo);
                     }
                 }
@@ -201,10 +201,10 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         {
                             if (false == AcCommon.DeviceInfoBasic.IsModelCameraBB((SystemAdmin.ModelCamera)ModelNo))
                             {
-                                targetInfo.DevType = (int)SystemAdmin.eSaDeviceKinds.eSa_DEVICE_KINDS_Camera;
+                                targetInfo.DevType = (int)SystemAdmin.eSaDeviceKinds.Camera;
                                 targetInfo.ModelNo = (int)SystemAdmin.ModelCamera.MODEL_CAMERA_132;
                             } else {
-                                targetInfo.DeviceState = SystemAdmin.eProgressDeviceStates.StateProcessingEnd;
+                                targetInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                                 targetInfo.Result = (int)AcCommon.eResultCode.SAAINGCodeDeviceModelInfoError;
                                 delegateCallbackChangedExecState(targetInfo);
                                 return;
@@ -257,7 +257,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                             // スレッドの処理を続けるかチェック
                             if (IsCanceled(cancelSource, targetInfo))
                             {
-                                targetInfo.DeviceState = SystemAdmin.eProgressDeviceStates.StateProcessingEnd;
+                                targetInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                                 targetInfo.Result = (int)AcCommon.eResultCode.SAAINGCodeCanceled;
                                 delegateCallbackChangedExecState(targetInfo);
                                 return;
@@ -294,7 +294,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                 int nRetureCode = nRetureCodeWork >> (int)AcCommon.ConstNumber.Sixteen;
                                 if (nRetureCode != (int)AcCommon.eResultCode.SAAIOKCodeSuccess &&
                                     nRetureCode != (int)AcCommon.eResultCode.SAAIOKCodeHttpSuccess &&
-                                    nRetureCode != (int) SSBhttp.StdProtocolCommon.StatusCodeHttp.ProtocolHttpSuccessOKCode &&
+                                    nRetureCode != (int) StdProtocolCommon.StatusCodeHttp.ProtocolHttpSuccessOKCode &&
                                     nRetureCode != (int)SystemAdmin.eProcessCategory.GetCameraInfo &&
                                     nRetureCode != (int)SystemAdmin.eProcessCategory.GetCameraInfoAndLog &&
                                     nRetureCode != (int)SystemAdmin.eProcessCategory.SetCameraSetting &&
@@ -352,7 +352,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                             int nRetureCode1 = nRetureCodeWork >> (int)AcCommon.ConstNumber.Sixteen;
                             if (nRetureCode1 != (int)AcCommon.eResultCode.SAAIOKCodeSuccess &&
                                 nRetureCode1 != (int)AcCommon.eResultCode.SAAIOKCodeHttpSuccess &&
-                                nRetureCode1 != (int)SSBhttp.StdProtocolCommon.StatusCodeHttp.ProtocolHttpSuccessOKCode &&
+                                nRetureCode1 != (int)StdProtocolCommon.StatusCodeHttp.ProtocolHttpSuccessOKCode &&
                                 nRetureCode1 != (int)SystemAdmin.eProcessCategory.GetCameraInfo &&
                                 nRetureCode1 != (int)SystemAdmin.eProcessCategory.GetCameraInfoAndLog &&
                                 nRetureCode1 != (int)SystemAdmin.eProcessCategory.SetCameraSetting &&
@@ -360,7 +360,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                 nRetureCode1 != (int)SystemAdmin.eProcessCategory.SetDecoderSetting)
                             {
                                 // ファイルのダウンロードエラー
-                                targetInfo.DeviceState = SystemAdmin.eProgressDeviceStates.StateProcessingEnd;
+                                targetInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                                 delegateCallbackChangedExecState(targetInfo);
                             }
                             else
@@ -371,14 +371,14 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                     // A cancel here comes after the download finished, so files
                                     // may already exist, but the run is still reported as
                                     // canceled.
-                                    targetInfo.DeviceState = SystemAdmin.eProgressDeviceStates.StateProcessingEnd;
+                                    targetInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                                     targetInfo.Result = (int)AcCommon.eResultCode.SAAINGCodeCanceled;
                                     delegateCallbackChangedExecState(targetInfo);
                                     return;
                                 }
 
                                 // 取得したログを展開保存
-                                int nUx = ((targetInfo.IsUxFlg == true) && (targetInfo.DevType == (int)SystemAdmin.eSaDeviceKinds.eSa_DEVICE_KINDS_Camcorder)) ? 1 : 0;
+                                int nUx = ((targetInfo.IsUxFlg == true) && (targetInfo.DevType == (int)SystemAdmin.eSaDeviceKinds.Recorder)) ? 1 : 0;
 
                                 // The folder name is model name, optional "UX", "_", address text,
                                 // "_v", version. For example, model "AB12" on a UX camcorder with
@@ -393,7 +393,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                 targetInfo.Result3 = true;
                                 delegateCallbackChangedExecState(targetInfo);
 
-                                targetInfo.DeviceState = SystemAdmin.eProgressDeviceStates.StateProcessingEnd;
+                                targetInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                                 delegateCallbackChangedExecState(targetInfo);
                             }
                         }
@@ -401,7 +401,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         {
                             // A kind or model mismatch ends processing before any download traffic
                             // is sent.
-                            targetInfo.DeviceState = SystemAdmin.eProgressDeviceStates.StateProcessingEnd;
+                            targetInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                             targetInfo.Result = (int)AcCommon.eResultCode.SAAINGCodeDeviceModelNoMissMatchError;
                             delegateCallbackChangedExecState(targetInfo);
                         }
@@ -410,7 +410,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     {
                         // Reached only when GetInfo reported success but left getInfo null. The UI
                         // receives the end state with that success code unchanged.
-                        targetInfo.DeviceState = SystemAdmin.eProgressDeviceStates.StateProcessingEnd;
+                        targetInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                         delegateCallbackChangedExecState(targetInfo);
                     }
                 }
@@ -445,7 +445,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             rt = CreateInstance((SystemAdmin.eSaDeviceKinds)deviceType, modelNo, ref iptr) >> (int)AcCommon.ConstNumber.Sixteen;
             if (rt != (int)AcCommon.eResultCode.SAAIOKCodeSuccess &&
                 rt != (int)AcCommon.eResultCode.SAAIOKCodeHttpSuccess &&
-                rt != (int)SSBhttp.StdProtocolCommon.StatusCodeHttp.ProtocolHttpSuccessOKCode &&
+                rt != (int)StdProtocolCommon.StatusCodeHttp.ProtocolHttpSuccessOKCode &&
                 rt != (int)SystemAdmin.eProcessCategory.GetCameraInfo &&
                 rt != (int)SystemAdmin.eProcessCategory.GetCameraInfoAndLog &&
                 rt != (int)SystemAdmin.eProcessCategory.SetCameraSetting &&
@@ -465,7 +465,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 rt_returnCode = (int)rt_returnCodeuint;
                 if (rt_returnCode != (int)AcCommon.eResultCode.SAAIOKCodeSuccess &&
                     rt_returnCode != (int)AcCommon.eResultCode.SAAIOKCodeHttpSuccess &&
-                    rt_returnCode != (int)SSBhttp.StdProtocolCommon.StatusCodeHttp.ProtocolHttpSuccessOKCode &&
+                    rt_returnCode != (int)StdProtocolCommon.StatusCodeHttp.ProtocolHttpSuccessOKCode &&
                     rt_returnCode != (int)SystemAdmin.eProcessCategory.GetCameraInfo &&
                     rt_returnCode != (int)SystemAdmin.eProcessCategory.GetCameraInfoAndLog &&
                     rt_returnCode != (int)SystemAdmin.eProcessCategory.SetCameraSetting &&
@@ -483,7 +483,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             rt = rtd >> (int)AcCommon.ConstNumber.Sixteen;
             if (rt != (int)AcCommon.eResultCode.SAAIOKCodeSuccess &&
                 rt != (int)AcCommon.eResultCode.SAAIOKCodeHttpSuccess &&
-                rt != (int)SSBhttp.StdProtocolCommon.StatusCodeHttp.ProtocolHttpSuccessOKCode &&
+                rt != (int)StdProtocolCommon.StatusCodeHttp.ProtocolHttpSuccessOKCode &&
                 rt != (int)SystemAdmin.eProcessCategory.GetCameraInfo &&
                 rt != (int)SystemAdmin.eProcessCategory.GetCameraInfoAndLog &&
                 rt != (int)SystemAdmin.eProcessCategory.SetCameraSetting &&
@@ -512,7 +512,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                  (int)AcCommon.ConstNumber.Sixteen;
             if (rt != (int)AcCommon.eResultCode.SAAIOKCodeSuccess &&
                 rt != (int)AcCommon.eResultCode.SAAIOKCodeHttpSuccess &&
-                rt != (int)SSBhttp.StdProtocolCommon.StatusCodeHttp.ProtocolHttpSuccessOKCode &&
+                rt != (int)StdProtocolCommon.StatusCodeHttp.ProtocolHttpSuccessOKCode &&
                 rt != (int)SystemAdmin.eProcessCategory.GetCameraInfo &&
                 rt != (int)SystemAdmin.eProcessCategory.GetCameraInfoAndLog &&
                 rt != (int)SystemAdmin.eProcessCategory.SetCameraSetting &&
@@ -525,7 +525,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 rt_returnCode = (int)rt_returnCodeuint;
                 if (rt_returnCode != (int)AcCommon.eResultCode.SAAIOKCodeSuccess &&
                     rt_returnCode != (int)AcCommon.eResultCode.SAAIOKCodeHttpSuccess &&
-                    rt_returnCode != (int)SSBhttp.StdProtocolCommon.StatusCodeHttp.ProtocolHttpSuccessOKCode &&
+                    rt_returnCode != (int)StdProtocolCommon.StatusCodeHttp.ProtocolHttpSuccessOKCode &&
                     rt_returnCode != (int)SystemAdmin.eProcessCategory.GetCameraInfo &&
                     rt_returnCode != (int)SystemAdmin.eProcessCategory.GetCameraInfoAndLog &&
                     rt_returnCode != (int)SystemAdmin.eProcessCategory.SetCameraSetting &&
@@ -571,7 +571,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 rt = rtd >> (int)AcCommon.ConstNumber.Sixteen;
                 if (rt != (int)AcCommon.eResultCode.SAAIOKCodeSuccess &&
                     rt != (int)AcCommon.eResultCode.SAAIOKCodeHttpSuccess &&
-                    rt != (int)SSBhttp.StdProtocolCommon.StatusCodeHttp.ProtocolHttpSuccessOKCode &&
+                    rt != (int)StdProtocolCommon.StatusCodeHttp.ProtocolHttpSuccessOKCode &&
                     rt != (int)SystemAdmin.eProcessCategory.GetCameraInfo &&
                     rt != (int)SystemAdmin.eProcessCategory.GetCameraInfoAndLog &&
                     rt != (int)SystemAdmin.eProcessCategory.SetCameraSetting &&
@@ -589,7 +589,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             // thread, this method has no IsModelCameraBB check that could reject the device.
             if (!AcCommon.DeviceInfoBasic.ChangeModelNo(getInfo.name, getInfo.altname, ref nDevType, ref nModelNo))
             {
-                nDevType = (int)SystemAdmin.eSaDeviceKinds.eSa_DEVICE_KINDS_Camera;
+                nDevType = (int)SystemAdmin.eSaDeviceKinds.Camera;
                 nModelNo = (int)SystemAdmin.ModelCamera.MODEL_CAMERA_132;
             }
 
@@ -600,7 +600,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             int deviceModelNo = nModelNo;
             if (rt != (int)AcCommon.eResultCode.SAAIOKCodeSuccess &&
                 rt != (int)AcCommon.eResultCode.SAAIOKCodeHttpSuccess &&
-                rt != (int)SSBhttp.StdProtocolCommon.StatusCodeHttp.ProtocolHttpSuccessOKCode &&
+                rt != (int)StdProtocolCommon.StatusCodeHttp.ProtocolHttpSuccessOKCode &&
                 rt != (int)SystemAdmin.eProcessCategory.GetCameraInfo &&
                 rt != (int)SystemAdmin.eProcessCategory.GetCameraInfoAndLog &&
                 rt != (int)SystemAdmin.eProcessCategory.SetCameraSetting &&
@@ -619,7 +619,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 rt = (int)rts;
                 if (rt != (int)AcCommon.eResultCode.SAAIOKCodeSuccess &&
                     rt != (int)AcCommon.eResultCode.SAAIOKCodeHttpSuccess &&
-                    rt != (int)SSBhttp.StdProtocolCommon.StatusCodeHttp.ProtocolHttpSuccessOKCode &&
+                    rt != (int)StdProtocolCommon.StatusCodeHttp.ProtocolHttpSuccessOKCode &&
                     rt != (int)SystemAdmin.eProcessCategory.GetCameraInfo &&
                     rt != (int)SystemAdmin.eProcessCategory.GetCameraInfoAndLog &&
                     rt != (int)SystemAdmin.eProcessCategory.SetCameraSetting &&
@@ -637,7 +637,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             rt = rtd >> (int)AcCommon.ConstNumber.Sixteen;
             if (rt != (int)AcCommon.eResultCode.SAAIOKCodeSuccess &&
                 rt != (int)AcCommon.eResultCode.SAAIOKCodeHttpSuccess &&
-                rt != (int)SSBhttp.StdProtocolCommon.StatusCodeHttp.ProtocolHttpSuccessOKCode &&
+                rt != (int)StdProtocolCommon.StatusCodeHttp.ProtocolHttpSuccessOKCode &&
                 rt != (int)SystemAdmin.eProcessCategory.GetCameraInfo &&
                 rt != (int)SystemAdmin.eProcessCategory.GetCameraInfoAndLog &&
                 rt != (int)SystemAdmin.eProcessCategory.SetCameraSetting &&
@@ -654,7 +654,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             rt = (int)rts;
             if (rt != (int)AcCommon.eResultCode.SAAIOKCodeSuccess &&
                 rt != (int)AcCommon.eResultCode.SAAIOKCodeHttpSuccess &&
-                rt != (int)SSBhttp.StdProtocolCommon.StatusCodeHttp.ProtocolHttpSuccessOKCode &&
+                rt != (int)StdProtocolCommon.StatusCodeHttp.ProtocolHttpSuccessOKCode &&
                 rt != (int)SystemAdmin.eProcessCategory.GetCameraInfo &&
                 rt != (int)SystemAdmin.eProcessCategory.GetCameraInfoAndLog &&
                 rt != (int)SystemAdmin.eProcessCategory.SetCameraSetting &&
@@ -714,21 +714,21 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             // Returned unchanged when deviceType is none of the three handled kinds.
             int nRetureCode = (int)AcCommon.eResultCode.SAAINGCodeInLogicFalseHanding; // 初期化+プロトコル処理臨時エラー
 
-            if (SystemAdmin.eSaDeviceKinds.eSa_DEVICE_KINDS_Camcorder == deviceType)
+            if (SystemAdmin.eSaDeviceKinds.Recorder == deviceType)
             {
                 // カムコーダー
                 AcRecCtrl.RecCtrl rc = new AcRecCtrl.RecCtrl();
                 // Camcorders are served by a fresh RecCtrl on each call.
                 nRetureCode = rc.GetSerialNo(ipAddr, httpPortNo, userName, password, ref serialNo, bHttps);
             }
-            else if (SystemAdmin.eSaDeviceKinds.eSa_DEVICE_KINDS_Camera == deviceType)
+            else if (SystemAdmin.eSaDeviceKinds.Camera == deviceType)
             {
                 // カメラ
                 AcCamCtrl.CamCtrl cc = new AcCamCtrl.CamCtrl();
                 // Cameras are served by a fresh CamCtrl on each call.
                 nRetureCode = cc.GetSerialNo(ipAddr, httpPortNo, userName, password, ref serialNo, bHttps);
             }
-            else if (SystemAdmin.eSaDeviceKinds.eSa_DEVICE_KINDS_Decoder == deviceType)
+            else if (SystemAdmin.eSaDeviceKinds.Decoder == deviceType)
             {
                 // デコーダー
                 DecoderControl dc = new DecoderControl();

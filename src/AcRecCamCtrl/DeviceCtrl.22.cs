@@ -849,7 +849,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
       if (null == obj)
       {
         // A null entry is reported by exception rather than as an empty string.
-        throw new AdminConsoleException();
+        throw new AdminConsoleException(SharedInstance.DefaultDllRetCode);
       }
 
       // The type test is exact, so only string and int are converted; any other type gives an

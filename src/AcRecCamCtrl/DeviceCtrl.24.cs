@@ -57,7 +57,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 
             // Working is reported before the cancellation check, so even a cancelled target goes
             // through Working and then EndWork.
-            target.DeviceState = SystemAdmin.eProgressDeviceStates.Working;
+            target.DeviceState = SystemAdmin.eProgressDeviceStates.Processing;
             cb(target);
 
             // Cancellation is checked only once, before the device call; a cancel requested after
@@ -65,7 +65,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             if (IsCanceled(cts, target) == bOk)
             {
                 // スレッドキャンセル時処理
-                target.DeviceState = SystemAdmin.eProgressDeviceStates.EndWork;
+                target.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                 target.Result = DeviceCtrl.OTHER;
                 cb(target);
                 return;
@@ -83,7 +83,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             // 327685000 shifted right by 16 gives 5000, which is in the accepted status lists of
             // both completion callbacks, so this result counts as success there.
             target.Result = 327685000;
-            target.DeviceState = SystemAdmin.eProgressDeviceStates.EndWork;
+            target.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
             // Every non-cancelled run ends with this single EndWork report, and that report is
             // what lets the completion callback decrement its pending-request count.
             cb(target);
@@ -109,13 +109,13 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             // the camera.
             DevSettingData devSettingData = (DevSettingData)args[3];
 
-            target.DeviceState = SystemAdmin.eProgressDeviceStates.Working;
+            target.DeviceState = SystemAdmin.eProgressDeviceStates.Processing;
             cb(target);
 
             if (IsCanceled(cts, target) == bOk)
             {
                 // スレッドキャンセル時処理
-                target.DeviceState = SystemAdmin.eProgressDeviceStates.EndWork;
+                target.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                 target.Result = DeviceCtrl.OTHER;
                 cb(target);
                 return;
@@ -191,7 +191,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 {
                     // The finally block sends exactly one EndWork callback per non-cancelled run,
                     // whether the call succeeded, returned a rejected status or threw.
-                    target.DeviceState = SystemAdmin.eProgressDeviceStates.EndWork;
+                    target.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                     cb(target);
                 }
             }
@@ -224,7 +224,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 Lock(LockKids.RequestAsync, true);
 
                 ///< アップロード完了状態のタイミング、要求中の件数をカウントする
-                if (SystemAdmin.eProgressDeviceStates.EndWork == deviceInfo.DeviceState)
+                if (SystemAdmin.eProgressDeviceStates.Finished == deviceInfo.DeviceState)
                 {
                     // Only EndWork reports decrement the count, so the Working report each worker
                     // sends first leaves it unchanged; each request must deliver exactly one
@@ -287,7 +287,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             {
                 Lock(LockKids.RequestAsync, true);
 
-                if (SystemAdmin.eProgressDeviceStates.EndWork == deviceInfo.DeviceState)
+                if (SystemAdmin.eProgressDeviceStates.Finished == deviceInfo.DeviceState)
                 {
                     m_RequestAsyncCnt--;
 

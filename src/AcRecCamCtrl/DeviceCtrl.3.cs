@@ -220,7 +220,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             });
             // The HTTP status code and response text are discarded. Only the code returned by
             // HttpGet decides the result.
-            int num2 = protocolHttp.HttpGet(text2, ref num, ref text, isHttps);
+            int num2 = protocolHttp.HttpGet(text2, out num, out text, isHttps);
             result = protocolHttp.IsSuccess(num2);
             return result;
         }
@@ -342,7 +342,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             else
             {
                 ProtocolHttp protocolHttp = DeviceCtrl.CreateHttpCtrl(ipAddr, httpPortNo, userName, password, isHttps);
-                WebResult webResult = protocolHttp.HttpGet("/cgi-bin/https_change_crt_key?rsa_length=2048&Randomnum=" + randomValue, StdProtocolCommon.ResponseTypes.CODE, isHttps);
+                WebResult webResult = protocolHttp.HttpGet("/cgi-bin/https_change_crt_key?rsa_length=2048&Randomnum=" + randomValue, StdProtocolCommon.ResponseTypes.String, isHttps);
                 // A failed request returns false only when the status is 404. Any other failure
                 // status still returns true.
                 if (!protocolHttp.IsSuccess(webResult.StatusCode))
@@ -362,7 +362,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
         {
             bool result = true;
             ProtocolHttp protocolHttp = DeviceCtrl.CreateHttpCtrl(ipAddr, httpPortNo, userName, password, isHttps);
-            WebResult webResult = protocolHttp.HttpGet("/cgi-bin/https_signed?mode=delete", StdProtocolCommon.ResponseTypes.CODE, isHttps);
+            WebResult webResult = protocolHttp.HttpGet("/cgi-bin/https_signed?mode=delete", StdProtocolCommon.ResponseTypes.String, isHttps);
             if (!protocolHttp.IsSuccess(webResult.StatusCode))
             {
                 bool flag = 404 != webResult.StatusCode;
@@ -381,12 +381,12 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             DevSettingData result = null;
             string empty = string.Empty;
             ProtocolHttp protocolHttp = DeviceCtrl.CreateHttpCtrl(devInfo.IpAddress, devInfo.HttpPort, devInfo.UserName, devInfo.Password, isHttps);
-            WebResult webResult = protocolHttp.HttpGet("/cgi-bin/https_signed?mode=get_info", StdProtocolCommon.ResponseTypes.CODE, isHttps);
+            WebResult webResult = protocolHttp.HttpGet("/cgi-bin/https_signed?mode=get_info", StdProtocolCommon.ResponseTypes.String, isHttps);
             if (protocolHttp.IsSuccess(webResult.StatusCode))
             {
                 result = new DevSettingData();
                 result.SetItemValue(DevSettingData.DeviceProperty.IPAddress, ConvertIp.ToString(devInfo.IpAddress.GetAddressBytes()));
-                result.SetItemValue(DevSettingData.DeviceProperty.DeviceType, devInfo.ModelName);
+                result.SetItemValue(DevSettingData.DeviceProperty.RecCamCtrl_ModelName, devInfo.ModelName);
                 result.SetItemValue(DevSettingData.DeviceProperty.MacAddr, ConvertMAC.ToString(devInfo.MacAddr, "-"));
                 result.SetItemValue(DevSettingData.DeviceProperty.CameraTitle, camTitle);
                 result.SetItemValue(DevSettingData.DeviceProperty.SerialNO, devInfo.SerialNo);
@@ -491,7 +491,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 }
                 // The validation status comes from a separate page. If that request fails,
                 // HttpsValidation stays unset, but the partly filled result is still returned.
-                webResult = protocolHttp.HttpGet("/admin/setup_https.html", StdProtocolCommon.ResponseTypes.CODE, isHttps);
+                webResult = protocolHttp.HttpGet("/admin/setup_https.html", StdProtocolCommon.ResponseTypes.String, isHttps);
                 if (protocolHttp.IsSuccess(webResult.StatusCode))
                 {
                     string[] array2 = webResult.ResponseString.Split(new char[]
@@ -557,7 +557,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
         {
             string result = string.Empty;
             ProtocolHttp protocolHttp = DeviceCtrl.CreateHttpCtrl(ipAddr, httpPortNo, userName, password, isHttps);
-            WebResult webResult = protocolHttp.HttpGet("/cgi-bin/get_randomnum", StdProtocolCommon.ResponseTypes.CODE, isHttps);
+            WebResult webResult = protocolHttp.HttpGet("/cgi-bin/get_randomnum", StdProtocolCommon.ResponseTypes.String, isHttps);
             if (!protocolHttp.IsSuccess(webResult.StatusCode) && 404 == webResult.StatusCode)
             {
                 return result;
@@ -586,7 +586,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
         {
             bool result = false;
             ProtocolHttp protocolHttp = DeviceCtrl.CreateHttpCtrl(ipAddr, httpPortNo, userName, password, isHttps);
-            WebResult webResult = protocolHttp.HttpGet("/cgi-bin/renewal?cgi_name=key_create", StdProtocolCommon.ResponseTypes.CODE, isHttps);
+            WebResult webResult = protocolHttp.HttpGet("/cgi-bin/renewal?cgi_name=key_create", StdProtocolCommon.ResponseTypes.String, isHttps);
             if (protocolHttp.IsSuccess(webResult.StatusCode))
             {
                 string[] array = webResult.ResponseString.Split(new char[]

@@ -84,19 +84,19 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                 ProtocolHttp.ContentType.FILE,
                 "fileName",
                 Path.GetFileName(filePath),
-                 ProtocolHttp.EncryptType.ENCRYPT
+                 ProtocolHttp.EncryptType.CRYPT_TWOWAY_3DES
                 ));
             _contentNw.Add(new HttpContent(
                 ProtocolHttp.ContentType.STRING,
                 "Randomnum",
                 randomValue,
-                ProtocolHttp.EncryptType.ENCRYPT
+                ProtocolHttp.EncryptType.CRYPT_TWOWAY_3DES
                 ));
             _contentNw.Add(new HttpContent(
                 ProtocolHttp.ContentType.STRING,
                 "Language",
                 "1",
-                ProtocolHttp.EncryptType.ENCRYPT
+                ProtocolHttp.EncryptType.CRYPT_TWOWAY_3DES
                 ));
 
             // Ajax形式に変換後ファイルアップロード
@@ -170,19 +170,19 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                 ProtocolHttp.ContentType.FILE,
                 "fileName",
                 Path.GetFileName(filePath),
-                 ProtocolHttp.EncryptType.ENCRYPT
+                 ProtocolHttp.EncryptType.CRYPT_TWOWAY_3DES
                 ));
             _contentNw.Add(new HttpContent(
                 ProtocolHttp.ContentType.STRING,
                 "Randomnum",
                 randomValue,
-                ProtocolHttp.EncryptType.ENCRYPT
+                ProtocolHttp.EncryptType.CRYPT_TWOWAY_3DES
                 ));
             _contentNw.Add(new HttpContent(
                 ProtocolHttp.ContentType.STRING,
                 "Language",
                 "1",
-                ProtocolHttp.EncryptType.ENCRYPT
+                ProtocolHttp.EncryptType.CRYPT_TWOWAY_3DES
                 ));
 
             _strHostAddress = string.Empty;
@@ -258,19 +258,19 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                 ProtocolHttp.ContentType.FILE,
                 "fileName",
                 Path.GetFileName(filePath),
-                 ProtocolHttp.EncryptType.ENCRYPT
+                 ProtocolHttp.EncryptType.CRYPT_TWOWAY_3DES
                 ));
             _contentNw.Add(new HttpContent(
                 ProtocolHttp.ContentType.STRING,
                 "Randomnum",
                 randomValue,
-                ProtocolHttp.EncryptType.ENCRYPT
+                ProtocolHttp.EncryptType.CRYPT_TWOWAY_3DES
                 ));
             _contentNw.Add(new HttpContent(
                 ProtocolHttp.ContentType.STRING,
                 "Language",
                 "1",
-                ProtocolHttp.EncryptType.ENCRYPT
+                ProtocolHttp.EncryptType.CRYPT_TWOWAY_3DES
                 ));
             if (!string.IsNullOrEmpty(pfxPassword)) {
                 pfxPassword = Encryption(pfxPassword, randomValue, 32);
@@ -278,7 +278,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                     ProtocolHttp.ContentType.STRING,
                     "prikey_password",
                     pfxPassword,
-                    ProtocolHttp.EncryptType.ENCRYPT
+                    ProtocolHttp.EncryptType.CRYPT_TWOWAY_3DES
                     ));
             }
 
@@ -362,19 +362,19 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                 ProtocolHttp.ContentType.FILE,
                 "fileName",
                 Path.GetFileName(filePath),
-                 ProtocolHttp.EncryptType.ENCRYPT
+                 ProtocolHttp.EncryptType.CRYPT_TWOWAY_3DES
                 ));
             _contentNw.Add(new HttpContent(
                 ProtocolHttp.ContentType.STRING,
                 "Randomnum",
                 randomValue,
-                ProtocolHttp.EncryptType.ENCRYPT
+                ProtocolHttp.EncryptType.CRYPT_TWOWAY_3DES
                 ));
             _contentNw.Add(new HttpContent(
                 ProtocolHttp.ContentType.STRING,
                 "Language",
                 "1",
-                ProtocolHttp.EncryptType.ENCRYPT
+                ProtocolHttp.EncryptType.CRYPT_TWOWAY_3DES
                 ));
 
             _strHostAddress = string.Empty;
@@ -489,19 +489,19 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                         ProtocolHttp.ContentType.FILE,
                         "fileName",
                         Path.GetFileName(filePath),
-                         ProtocolHttp.EncryptType.ENCRYPT
+                         ProtocolHttp.EncryptType.CRYPT_TWOWAY_3DES
                         ));
                     _contentNw.Add(new HttpContent(
                         ProtocolHttp.ContentType.STRING,
                         "Randomnum",
                         randomValue,
-                        ProtocolHttp.EncryptType.ENCRYPT
+                        ProtocolHttp.EncryptType.CRYPT_TWOWAY_3DES
                         ));
                     _contentNw.Add(new HttpContent(
                         ProtocolHttp.ContentType.STRING,
                         "Language",
                         "1",
-                        ProtocolHttp.EncryptType.ENCRYPT
+                        ProtocolHttp.EncryptType.CRYPT_TWOWAY_3DES
                         ));
                     if (!string.IsNullOrEmpty(pfxPassword)) {
                         pfxPassword = Encryption(pfxPassword, randomValue, 32);
@@ -509,7 +509,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                             ProtocolHttp.ContentType.STRING,
                             "prikey_password",
                             pfxPassword,
-                            ProtocolHttp.EncryptType.ENCRYPT
+                            ProtocolHttp.EncryptType.CRYPT_TWOWAY_3DES
                             ));
                     }
 
@@ -519,7 +519,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                     }
 
 
-                    WebResult _resultNw = _httpCtrl.HttpPostFileDirect("/cgi-bin/https_install_signed", _contentNw.AsReadOnly(), filePath, StdProtocolCommon.ResponseTypes.Binary, isHttps, ProtocolHttp.PostType.SINGLE, null);
+                    WebResult _resultNw = _httpCtrl.HttpPostFileDirect("/cgi-bin/https_install_signed", _contentNw.AsReadOnly(), filePath, StdProtocolCommon.ResponseTypes.ByteArray, isHttps, ProtocolHttp.PostType.SINGLE, null);
                     isSuccess = _httpCtrl.IsSuccess(_resultNw.StatusCode) ? true : false;
 
                     return isSuccess;

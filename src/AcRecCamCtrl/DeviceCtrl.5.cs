@@ -57,7 +57,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 
             //Web準拠証明書発行状態確認──CGI(コマンド実行あり)
             WebResult webResult = protocolHttp.HttpGet("/cgi-bin/renewal?cgi_name=ca_install"
-                                        , StdProtocolCommon.ResponseTypes.STRING, isHttps);
+                                        , StdProtocolCommon.ResponseTypes.String, isHttps);
             // A non-success status never yields true. Status 11 is handled separately below, while
             // 404 and every other failure return false without reading the body.
             if (!protocolHttp.IsSuccess(webResult.StatusCode))
@@ -421,7 +421,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     }
 
                     //──残念データ取得結果解析処理──
-                    __this.AnalyzeGetInfoBB(strResCgi, out info);
+                    __this.AnalyzeGetInfoBB(strResCgi, ref info);
                 }
                 else
                 {
@@ -738,7 +738,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             ProtocolHttp protocolHttp = CreateHttpCtrl(ipAddr, httpPortNo, userName, password, bHttps);
 
             // デバイスGETINFO
-            WebResult webResult = protocolHttp.HttpGet("/cgi-bin/getinfo?FILE=1", StdProtocolCommon.ResponseTypes.STRING);
+            WebResult webResult = protocolHttp.HttpGet("/cgi-bin/getinfo?FILE=1", StdProtocolCommon.ResponseTypes.String);
             if (!protocolHttp.IsSuccess(webResult.StatusCode))
             {
                 // Only a 404 returns early with CamCgiGetinfo404. For any other failure, the code
@@ -795,7 +795,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             ProtocolHttp protocolHttp = CreateHttpCtrl(ipAddr, httpPortNo, userName, password, bHttps);
 
             // デバイスGETINFO
-            WebResult webResult = protocolHttp.HttpGet("/cgi-bin/getinfo?FILE=1", StdProtocolCommon.ResponseTypes.STRING);
+            WebResult webResult = protocolHttp.HttpGet("/cgi-bin/getinfo?FILE=1", StdProtocolCommon.ResponseTypes.String);
             if (!protocolHttp.IsSuccess(webResult.StatusCode))
             {
                 if (404 == webResult.StatusCode)
@@ -845,7 +845,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             string queryParam = "HTTPS_PORT";
 
             // デバイスGETDATA
-            WebResult webResult = protocolHttp.HttpGet(CGI_BIN_GETDATA_REQ + queryParam, StdProtocolCommon.ResponseTypes.STRING, devInfo.Https);
+            WebResult webResult = protocolHttp.HttpGet(CGI_BIN_GETDATA_REQ + queryParam, StdProtocolCommon.ResponseTypes.String, devInfo.Https);
             // The body is accepted only on a success status when its lowercased text does not
             // contain "not support", which filters out devices that reject the key.
             if (protocolHttp.IsSuccess(webResult.StatusCode) == isSuccess
@@ -913,7 +913,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             // デバイスGETDATA
             WebResult webResult = protocolHttp.HttpGet(
                 queryParam.ToString(),
-                StdProtocolCommon.ResponseTypes.STRING,
+                StdProtocolCommon.ResponseTypes.String,
                 devInfo.Https);
             // The raw response text is returned unparsed. Any non-success status ends with
             // CamCgiGetdataHttps.
@@ -1022,7 +1022,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     }
 
                     //──残念データ取得結果解析処理──
-                    __this.AnalyzeGetInfoBBOutSeg(strResCgi, (int)deviceType, out info);
+                    __this.AnalyzeGetInfoBBOutSeg(strResCgi, (int)deviceType, ref info);
                 }
                 else
                 {

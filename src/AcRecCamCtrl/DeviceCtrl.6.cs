@@ -173,7 +173,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 
             // HTTP送信パラメータ - filename
             contents.Add(new HttpContent(
-                   ProtocolHttp.ContentType.INPUT_TYPE_TEXT
+                   ProtocolHttp.ContentType.STRING
                   , "filename"
                   , System.IO.Path.GetFileName(filePath)
                   , ProtocolHttp.EncryptType.CRYPT_TWOWAY_3DES));
@@ -184,32 +184,32 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             // decimal text. Like the other hidden fields it is tagged CRYPT_ONEWAY_MD5, while only
             // the filename is tagged CRYPT_TWOWAY_3DES.
             contents.Add(new HttpContent(
-                   ProtocolHttp.ContentType.INPUT_TYPE_HIDDEN
+                   ProtocolHttp.ContentType.STRING
                   , "data"
                   , length.ToString()
                   , ProtocolHttp.EncryptType.CRYPT_ONEWAY_MD5));
 
             // HTTP送信パラメータ - checksum
-            data = CalculateByteSumByFile(filePath);
+            data = CalculateByteSumByFile(filePath).ToString();
             // The checksum string comes from CalculateByteSumByFile over the same filePath that is
             // streamed in the post below, so the file must stay unchanged between this call and
             // the upload.
             contents.Add(new HttpContent(
-                   ProtocolHttp.ContentType.INPUT_TYPE_HIDDEN
+                   ProtocolHttp.ContentType.STRING
                   , "checksum"
                   , data
                   , ProtocolHttp.EncryptType.CRYPT_ONEWAY_MD5));
 
             // HTTP送信パラメータ - agreement
             contents.Add(new HttpContent(
-                   ProtocolHttp.ContentType.INPUT_TYPE_HIDDEN
+                   ProtocolHttp.ContentType.STRING
                   , "agreement"
                   , 1
                   , ProtocolHttp.EncryptType.CRYPT_ONEWAY_MD5));
 
             // HTTP送信パラメータ - Randomnum
             contents.Add(new HttpContent(
-                   ProtocolHttp.ContentType.INPUT_TYPE_HIDDEN
+                   ProtocolHttp.ContentType.STRING
                   , "Randomnum"
                   , randomNum
                   , ProtocolHttp.EncryptType.CRYPT_ONEWAY_MD5));
@@ -395,7 +395,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             strResponce = null;
             // The component info is fetched with a GET to cadam.cgi. On success the name is
             // whatever get_Item finds after the "versionText" key, with no further check.
-            responsecode = _ProtocolCtrl.HttpGet("/cgi-bin/cadam.cgi?methodName=getIoTComponentInfo", ref outputSize, ref strResponce, bHttps);
+            responsecode = _ProtocolCtrl.HttpGet("/cgi-bin/cadam.cgi?methodName=getIoTComponentInfo", out outputSize, out strResponce, bHttps);
             if (!_ProtocolCtrl.IsSuccess(responsecode))
             { 
                 // - Http応答のエラーデータを取得
@@ -469,7 +469,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 
             string strResult;
             strResponce = null;
-            responsecode = _ProtocolCtrl.HttpGet("/cgi-bin/cadam.cgi?methodName=getIoTComponentStatus", ref outputSize, ref strResponce, bHttps);
+            responsecode = _ProtocolCtrl.HttpGet("/cgi-bin/cadam.cgi?methodName=getIoTComponentStatus", out outputSize, out strResponce, bHttps);
 
             // A failed status request is not passed on: the status becomes "0" and the same
             // 13107200 as a success is returned.
@@ -641,7 +641,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 operand = new object();
                 // The stored EXTENSION_APPLICATIONS array is what gets updated. A null result
                 // returns 1837329777 and leaves the camera unchanged.
-                camera.GetItemValue(DevSettingData.DeviceProperty.EXTENSION_APPLICATIONS, ref operand);
+                camera.GetItemValue(DevSettingData.DeviceProperty.StationIotExtSetting, ref operand);
                 if (null == operand)
                 {
                     return 1837329777;       ///////////// exit
@@ -712,7 +712,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 }
 
                 // ExtensionAppInfo配列を更新する
-                camera.SetItemValue(DevSettingData.DeviceProperty.EXTENSION_APPLICATIONS, appInfos);
+                camera.SetItemValue(DevSettingData.DeviceProperty.StationIotExtSetting, appInfos);
 
                 // Success returns 1835036000, which is (28000 << 16) | 28000. A response that
                 // deserializes to null or has no AppList returns 1837329762 instead.

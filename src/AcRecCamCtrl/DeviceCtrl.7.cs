@@ -14,7 +14,7 @@ using System.IO;
 using System.Net.NetworkInformation;
 using Lorvolin.Bus.AdminConsole.AcCamCtrl;
 using Lorvolin.Bus.AdminConsole.AcCommon;
-using Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin;
+using static Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin;
 using Lorvolin.Bus.AdminConsole.AcForms;
 using Lorvolin.Bus.AdminConsole.AcProtocol;
 using Lorvolin.Bus.AdminConsole.AcSettingCtrl;
@@ -49,13 +49,13 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             if (AppConst.RESULT_NORMAL_END != devInfo.Result)
             {
                 // スレッド実行エラー
-                devInfo.DeviceState = eProgressDeviceStates.ProgressStop;
+                devInfo.DeviceState = eProgressDeviceStates.Finished;
                 callbackMethod(devInfo);
                 return;
             }
             // Each callback call reports the current DeviceState and Result of the same devInfo
             // object, so Result is set before each call to show which step is running.
-            devInfo.DeviceState = eProgressDeviceStates.Progress;
+            devInfo.DeviceState = eProgressDeviceStates.Processing;
             devInfo.Result = AppConst.RESULT_NORMAL_END;
             callbackMethod(devInfo);
 
@@ -80,7 +80,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 if (false == PingControl.IsSuccess(devInfo.Result))
                 {
                     // スレッド実行エラー
-                    devInfo.DeviceState = eProgressDeviceStates.ProgressStop;
+                    devInfo.DeviceState = eProgressDeviceStates.Finished;
                     devInfo.ExistPingErr = true;
                     callbackMethod(devInfo);
                     return;
@@ -90,7 +90,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             // starts, the sequence no longer looks at cancel.
             if (_true == IsCanceled(cancel, devInfo))
             {
-                devInfo.DeviceState = eProgressDeviceStates.ProgressStop;
+                devInfo.DeviceState = eProgressDeviceStates.Finished;
                 devInfo.Result = AppConst.RESULT_ERROR_CANCELED;
                 callbackMethod(devInfo);
                 return;
@@ -133,7 +133,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     if (false == DeviceInfoBasic.ChangeModelNo(stGetInfo.name, stGetInfo.altname,
                             ref devType, ref mdlNo))
                     {
-                        devInfo.DeviceState = eProgressDeviceStates.ProgressStop;
+                        devInfo.DeviceState = eProgressDeviceStates.Finished;
                         devInfo.Result = AppConst.RESULT_ERROR_NOT_EXIST_MODEL;
                         callbackMethod(devInfo);
                         return;
@@ -181,7 +181,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     else
                     {
                         // 見つからない機種はシーケンス終了
-                        devInfo.DeviceState = eProgressDeviceStates.ProgressStop;
+                        devInfo.DeviceState = eProgressDeviceStates.Finished;
                         // This literal result code marks a model mismatch and is kept separate
                         // from RESULT_ERROR_NOT_EXIST_MODEL, which is used for unmapped or
                         // unsupported models.
@@ -197,7 +197,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 if (false == DeviceInfoBasic.IsModelKMS((ModelCamera)mdlNo)) //SetIOT対象外機種
                 {
                     // 見つからない機種はシーケンス終了
-                    devInfo.DeviceState = eProgressDeviceStates.ProgressStop;
+                    devInfo.DeviceState = eProgressDeviceStates.Finished;
                     // A model rejected by IsModelKMS stops here without any IoT HTTP request and
                     // with exactly one callback.
                     devInfo.Result = AppConst.RESULT_ERROR_NOT_EXIST_MODEL;
@@ -225,7 +225,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         {
                             // IOTID比較(CSVファイルのIOTID)
                             // スレッド実行エラー
-                            devInfo.DeviceState = eProgressDeviceStates.ProgressStop;
+                            devInfo.DeviceState = eProgressDeviceStates.Finished;
                             devInfo.Result = AppConst.RESULT_ERROR_MPRID_MMISMATCH;
                             callbackMethod(devInfo);
 
@@ -367,7 +367,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                 // The stored IotAppInfo value is cast to an ExtensionAppInfo
                                 // array. Each entry keeps its identity but loses its install ID,
                                 // key state and registration key before the array is written back.
-                                camera.GetItemValue(DevSettingData.DeviceProperty.IotAppInfo,
+                                camera.GetItemValue(DevSettingData.DeviceProperty.StationIotExtSetting,
                                     ref objCloudApp);
 
                                 ExtensionAppInfo[] cloudApp = (ExtensionAppInfo[])objCloudApp;
@@ -378,7 +378,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                     app.RegKeyState = 0;
                                     app.RegistrationKey = "";
                                 }
-                                camera.SetItemValue(DevSettingData.DeviceProperty.IotAppInfo,
+                                camera.SetItemValue(DevSettingData.DeviceProperty.StationIotExtSetting,
                                     cloudApp);
 
                                 // IotId
@@ -453,7 +453,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         {
                             // This is the single final callback for every path that entered the
                             // try, including early returns and both catches.
-                            devInfo.DeviceState = eProgressDeviceStates.ProgressStop;
+                            devInfo.DeviceState = eProgressDeviceStates.Finished;
                             if (null != callbackMethod)
                             {
                                 callbackMethod(devInfo);
@@ -471,13 +471,13 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 if (HttpConst.UnAutorized == statusCode)
                 {
                     devInfo.Result = 1837302161;
-                    devInfo.DeviceState = eProgressDeviceStates.ProgressStop;
+                    devInfo.DeviceState = eProgressDeviceStates.Finished;
                     callbackMethod(devInfo);
                 }
                 else if (403 == statusCode)
                 {
                     devInfo.Result = 1837302163;
-                    devInfo.DeviceState = eProgressDeviceStates.ProgressStop;
+                    devInfo.DeviceState = eProgressDeviceStates.Finished;
                     callbackMethod(devInfo);
                 }
                 else
@@ -485,7 +485,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     // Any other status is OR-ed into a fixed literal code, so the reported Result
                     // still contains the original status bits.
                     devInfo.Result = statusCode | 1837301760;
-                    devInfo.DeviceState = eProgressDeviceStates.ProgressStop;
+                    devInfo.DeviceState = eProgressDeviceStates.Finished;
                     // For these two statuses, the certificate expiry date from the info response
                     // is copied into devInfo before the stop is reported.
                     if (28057 == statusCode || 28058 == statusCode)

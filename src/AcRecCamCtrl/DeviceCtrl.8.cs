@@ -144,7 +144,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 obj = new object();
                 // The module array must already be filled in, because keys are only copied onto
                 // modules that exist there; a missing array is an error.
-                camera.GetItemValue(DevSettingData.DeviceProperty.StationIotExtSetting, out obj);
+                camera.GetItemValue(DevSettingData.DeviceProperty.StationIotExtSetting, ref obj);
                 if (obj == null)
                 {
                     rc1 = 1837329829;
@@ -222,7 +222,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 // general catch below leaves it as it is.
                 m_bOnDownUploadError = true;
 
-                SharedInstance.AppLog.Write(AcCommon.AppLogCtrl.LogLevel.Err,
+                SharedInstance.AppLog.Write(AcCommon.AppLogCtrl.LogLevel.Error,
                       modelName,
                       ipAddress,
                       strOperation,
@@ -247,7 +247,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     ipAddress = AcCommon.ConvertIp.ToString(devInfo.IpAddress.GetAddressBytes());
                 }
 
-                SharedInstance.AppLog.Write(AcCommon.AppLogCtrl.LogLevel.Err,
+                SharedInstance.AppLog.Write(AcCommon.AppLogCtrl.LogLevel.Error,
                       modelName,
                       ipAddress,
                       strOperation,
@@ -302,17 +302,17 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             obj = new object();
             // The camera's MPRID is read from the settings data and compared with the one
             // requested in devInfo.
-            camera.GetItemValue(DevSettingData.DeviceProperty.MyMPRID, out obj);
+            camera.GetItemValue(DevSettingData.DeviceProperty.IotId, ref obj);
             mpr = (String)obj;
             // The check runs only when both IDs are present; if either is empty it is skipped and
             // registration continues.
             if (!string.IsNullOrEmpty(devInfo.MprId) && !string.IsNullOrEmpty(mpr) && (0 != devInfo.MprId.CompareTo(mpr)))
             {
-                devInfo.DeviceState = eProgressDeviceStates.Failure;
+                devInfo.DeviceState = eProgressDeviceStates.Finished;
                 devInfo.Result = 1837329770;
                 callback(devInfo);
 
-                SharedInstance.AppLog.Write(AcCommon.AppLogCtrl.LogLevel.Err, devInfo.ModelName, AcCommon.ConvertIp.ToString(devInfo.IpAddress.GetAddressBytes()), strOperation, strCommand, "MPRIDが不一致", "", "");
+                SharedInstance.AppLog.Write(AcCommon.AppLogCtrl.LogLevel.Error, devInfo.ModelName, AcCommon.ConvertIp.ToString(devInfo.IpAddress.GetAddressBytes()), strOperation, strCommand, "MPRIDが不一致", "", "");
                 return 1837329770;
             }
 
@@ -320,7 +320,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             obj = new object();
             // This array must have been filled earlier, for example by IotGetRegistrationKeyList,
             // because RegKeyState decides which keys count as registered.
-            camera.GetItemValue(DevSettingData.DeviceProperty.StationIotExtSetting, out obj);
+            camera.GetItemValue(DevSettingData.DeviceProperty.StationIotExtSetting, ref obj);
             if (obj == null)
             {
                 return 1837329833;
@@ -358,12 +358,12 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         // is refused before anything is sent.
                         if (regKeyList.Contains(RegStr))//登録ずみを含んでいる
                         {
-                            devInfo.DeviceState = eProgressDeviceStates.Failure;
+                            devInfo.DeviceState = eProgressDeviceStates.Finished;
                             devInfo.Result = 1837329833;
                             callback(devInfo);
 
                             string text = string.Empty;
-                            SharedInstance.AppLog.Write(AcCommon.AppLogCtrl.LogLevel.Err, devInfo.ModelName, AcCommon.ConvertIp.ToString(devInfo.IpAddress.GetAddressBytes()), strOperation, strCommand, "送信する解除Keyが既に登録されている", text, text);
+                            SharedInstance.AppLog.Write(AcCommon.AppLogCtrl.LogLevel.Error, devInfo.ModelName, AcCommon.ConvertIp.ToString(devInfo.IpAddress.GetAddressBytes()), strOperation, strCommand, "送信する解除Keyが既に登録されている", text, text);
                             return 1837329833;
                         }
                     }
@@ -371,7 +371,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     faultCode = string.Empty;
                     // The dash-free key is sent; regKey2 and faultCode are reset first so that
                     // stale values never reach the checks that follow.
-                    query = AddRegKey(devInfo.IpAddress, devInfo.HttpPort, devInfo.UserName, devInfo.Password, RegStr, out regKey2, out faultCode, devInfo.Https, true);
+                    query = AddRegKey(devInfo.IpAddress, devInfo.HttpPort, devInfo.UserName, devInfo.Password, RegStr, ref regKey2, ref faultCode, devInfo.Https, true);
                     uint res = (uint)(query >> 16);
                     // Only these two upper-half results are checked by reading the list back;
                     // every other result goes to the fault-code branch and ends in failure.
@@ -389,14 +389,14 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                            (query >> 16) != 18000 && (query >> 16) != 19000 &&
                            (query >> 16) != 25000 && (query >> 16) != 28000)
                         {
-                            devInfo.DeviceState = eProgressDeviceStates.Failure;
+                            devInfo.DeviceState = eProgressDeviceStates.Finished;
                             // For example, low bits 401 give 1837301760 + 401, which is stored in
                             // devInfo.Result and also returned.
                             query = ((query & 0xFFFF) + 1837301760);
                             devInfo.Result = query;
                             callback(devInfo);
 
-                            SharedInstance.AppLog.Write(AcCommon.AppLogCtrl.LogLevel.Err, devInfo.ModelName,
+                            SharedInstance.AppLog.Write(AcCommon.AppLogCtrl.LogLevel.Error, devInfo.ModelName,
                                 AcCommon.ConvertIp.ToString(devInfo.IpAddress.GetAddressBytes()), strOperation, strCommand, "[後処理]解除キーリスト取得失敗",
                                 "エラーコード:" + query, "");
                             return query;
@@ -407,14 +407,14 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         obj = new object();
                         // Reads the array that the re-read just rewrote, not the appInfos captured
                         // before the loop.
-                        camera.GetItemValue(DevSettingData.DeviceProperty.StationIotExtSetting, out obj);
+                        camera.GetItemValue(DevSettingData.DeviceProperty.StationIotExtSetting, ref obj);
                         if (obj == null)
                         {
-                            devInfo.DeviceState = eProgressDeviceStates.Failure;
+                            devInfo.DeviceState = eProgressDeviceStates.Finished;
                             devInfo.Result = 1837329833;
                             callback(devInfo);
 
-                            SharedInstance.AppLog.Write(AcCommon.AppLogCtrl.LogLevel.Err, devInfo.ModelName, AcCommon.ConvertIp.ToString(devInfo.IpAddress.GetAddressBytes()), strOperation, strCommand, "[後処理]解除キーリスト取得失敗", "", "");
+                            SharedInstance.AppLog.Write(AcCommon.AppLogCtrl.LogLevel.Error, devInfo.ModelName, AcCommon.ConvertIp.ToString(devInfo.IpAddress.GetAddressBytes()), strOperation, strCommand, "[後処理]解除キーリスト取得失敗", "", "");
                             return 1837329833;
                         }
                         ExtensionAppInfo[] newAppInfos = (ExtensionAppInfo[])obj;
@@ -443,14 +443,14 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         if (string.IsNullOrEmpty(faultCode))
                         {
                             //レジストリに失敗しているのでそのまま失敗終了する
-                            devInfo.DeviceState = eProgressDeviceStates.Failure;
+                            devInfo.DeviceState = eProgressDeviceStates.Finished;
                             // Uses the same low-16-bit plus base mapping as the re-read failure,
                             // so the caller can recover the HTTP-level code.
                             query = ((query & 0xFFFF) + 1837301760);
                             devInfo.Result = query;
                             callback(devInfo);
 
-                            SharedInstance.AppLog.Write(AcCommon.AppLogCtrl.LogLevel.Err, devInfo.ModelName, AcCommon.ConvertIp.ToString(devInfo.IpAddress.GetAddressBytes()), strOperation, strCommand, "解除キーの登録に失敗", stdStrval, "");
+                            SharedInstance.AppLog.Write(AcCommon.AppLogCtrl.LogLevel.Error, devInfo.ModelName, AcCommon.ConvertIp.ToString(devInfo.IpAddress.GetAddressBytes()), strOperation, strCommand, "解除キーの登録に失敗", stdStrval, "");
                             return query;
                         }
 
@@ -458,31 +458,31 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         // the logged message.
                         if (int.Parse(faultCode) == 6)
                         {
-                            devInfo.DeviceState = eProgressDeviceStates.Failure;
+                            devInfo.DeviceState = eProgressDeviceStates.Finished;
                             devInfo.Result = 1837329833;
                             callback(devInfo);
 
-                            SharedInstance.AppLog.Write(AcCommon.AppLogCtrl.LogLevel.Err, devInfo.ModelName, AcCommon.ConvertIp.ToString(devInfo.IpAddress.GetAddressBytes()), strOperation, strCommand, "解除キーが間違っている、または異なる解除キーが既に登録されています", stdStrval, "");
+                            SharedInstance.AppLog.Write(AcCommon.AppLogCtrl.LogLevel.Error, devInfo.ModelName, AcCommon.ConvertIp.ToString(devInfo.IpAddress.GetAddressBytes()), strOperation, strCommand, "解除キーが間違っている、または異なる解除キーが既に登録されています", stdStrval, "");
                             return 1837329833;
                         }
                         else
                         {
-                            devInfo.DeviceState = eProgressDeviceStates.Failure;
+                            devInfo.DeviceState = eProgressDeviceStates.Finished;
                             devInfo.Result = 1837329833;
                             callback(devInfo);
 
-                            SharedInstance.AppLog.Write(AcCommon.AppLogCtrl.LogLevel.Err, devInfo.ModelName, AcCommon.ConvertIp.ToString(devInfo.IpAddress.GetAddressBytes()), strOperation, strCommand, "解除キーの登録に失敗", stdStrval, "");
+                            SharedInstance.AppLog.Write(AcCommon.AppLogCtrl.LogLevel.Error, devInfo.ModelName, AcCommon.ConvertIp.ToString(devInfo.IpAddress.GetAddressBytes()), strOperation, strCommand, "解除キーの登録に失敗", stdStrval, "");
                             return 1837329833;
                         }
                     }
                     //解除キーが異なる場合(おそらく、何も変更がない場合…)
-                    devInfo.DeviceState = eProgressDeviceStates.Failure;
+                    devInfo.DeviceState = eProgressDeviceStates.Finished;
                     // This is reached only when the re-read list does not show the sent key as
                     // registered.
                     devInfo.Result = 1837329833;
                     callback(devInfo);
 
-                    SharedInstance.AppLog.Write(AcCommon.AppLogCtrl.LogLevel.Err, devInfo.ModelName, AcCommon.ConvertIp.ToString(devInfo.IpAddress.GetAddressBytes()), strOperation, strCommand, "送信した解除Keyと取得した解除Keyが一致していない", "", "");
+                    SharedInstance.AppLog.Write(AcCommon.AppLogCtrl.LogLevel.Error, devInfo.ModelName, AcCommon.ConvertIp.ToString(devInfo.IpAddress.GetAddressBytes()), strOperation, strCommand, "送信した解除Keyと取得した解除Keyが一致していない", "", "");
                     return 1837329833;
 
                  // The empty block gives the label a statement so that the loop can go on with the
@@ -712,7 +712,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 fault = string.Empty;
                 // The status is read and stored on the camera whether or not the start succeeded,
                 // so callers see the current state even when the method fails.
-                GetIotExtStatus(devInfo.IpAddress, devInfo.HttpPort, devInfo.UserName, devInfo.Password, out fault, devInfo.Https);
+                GetIotExtStatus(devInfo.IpAddress, devInfo.HttpPort, devInfo.UserName, devInfo.Password, ref fault, devInfo.Https);
                 camera.IotExtStatus = (int)camera.GetIotExtStatus(fault);
 
                 // The start failure is mapped the same way as the configuration failure.
@@ -743,7 +743,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             {
                 ex1 = e;
 
-                SharedInstance.AppLog.Write(AcCommon.AppLogCtrl.LogLevel.Err,
+                SharedInstance.AppLog.Write(AcCommon.AppLogCtrl.LogLevel.Error,
                     devInfo.ModelName, AcCommon.ConvertIp.ToString(devInfo.IpAddress.GetAddressBytes()), "拡張モジュールの固有設定", "IotModuleSpecificSetting",
                     "Exception",
                     ex1.ToString(), "");

@@ -12,7 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Lorvolin.Bus.AdminConsole.AcCommon;
-using Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin;
+using static Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin;
 using Lorvolin.Bus.AdminConsole.AcProtocol;
 using Lorvolin.Bus.AdminConsole.AcSettingCtrl;
 using System.Net;
@@ -970,7 +970,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
             DeviceCtrl deviceCtrl = new DeviceCtrl();
             int sendErrinfo = -1;
             sendResult = string.Empty;
-            comHttp.HttpPostAddonUninstall("/cgi-bin/addon_uninstall", "application/x-www-form-urlencoded", "installId=" + strInstId, ref sendErrinfo, ref sendResult, false);
+            comHttp.HttpPost("/cgi-bin/addon_uninstall", "application/x-www-form-urlencoded", "installId=" + strInstId, ref sendErrinfo, ref sendResult, false);
             return (int)eDevCtrlResult.Success;
         }
 

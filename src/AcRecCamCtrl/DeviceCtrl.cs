@@ -17,11 +17,10 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 
 using Lorvolin.Bus.AdminConsole.AcCommon;
-using Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin;
+using static Lorvolin.Bus.AdminConsole.AcCommon.SystemAdmin;
 using Lorvolin.Bus.AdminConsole.AcProtocol;
 using Lorvolin.Bus.AdminConsole.AcForms;
 
-using static Lorvolin.Bus.AdminConsole.AcCommon.DefineCammon;
 
 namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 {
@@ -126,7 +125,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
         
         #endregion
         // デバイス種別ごとのXMLデバイス情報
-        public static Dictionary<eSaDeviceKinds, XmlDeviceInfomation[]> m_xmlDeviceInformation = new Dictionary<eSaDeviceKinds, XmlDeviceInfomation[]>();
+        public static Dictionary<eSaDeviceKinds, XmlDeviceInfomation[]> m_xmlDeviceInformation = null;
         /// <summary>
         /// リクエスト実行中に中断要求を受けた場合にTrue、空いた時にfalseになる　
         /// </summary>

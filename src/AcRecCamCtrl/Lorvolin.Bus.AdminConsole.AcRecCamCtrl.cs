@@ -84,7 +84,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             // nResult2 keeps the code the device held on entry. When ping runs, it is replaced by
             // the ping result.
             int nResult2 = targetDevice.Result;
-            targetDevice.DeviceState = Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.PingCheck;
+            targetDevice.DeviceState = Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.Processing;
             // Every updateState call hands the caller the same mutable object. Callers therefore
             // see whatever DeviceState and Result hold at that moment, which is why each stage
             // sets Result before calling it.
@@ -138,7 +138,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             // GetInfo logs in and fills doLogoutInfo with the identity read from the device. For a
             // result of (7 << 16) | 12, the switch below sees category 7 and the detail checks see
             // 12. Result1 is marked as soon as the info stage has run, whatever its outcome.
-            targetDevice.Result = GetInfo(targetDevice, out doLogoutInfo);
+            targetDevice.Result = GetInfo(targetDevice, ref doLogoutInfo);
             targetDevice.Result1 = true;
             int errorType = targetDevice.Result >> 16;
             // The listed categories count as usable and go straight on to the identity checks. Any
@@ -211,7 +211,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 // ChangeModelNo maps the reported name and alternate name to a device kind and
                 // model number. The devType and modelNo found here are passed to every later
                 // download call.
-                if (Bus.AdminConsole.AcCommon.DeviceInfoBasic.ChangeModelNo(doLogoutInfo.name, doLogoutInfo.altname, out devType, out modelNo))
+                if (Bus.AdminConsole.AcCommon.DeviceInfoBasic.ChangeModelNo(doLogoutInfo.name, doLogoutInfo.altname, ref devType, ref modelNo))
                 {
                     // 入力されたモデル名情報をデバイス種別情報とモデル番号情報に変換できた。
                     string name_MAC_ext = targetDevice.ModelName + doLogoutInfo.suffix;
@@ -221,7 +221,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     // comparison below.
                     int devType_from_suffix = -1;
                     int modelNo_from_suffix = -1;
-                    Bus.AdminConsole.AcCommon.DeviceInfoBasic.ChangeModelNo(name_MAC_ext, out devType_from_suffix, out modelNo_from_suffix);
+                    Bus.AdminConsole.AcCommon.DeviceInfoBasic.ChangeModelNo(name_MAC_ext, ref devType_from_suffix, ref modelNo_from_suffix);
 
                     // A mismatch is a different kind, or a different model that the suffixed name
                     // does not explain. Example: registered ModelNo 7, reported 9. If the name
@@ -250,7 +250,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 {
                     // バーコードは未対応だが、型名には未対応のデバイス
                     targetDevice.DevType = (int)Bus.AdminConsole.AcCommon.SystemAdmin.eSaDeviceKinds.Camera;
-                    targetDevice.ModelNo = (int)SystemAdmin.ModelCamera.BB_NONE;
+                    targetDevice.ModelNo = (int)SystemAdmin.ModelCamera.MODEL_CAMERA_132;
                 }
 
                 // Identity fields are copied for every device that reaches this point, including
@@ -288,7 +288,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                             , targetDevice.UserName
                             , targetDevice.Password
                             , targetDevice.Https
-                            , out FailOverState);
+                            , ref FailOverState);
                         targetDevice.FailOverState = FailOverState;
                     }
                     // AI app data is gathered only for cameras whose model counts as AI, and only
@@ -323,7 +323,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         // GetItemValue fills the object by ref. A null result means there is no
                         // device-level extension data, and the list step is skipped.
                         object resObjAppInfo = new object();
-                        devSetting.GetItemValue(AcSettingCtrl.DevSettingData.DeviceProperty.ExtensionInfo, ref resObjAppInfo);
+                        devSetting.GetItemValue(AcSettingCtrl.DevSettingData.DeviceProperty.ExtensionAppInfo, ref resObjAppInfo);
                         if (resObjAppInfo != null)
                         {
                             AcSettingCtrl.ExtensionAppInfo[] resObjAppInfoDic = (AcSettingCtrl.ExtensionAppInfo[])resObjAppInfo;
@@ -436,7 +436,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         // DownloadLog overwrites doLogoutInfo through its out parameter. From here
                         // on, the settings, snapshot and scene stages read name, version and
                         // serial number from whatever this call returned, not from GetInfo.
-                        nRetCode = DownloadLog(targetDevice.IpAddress, targetDevice.HttpPort, targetDevice.FtpPort, targetDevice.TelnetPort, targetDevice.UserName, targetDevice.Password, strPath, targetDevice.ModelName, targetDevice.Https, devType, modelNo, out doLogoutInfo, targetDevice.RecHttpsPort);
+                        nRetCode = DownloadLog(targetDevice.IpAddress, targetDevice.HttpPort, targetDevice.FtpPort, targetDevice.TelnetPort, targetDevice.UserName, targetDevice.Password, strPath, targetDevice.ModelName, targetDevice.Https, devType, modelNo, ref doLogoutInfo, targetDevice.RecHttpsPort);
                         targetDevice.SerialNo = doLogoutInfo.serialNo;
                         // Any accepted category is normalised to a plain 200 << 16, which is
                         // 13,107,200. Any other category is thrown, so the catch below logs it and
@@ -503,7 +503,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         // Connect logs in and returns text in strIpPort, which is then searched
                         // for model keywords. A failed connect is wrapped under Error_Storage by
                         // MakeDllRetCode, which marks the unit as not being a storage device.
-                        nRetCode = pro.Connect(targetDevice.IpAddress, targetDevice.TelnetPort, (int)Bus.AdminConsole.AcProtocol.ProtocolCommon.ConnectTimeOut.S15_0, targetDevice.UserName, targetDevice.Password, out strIpPort);
+                        nRetCode = pro.Connect(targetDevice.IpAddress, targetDevice.TelnetPort, (int)Bus.AdminConsole.AcProtocol.ProtocolCommon.ConnectTimeOut.S15_0, targetDevice.UserName, targetDevice.Password, null, ref strIpPort);
                         if (!pro.IsSuccess(nRetCode))
                         {
                             // 失敗したら、ストレージではない
@@ -741,7 +741,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                             // SendCommand gets epoctime as its wait value, 5000 unless an option
                             // changed it. A failed command is skipped and the script carries on,
                             // so one bad line does not stop the remaining commands.
-                            nRetCode = pro.SendCommand(strCmd, epoctime, out strResult);
+                            nRetCode = pro.SendCommand(strCmd, epoctime, ref strResult);
                             if (!pro.IsSuccess(nRetCode))
                             {
                                 continue;
@@ -935,7 +935,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                 // version, using IsMatchOrLater. Only its return code is used
                                 // here: a failing category is thrown to the catch, which stops the
                                 // settings stage.
-                                nRetCode = CreateInstance((Bus.AdminConsole.AcCommon.SystemAdmin.eSaDeviceKinds)targetDevice.DevType, targetDevice.ModelNo, FindVersion.IsMatchOrLater, doLogoutInfo.ver, out dev);
+                                nRetCode = CreateInstance((Bus.AdminConsole.AcCommon.SystemAdmin.eSaDeviceKinds)targetDevice.DevType, targetDevice.ModelNo, FindVersion.IsMatchOrLater, doLogoutInfo.ver, ref dev);
                                 int errorType9 = nRetCode >> 16;
                                 switch (errorType9)
                                 {
@@ -965,7 +965,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                         , targetDevice.UserName
                                         , targetDevice.Password
                                         , targetDevice.Https
-                                        , out FailOverState);
+                                        , ref FailOverState);
                                     targetDevice.FailOverState = FailOverState;
                                     m_nFailOverState = FailOverState;
                                 }
@@ -983,7 +983,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                 // GetSerialNo writes into doLogoutInfo.serialNo. Failures are
                                 // ignored except detail 3026, which is thrown and ends the
                                 // settings stage.
-                                nRetCode = GetSerialNo((Bus.AdminConsole.AcCommon.SystemAdmin.eSaDeviceKinds)devType, modelNo, doLogoutInfo.ver, targetDevice.IpAddress, targetDevice.HttpPort, targetDevice.UserName, targetDevice.Password, out doLogoutInfo.serialNo, targetDevice.Https);
+                                nRetCode = GetSerialNo((Bus.AdminConsole.AcCommon.SystemAdmin.eSaDeviceKinds)devType, modelNo, doLogoutInfo.ver, targetDevice.IpAddress, targetDevice.HttpPort, targetDevice.UserName, targetDevice.Password, ref doLogoutInfo.serialNo, targetDevice.Https);
                                 int errorType2 = nRetCode >> 16;
                                 switch (errorType2)
                                 {
@@ -1225,7 +1225,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                 if (Bus.AdminConsole.AcCommon.DeviceInfoBasic.IsModelCameraBB((SystemAdmin.ModelCamera)targetDevice.ModelNo) == true)
                                 {
                                     AcCamCtrl.CamCtrl camCtrl = new AcCamCtrl.CamCtrl();
-                                    nRetCode = camCtrl.GetSnapshotCameraImage(targetDevice.IpAddress, targetDevice.HttpPort, targetDevice.UserName, targetDevice.Password, filepath, out doLogoutInfo, targetDevice.Https);
+                                    nRetCode = camCtrl.GetSnapshotCameraImage(targetDevice.IpAddress, targetDevice.HttpPort, targetDevice.UserName, targetDevice.Password, filepath, ref doLogoutInfo, targetDevice.Https);
                                     int nEncrptState = camCtrl.m_nEncryptState;
                                     targetDevice.EncryptState = nEncrptState;
                                     int nErrorType8 = nRetCode >> 16;
@@ -1295,8 +1295,8 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                                 "Exception",
                                                 err.ToString());
                                 // Unexpected exceptions during the snapshot become
-                                // Error_DeviceAccessSnapshot rather than Error_Unknown.
-                                nRetCode = (int)Bus.AdminConsole.AcCommon.AdminConsoleResultDll.Error_DeviceAccessSnapshot;
+                                // Error_DeviceAccess_Snapshot rather than Error_Unknown.
+                                nRetCode = MakeDllRetCode((int)Bus.AdminConsole.AcCommon.AdminConsoleResultDll.Error_DeviceAccess_Snapshot, 0);
                             }
                             finally
                             {
@@ -1384,7 +1384,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                 // The name and alternate name come from the most recent
                                 // doLogoutInfo, so the model is resolved again here instead of
                                 // reusing devType and modelNo.
-                                if (!Bus.AdminConsole.AcCommon.DeviceInfoBasic.ChangeModelNo(doLogoutInfo.name, doLogoutInfo.altname, out devTypeScene, out modelNoScene))
+                                if (!Bus.AdminConsole.AcCommon.DeviceInfoBasic.ChangeModelNo(doLogoutInfo.name, doLogoutInfo.altname, ref devTypeScene, ref modelNoScene))
                                 {
                                     // The error code depends on what else was requested. If the
                                     // scene stage is the only download,
@@ -1405,7 +1405,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                     // An instance is first requested without a version. Only when
                                     // that fails is the call repeated with the reported version
                                     // and IsMatchOrLater.
-                                    nRetCode = CreateInstance((Bus.AdminConsole.AcCommon.SystemAdmin.eSaDeviceKinds)devTypeScene, modelNoScene, out sceneDev);
+                                    nRetCode = CreateInstance((Bus.AdminConsole.AcCommon.SystemAdmin.eSaDeviceKinds)devTypeScene, modelNoScene, ref sceneDev);
                                     int errorType10 = nRetCode >> 16;
                                     switch (errorType10)
                                     {
@@ -1419,7 +1419,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                         case (int)Bus.AdminConsole.AcCommon.AdminConsoleResultDll.Value.DeviceUnmatch:
                                             break;
                                         default:
-                                            nRetCode = CreateInstance((Bus.AdminConsole.AcCommon.SystemAdmin.eSaDeviceKinds)devTypeScene, modelNoScene, FindVersion.IsMatchOrLater, doLogoutInfo.ver, out sceneDev);
+                                            nRetCode = CreateInstance((Bus.AdminConsole.AcCommon.SystemAdmin.eSaDeviceKinds)devTypeScene, modelNoScene, FindVersion.IsMatchOrLater, doLogoutInfo.ver, ref sceneDev);
                                             break;
                                     }
                                 }
@@ -1458,7 +1458,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                         // DownloadSceneProperty runs on the instance from
                                         // CreateInstance and replaces doLogoutInfo once more. The
                                         // scene file name it returns is not used here.
-                                        nRetCode = sceneDev.DownloadSceneProperty(targetDevice.IpAddress, targetDevice.HttpPort, targetDevice.FtpPort, targetDevice.UserName, targetDevice.Password, sceneDirName, targetDevice.ModelName, out strSceneFile, out doLogoutInfo, targetDevice.Https, targetDevice.RecHttpsPort);
+                                        nRetCode = sceneDev.DownloadSceneProperty(targetDevice.IpAddress, targetDevice.HttpPort, targetDevice.FtpPort, targetDevice.UserName, targetDevice.Password, sceneDirName, targetDevice.ModelName, ref strSceneFile, ref doLogoutInfo, targetDevice.Https, targetDevice.RecHttpsPort);
                                         targetDevice.SerialNo = doLogoutInfo.serialNo;
                                         int nErrorType12 = nRetCode >> 16;
                                         switch (nErrorType12)

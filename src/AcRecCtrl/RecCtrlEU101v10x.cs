@@ -86,7 +86,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
                 strFileName = String.Empty;
 
                 //HTTPS通信の対応かどうか
-                if (DeviceCtrl.DeviceCtrlFailOverState == DeviceCtrlFailOver.NO)
+                if (DeviceCtrl.DeviceCtrlFailOverState == (int)DeviceCtrl.FailOverState.NotActive)
                 {
                     //HTTPS対応を行わない（HTTP通信）
                     strFileName = @"{0:s}_{1:s}_v{2:s}.nsb";
@@ -105,7 +105,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
                         , getInfo.ver);
 
                 //ダウンロード
-                retVal = DownloadSetupFile_Https(iPAddr, rootSavePath, strSetup, bHttps, getInfo.cgiLogDownload, (int)httpsPortNo);
+                retVal = DownloadSetupFile_Https(iPAddr, rootSavePath, new[] { strSetup }, bHttps, getInfo.cgiLogDownload, (int)httpsPortNo);
                 if (DeviceCtrl.IsSuccess(retVal) == false)
                 {
                     throw new AdminConsoleException(retVal);

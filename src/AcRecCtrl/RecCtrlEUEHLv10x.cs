@@ -148,7 +148,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
                 strFileName = String.Empty;
 
                 //HTTPS通信の対応かどうか
-                if (DeviceCtrl.DeviceCtrlFailOverState == DeviceCtrlFailOver.NO)
+                if (DeviceCtrl.DeviceCtrlFailOverState == (int)DeviceCtrl.FailOverState.NotActive)
                 {
                     //HTTPS対応を行わない（HTTP通信）
                     strFileName = @"{0:s}_{1:s}_v{2:s}.nsb";
@@ -169,7 +169,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
 
 
                 //ダウンロード
-                retVal = DownloadSetupFile_Https(iPAddr, rootSavePath, strSetup, bHttps, getInfo.cgiLogDownload, (int)httpsPortNo);
+                retVal = DownloadSetupFile_Https(iPAddr, rootSavePath, new[] { strSetup }, bHttps, getInfo.cgiLogDownload, (int)httpsPortNo);
                 // A failed download is thrown so the catch below turns it into the return value
                 // without running the conversion.
                 if (DeviceCtrl.IsSuccess(retVal) == false)
@@ -298,9 +298,9 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
                 // パラメータの組み立て
                 List<HttpContent> content = new List<HttpContent>();
                 // The field name and the saved file name come from the constructor's fixed values.
-                content.Add(new HttpContent(ProtocolHttp.ContentType.FILENAME, m_NewSetupContentName, m_NewSetupFileName, ProtocolHttp.EncryptType.NONE));
+                content.Add(new HttpContent(ProtocolHttp.ContentType.FILE, m_NewSetupContentName, m_NewSetupFileName, ProtocolHttp.EncryptType.NONE));
 
-                WebResult result = protocolHttp.HttpPostOld(@"/cgi-bin/fileupload.cgi", new System.Collections.ObjectModel.ReadOnlyCollection<HttpContent>(content), uploadFileName, StdProtocolCommon.ResponseTypes.HTML_TYPE, false, ProtocolHttp.PostType.WRITE, 0);
+                WebResult result = protocolHttp.HttpPostOld(@"/cgi-bin/fileupload.cgi", new System.Collections.ObjectModel.ReadOnlyCollection<HttpContent>(content), uploadFileName, StdProtocolCommon.ResponseTypes.String, false, ProtocolHttp.PostType.MULTIPART_FORMDATA, 0);
                 // A non-success HTTP status is logged with the file name and IP, then thrown as
                 // error 6019, which carries the status code.
                 if (protocolHttp.IsSuccess(result.StatusCode) == false) {
@@ -391,59 +391,59 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
 
 			//cv.cgi CGI kill All実施
 			m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, @"/cgi-bin/cv.cgi?CMD=killallcv"
-				, StdProtocolCommon.ResponseTypes.PLANE_TYPE, "Response.txt", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+				, StdProtocolCommon.ResponseTypes.String, "Response.txt", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
 
             //cv.cgi CGI dmesg
             m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, @"/cgi-bin/cv.cgi?CMD=dmesg"
-                , StdProtocolCommon.ResponseTypes.PLANE_TYPE, "Response.txt", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+                , StdProtocolCommon.ResponseTypes.String, "Response.txt", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
 
             //cv.cgi CGI ps_al
             m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, @"/cgi-bin/cv.cgi?CMD=ps_al"
-                , StdProtocolCommon.ResponseTypes.PLANE_TYPE, "Response.txt", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+                , StdProtocolCommon.ResponseTypes.String, "Response.txt", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
 
             //cv.cgi CGI dump
             m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, @"/cgi-bin/cv.cgi?CMD=dump"
-                , StdProtocolCommon.ResponseTypes.PLANE_TYPE, "Response.txt", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+                , StdProtocolCommon.ResponseTypes.String, "Response.txt", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
 
             //filesdl.cgi CGI mntPatchEtc_files
             m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, @"/cgi-bin/filesdl.cgi?PATH=mntPatchEtc_files"
-                , StdProtocolCommon.ResponseTypes.PLANE_TYPE, "mntPatchEtc_files.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+                , StdProtocolCommon.ResponseTypes.String, "mntPatchEtc_files.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
 
             //filesdl.cgi CGI mntPatchEtc_filesMaincore
             m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, @"/cgi-bin/filesdl.cgi?PATH=mntPatchEtc_filesMaincore"
-                , StdProtocolCommon.ResponseTypes.PLANE_TYPE, "mntPatchEtc_filesMaincore.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+                , StdProtocolCommon.ResponseTypes.String, "mntPatchEtc_filesMaincore.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
 
             //filesdl.cgi CGI mntPatchEtc_filesShmto
             m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, @"/cgi-bin/filesdl.cgi?PATH=mntPatchEtc_filesShmto"
-                , StdProtocolCommon.ResponseTypes.PLANE_TYPE, "mntPatchEtc_filesShmto.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+                , StdProtocolCommon.ResponseTypes.String, "mntPatchEtc_filesShmto.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
 
             //filesdl.cgi CGI mntPatchEtc_filesShmtoLog
             m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, @"/cgi-bin/filesdl.cgi?PATH=mntPatchEtc_filesShmtoLog"
-                , StdProtocolCommon.ResponseTypes.PLANE_TYPE, "mntPatchEtc_filesShmtoLog.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+                , StdProtocolCommon.ResponseTypes.String, "mntPatchEtc_filesShmtoLog.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
 
             //filesdl.cgi CGI mntSetup
             m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, @"/cgi-bin/filesdl.cgi?PATH=mntSetup"
-                , StdProtocolCommon.ResponseTypes.PLANE_TYPE, "mntSetup.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+                , StdProtocolCommon.ResponseTypes.String, "mntSetup.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
 
             //filesdl.cgi CGI varLog
             m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, @"/cgi-bin/filesdl.cgi?PATH=varLog"
-                , StdProtocolCommon.ResponseTypes.PLANE_TYPE, "varLog.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+                , StdProtocolCommon.ResponseTypes.String, "varLog.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
 
             //filesdl.cgi CGI tmpDecdata
             m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, @"/cgi-bin/filesdl.cgi?PATH=tmpDecdata"
-                , StdProtocolCommon.ResponseTypes.PLANE_TYPE, "tmpDecdata.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+                , StdProtocolCommon.ResponseTypes.String, "tmpDecdata.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
 
             //filesdl.cgi CGI tmp
             m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, @"/cgi-bin/filesdl.cgi?PATH=tmp"
-                , StdProtocolCommon.ResponseTypes.PLANE_TYPE, "tmp.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+                , StdProtocolCommon.ResponseTypes.String, "tmp.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
 
             //filesdl.cgi CGI tmpResults
             m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, @"/cgi-bin/filesdl.cgi?PATH=tmpResults"
-                , StdProtocolCommon.ResponseTypes.PLANE_TYPE, "tmpResults.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+                , StdProtocolCommon.ResponseTypes.String, "tmpResults.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
 
             //loglist.cgi CGI as_exportlog
             m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, @"/cgi-bin/loglist.cgi?UID={0:s}&KIND=NW&HTML=as_exportlog.html"
-                , StdProtocolCommon.ResponseTypes.HTML_TYPE, "as_exportlog.html", RetValErr.eErrClasses.ERROR_CAMCONTROL_ASEXPORTLOG_DOWNLOAD));
+                , StdProtocolCommon.ResponseTypes.String, "as_exportlog.html", RetValErr.eErrClasses.ERROR_CAMCONTROL_ASEXPORTLOG_DOWNLOAD));
 
             //statistics_csvdl.cgi CGI statistics
             string strStartDate;
@@ -458,22 +458,22 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
             // The {0:s} placeholders in these URLs are left in the string, to be filled with the
             // UID when the request is made.
             m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, @"/cgi-bin/statistics_csvdl.cgi?UID={0:s}&BASECH=0&STARTTIME=" + strStartDate + @"&ENDTIME=" + strEndDate
-				, StdProtocolCommon.ResponseTypes.HTML_TYPE, strStartDate + "_statistics.csv", RetValErr.eErrClasses.ERROR_CAMCONTROL_STATISTICS_DOWNLOAD));
+				, StdProtocolCommon.ResponseTypes.String, strStartDate + "_statistics.csv", RetValErr.eErrClasses.ERROR_CAMCONTROL_STATISTICS_DOWNLOAD));
 
             //as_getinfo.cgi CGI
             m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, @"/cgi-bin/as_getinfo.cgi?FILE=2"
-                , StdProtocolCommon.ResponseTypes.PLANE_TYPE, "as_getinfo.html", RetValErr.eErrClasses.ERROR_CAMCONTROL_ASGETINFO_DOWNLOAD));
+                , StdProtocolCommon.ResponseTypes.String, "as_getinfo.html", RetValErr.eErrClasses.ERROR_CAMCONTROL_ASGETINFO_DOWNLOAD));
 
             //recordedtime.cgi CGI
             m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, @"/cgi-bin/recordedtime.cgi"
-                , StdProtocolCommon.ResponseTypes.PLANE_TYPE, "recordedtime.html", RetValErr.eErrClasses.ERROR_CAMCONTROL_RECORDEDTIME_DOWNLOAD));
+                , StdProtocolCommon.ResponseTypes.String, "recordedtime.html", RetValErr.eErrClasses.ERROR_CAMCONTROL_RECORDEDTIME_DOWNLOAD));
 
             //version.html hdrctl.cgi
             string strRandom = StdProtocolCommon.CreateRandString(6);
             // A new 6-character random TEMP value is added each time this list is built, so each
             // request URL for version.html differs.
             m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, @"/cgi-bin/hdrctl.cgi?UID={0:s}&HTML=version.html&TEMP=" + strRandom
-                , StdProtocolCommon.ResponseTypes.PLANE_TYPE, "version.html", RetValErr.eErrClasses.ERROR_CAMCONTROL_VERSIONHTML_DOWNLOAD));
+                , StdProtocolCommon.ResponseTypes.String, "version.html", RetValErr.eErrClasses.ERROR_CAMCONTROL_VERSIONHTML_DOWNLOAD));
         }
 
     }

@@ -85,7 +85,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
                         ConvertIp.ToString(iPAddr.GetAddressBytes()),
                         getInfo.ver);
 
-                nRet = DownloadSetupFile_Https(iPAddr, rootSavePath, iHttpfileName, bHttps, getInfo.cgiLogDownload, httpsPortNo);
+                nRet = DownloadSetupFile_Https(iPAddr, rootSavePath, new[] { iHttpfileName }, bHttps, getInfo.cgiLogDownload, httpsPortNo);
                 // A failure code is thrown so the catch below turns it into the return value.
                 if (!DeviceCtrl.IsSuccess(nRet))
                 {

@@ -146,7 +146,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
 
 
                 // 設定ファイルダウンロード
-                nRet = DownloadSetupFile_Https(iPAddr, rootSavePath, saveFileName, bHttps, getInfo.cgiLogDownload, httpsPortNo);
+                nRet = DownloadSetupFile_Https(iPAddr, rootSavePath, new[] { saveFileName }, bHttps, getInfo.cgiLogDownload, httpsPortNo);
                 // A failed download stops here, so the text conversion below never reads a missing
                 // or partial file.
                 if (!DeviceCtrl.IsSuccess(nRet))
@@ -278,10 +278,10 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
                 contentList = new List<HttpContent>();
 
                 //  書き込みファイル名
-                contentList.Add(new HttpContent(ProtocolHttp.ContentType.CONTENT_DISPOSITION, m_NewSetupContentName, m_NewSetupFileName, ProtocolHttp.EncryptType.NONE));
+                contentList.Add(new HttpContent(ProtocolHttp.ContentType.FILE, m_NewSetupContentName, m_NewSetupFileName, ProtocolHttp.EncryptType.NONE));
 
                 // BINファイル添付のための引数はセットしない
-                ret = req.HttpPostOld("/cgi-bin/fileupload.cgi", new ReadOnlyCollection<HttpContent>(contentList), uploadFileName, StdProtocolCommon.ResponseTypes.FILE, false, ProtocolHttp.PostType.ImageFileTransfer, 0);
+                ret = req.HttpPostOld("/cgi-bin/fileupload.cgi", new ReadOnlyCollection<HttpContent>(contentList), uploadFileName, StdProtocolCommon.ResponseTypes.ByteArray, false, ProtocolHttp.PostType.MULTIPART_FORMDATA, 0);
                 if ((false == req.IsSuccess(ret.StatusCode)))
                 {
                     SharedInstance.AppLog.WriteOld(string.Format("Error : Upload {0:s}. ip:{1:s} HttpState:{2:d}",
@@ -372,22 +372,22 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
             // them in m_LogInfoList order.
             base.CreateLogInformation();
 
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/cv.cgi?CMD=killallcv", StdProtocolCommon.ResponseTypes.TEXT, "Response.txt", RetValErr.eErrClasses.ApplicationCommonDynamicEx));
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/cv.cgi?CMD=dmesg", StdProtocolCommon.ResponseTypes.TEXT, "Response.txt", RetValErr.eErrClasses.ApplicationCommonDynamicEx));
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/cv.cgi?CMD=ps_al", StdProtocolCommon.ResponseTypes.TEXT, "Response.txt", RetValErr.eErrClasses.ApplicationCommonDynamicEx));
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/cv.cgi?CMD=dump", StdProtocolCommon.ResponseTypes.TEXT, "Response.txt", RetValErr.eErrClasses.ApplicationCommonDynamicEx));
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/filesdl.cgi?PATH=mntPatchEtc_files", StdProtocolCommon.ResponseTypes.TEXT, "mntPatchEtc_files.bin", RetValErr.eErrClasses.ApplicationCommonDynamicEx));
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/filesdl.cgi?PATH=mntPatchEtc_filesMaincore", StdProtocolCommon.ResponseTypes.TEXT, "mntPatchEtc_filesMaincore.bin", RetValErr.eErrClasses.ApplicationCommonDynamicEx));
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/filesdl.cgi?PATH=mntPatchEtc_filesShmto", StdProtocolCommon.ResponseTypes.TEXT, "mntPatchEtc_filesShmto.bin", RetValErr.eErrClasses.ApplicationCommonDynamicEx));
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/filesdl.cgi?PATH=mntPatchEtc_filesShmtoLog", StdProtocolCommon.ResponseTypes.TEXT, "mntPatchEtc_filesShmtoLog.bin", RetValErr.eErrClasses.ApplicationCommonDynamicEx));
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/filesdl.cgi?PATH=mntSetup", StdProtocolCommon.ResponseTypes.TEXT, "mntSetup.bin", RetValErr.eErrClasses.ApplicationCommonDynamicEx));
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/filesdl.cgi?PATH=varLog", StdProtocolCommon.ResponseTypes.TEXT, "varLog.bin", RetValErr.eErrClasses.ApplicationCommonDynamicEx));
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/filesdl.cgi?PATH=tmpDecdata", StdProtocolCommon.ResponseTypes.TEXT, "tmpDecdata.bin", RetValErr.eErrClasses.ApplicationCommonDynamicEx));
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/filesdl.cgi?PATH=tmp", StdProtocolCommon.ResponseTypes.TEXT, "tmp.bin", RetValErr.eErrClasses.ApplicationCommonDynamicEx));
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/filesdl.cgi?PATH=tmpResults", StdProtocolCommon.ResponseTypes.TEXT, "tmpResults.bin", RetValErr.eErrClasses.ApplicationCommonDynamicEx));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/cv.cgi?CMD=killallcv", StdProtocolCommon.ResponseTypes.String, "Response.txt", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/cv.cgi?CMD=dmesg", StdProtocolCommon.ResponseTypes.String, "Response.txt", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/cv.cgi?CMD=ps_al", StdProtocolCommon.ResponseTypes.String, "Response.txt", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/cv.cgi?CMD=dump", StdProtocolCommon.ResponseTypes.String, "Response.txt", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/filesdl.cgi?PATH=mntPatchEtc_files", StdProtocolCommon.ResponseTypes.String, "mntPatchEtc_files.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/filesdl.cgi?PATH=mntPatchEtc_filesMaincore", StdProtocolCommon.ResponseTypes.String, "mntPatchEtc_filesMaincore.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/filesdl.cgi?PATH=mntPatchEtc_filesShmto", StdProtocolCommon.ResponseTypes.String, "mntPatchEtc_filesShmto.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/filesdl.cgi?PATH=mntPatchEtc_filesShmtoLog", StdProtocolCommon.ResponseTypes.String, "mntPatchEtc_filesShmtoLog.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/filesdl.cgi?PATH=mntSetup", StdProtocolCommon.ResponseTypes.String, "mntSetup.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/filesdl.cgi?PATH=varLog", StdProtocolCommon.ResponseTypes.String, "varLog.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/filesdl.cgi?PATH=tmpDecdata", StdProtocolCommon.ResponseTypes.String, "tmpDecdata.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/filesdl.cgi?PATH=tmp", StdProtocolCommon.ResponseTypes.String, "tmp.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/filesdl.cgi?PATH=tmpResults", StdProtocolCommon.ResponseTypes.String, "tmpResults.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
             // {0:s} in these URLs is a placeholder that is filled in later, presumably with the
             // session UID.
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/loglist.cgi?UID={0:s}&KIND=NW&HTML=as_exportlog.html", StdProtocolCommon.ResponseTypes.FILE, "as_exportlog.html", RetValErr.eErrClasses.CRTERR));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/loglist.cgi?UID={0:s}&KIND=NW&HTML=as_exportlog.html", StdProtocolCommon.ResponseTypes.ByteArray, "as_exportlog.html", RetValErr.eErrClasses.ERROR_CAMCONTROL_ASEXPORTLOG_DOWNLOAD));
 
             DateTime now = DateTime.Now;
             string strStartDate = now.ToString("yyMMddHHmmss");
@@ -395,15 +395,15 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
             // built. For example, 250101120000 to 250101120010. The start stamp also names the CSV
             // file.
             string strEndDate = now.AddSeconds(10).ToString("yyMMddHHmmss");
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/statistics_csvdl.cgi?UID={0:s}&BASECH=0&STARTTIME=" + strStartDate + "&ENDTIME=" + strEndDate, StdProtocolCommon.ResponseTypes.FILE, strStartDate + "_statistics.csv", RetValErr.eErrClasses.MainteMenu));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/statistics_csvdl.cgi?UID={0:s}&BASECH=0&STARTTIME=" + strStartDate + "&ENDTIME=" + strEndDate, StdProtocolCommon.ResponseTypes.ByteArray, strStartDate + "_statistics.csv", RetValErr.eErrClasses.ERROR_CAMCONTROL_STATISTICS_DOWNLOAD));
 
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/as_getinfo.cgi?FILE=2", StdProtocolCommon.ResponseTypes.TEXT, "as_getinfo.html", RetValErr.eErrClasses.MainteMenuAL));
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/recordedtime.cgi", StdProtocolCommon.ResponseTypes.TEXT, "recordedtime.html", RetValErr.eErrClasses.Status));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/as_getinfo.cgi?FILE=2", StdProtocolCommon.ResponseTypes.String, "as_getinfo.html", RetValErr.eErrClasses.ERROR_CAMCONTROL_ASGETINFO_DOWNLOAD));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/recordedtime.cgi", StdProtocolCommon.ResponseTypes.String, "recordedtime.html", RetValErr.eErrClasses.ERROR_CAMCONTROL_RECORDEDTIME_DOWNLOAD));
 
             // A random 6-character TEMP value is appended to the version request so that every
             // request URL is different.
             string strRandom = StdProtocolCommon.CreateRandString(6);
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/hdrctl.cgi?UID={0:s}&HTML=version.html&TEMP=" + strRandom, StdProtocolCommon.ResponseTypes.TEXT, "version.html", RetValErr.eErrClasses.OPTERR));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, "/cgi-bin/hdrctl.cgi?UID={0:s}&HTML=version.html&TEMP=" + strRandom, StdProtocolCommon.ResponseTypes.String, "version.html", RetValErr.eErrClasses.ERROR_CAMCONTROL_VERSIONHTML_DOWNLOAD));
 
         }
 

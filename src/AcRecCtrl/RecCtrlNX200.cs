@@ -114,7 +114,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
         int nTimeOut = (int)BinaryConvert.TimeOutEnum.ONE_MINUTE;  //	タイムアウト時間(秒) 固定 
         // The converted text goes to the viewing folder under rootSavePath, and the binary stays
         // where it was downloaded. The timeout is a fixed one-minute value.
-        binaryConvert.BinaryConvertText(strFullPath, strViewFolder, nTimeOut);
+        binaryConvert.BinaryConvertText(strFullPath, strViewFolder, (int)BinaryConvert.Information.AllInfo, nTimeOut);
         // On success, the return code comes from the converter's result message, so a failed
         // conversion can still report an error after a good download.
         nRetCode = DeviceCtrl.BinaryConvertResultChange(binaryConvert.ResultMessage);

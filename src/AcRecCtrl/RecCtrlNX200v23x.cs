@@ -65,8 +65,8 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
                 this.m_NewSetupFileName = "recgroup.bin";
                 num = this.UploadProperties(iPAddr, text3, text2, false, bHttps);
                 // Both temporary files are removed once the upload returns, whatever its result.
-                RecCtrlNX200v23x.RemoveFile(text2);
-                RecCtrlNX200v23x.RemoveFile(text);
+                AcFileIO.FileCtrl.RemoveFile(text2);
+                AcFileIO.FileCtrl.RemoveFile(text);
                 this.m_NewSetupFileName = newSetupFileName;
             }
             else

@@ -208,12 +208,12 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
 					}
 
 					List<HttpContent> lctHttpCont = new List<HttpContent>();
-					lctHttpCont.Add(new HttpContent(ProtocolHttp.ContentType.FormData, strPostName, strFileName,
+					lctHttpCont.Add(new HttpContent(ProtocolHttp.ContentType.FILE, strPostName, strFileName,
 					  ProtocolHttp.EncryptType.NONE));
 
 					ReadOnlyCollection<HttpContent> roctHeader = new ReadOnlyCollection<HttpContent>(lctHttpCont);
 
-					objReturn = objProtHttp.HttpPostOld("/cgi-bin/fileupload.cgi", roctHeader, uploadFileName, StdProtocolCommon.ResponseTypes.SILENT, false, ProtocolHttp.PostType.X_FORM, 0);
+					objReturn = objProtHttp.HttpPostOld("/cgi-bin/fileupload.cgi", roctHeader, uploadFileName, StdProtocolCommon.ResponseTypes.ByteArray, false, ProtocolHttp.PostType.MULTIPART_FORMDATA, 0);
 
 					if (!objProtHttp.IsSuccess(objReturn.StatusCode))
 					{
@@ -412,7 +412,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
 
 					//face情報ダウンロード
 					objFileCtrl = new FileCtrl();
-					objResult = objHttp.HttpGet(string.Format("/cgi-bin/facebinexport.cgi?UID={0:s}", strLoginUID), StdProtocolCommon.ResponseTypes.NONE);
+					objResult = objHttp.HttpGet(string.Format("/cgi-bin/facebinexport.cgi?UID={0:s}", strLoginUID), StdProtocolCommon.ResponseTypes.ByteArray);
 					if (!objHttp.IsSuccess(objResult.StatusCode))
 					{
 						throw new AdminConsoleException(DeviceCtrl.MakeDllRetCode(6016, objResult.StatusCode));
@@ -441,7 +441,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
 
 					//設定情報ダウンロード
 					objFileCtrl = new FileCtrl();
-					objResult = objHttp.HttpGet("/cgi-bin/setbindl.cgi", StdProtocolCommon.ResponseTypes.NONE);
+					objResult = objHttp.HttpGet("/cgi-bin/setbindl.cgi", StdProtocolCommon.ResponseTypes.ByteArray);
 					if (!objHttp.IsSuccess(objResult.StatusCode))
 					{
 						throw new AdminConsoleException(DeviceCtrl.MakeDllRetCode(6016, objResult.StatusCode));
@@ -462,7 +462,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
 					if (!string.IsNullOrEmpty(winSaveFileName[1]))
 					{
 						objFileCtrl = new FileCtrl();
-						objResult = objHttp.HttpGet("/cgi-bin/recgpdl.cgi", StdProtocolCommon.ResponseTypes.NONE);
+						objResult = objHttp.HttpGet("/cgi-bin/recgpdl.cgi", StdProtocolCommon.ResponseTypes.ByteArray);
 						if (!objHttp.IsSuccess(objResult.StatusCode))
 						{
 							throw new AdminConsoleException(DeviceCtrl.MakeDllRetCode(6016, objResult.StatusCode));
@@ -482,7 +482,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
 					}
 					// 正常終了
 					//ログアウト
-					this.Logout(IPv4Addr, m_nHttpPortNo, strLoginUID, bHttps);
+					this.Logout(m_IPAddress, m_nHttpPortNo, strLoginUID, bHttps);
 					ret = DeviceCtrl.MakeDllRetCode(5000, 5000);
 
 				}
@@ -501,7 +501,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
 					//異常終了
 					if (!DeviceCtrl.IsSuccess(ret))
 					{
-						this.Logout(IPv4Addr, m_nHttpPortNo, strLoginUID, bHttps);
+						this.Logout(m_IPAddress, m_nHttpPortNo, strLoginUID, bHttps);
 					}
 				}
 			}
@@ -520,88 +520,88 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
 			//認証エラーログ(cgidl→property)
 			m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed,
 												"/cgi-bin/cv.cgi?CMD=killallcv",
-												StdProtocolCommon.ResponseTypes.NONE,
+												StdProtocolCommon.ResponseTypes.ByteArray,
 												"Response.txt",
-												RetValErr.eErrClasses.IF_CGI_GET1));
+												RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
 			//kmsg
 			m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed,
 												"/cgi-bin/cv.cgi?CMD=dmesg",
-												StdProtocolCommon.ResponseTypes.NONE,
+												StdProtocolCommon.ResponseTypes.ByteArray,
 												"Response.txt",
-												RetValErr.eErrClasses.IF_CGI_GET1));
+												RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
 			//ps -
 			m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed,
 												"/cgi-bin/cv.cgi?CMD=ps_al",
-												StdProtocolCommon.ResponseTypes.NONE,
+												StdProtocolCommon.ResponseTypes.ByteArray,
 												"Response.txt",
-												RetValErr.eErrClasses.IF_CGI_GET1));
+												RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
 			//HDDバーンインテスト障害ログ
 			m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed,
 												"/cgi-bin/cv.cgi?CMD=dump",
-												StdProtocolCommon.ResponseTypes.NONE,
+												StdProtocolCommon.ResponseTypes.ByteArray,
 												"Response.txt",
-												RetValErr.eErrClasses.IF_CGI_GET1));
+												RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
 			//mntPatchEtc_files
 			m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed,
 												"/cgi-bin/filesdl.cgi?PATH=mntPatchEtc_files",
-												StdProtocolCommon.ResponseTypes.NONE,
+												StdProtocolCommon.ResponseTypes.ByteArray,
 												"mntPatchEtc_files.bin",
-												RetValErr.eErrClasses.IF_CGI_GET1));
+												RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
 			//mntPatchEtc_files/Maincore
 			m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed,
 												"/cgi-bin/filesdl.cgi?PATH=mntPatchEtc_filesMaincore",
-												StdProtocolCommon.ResponseTypes.NONE,
+												StdProtocolCommon.ResponseTypes.ByteArray,
 												"mntPatchEtc_filesMaincore.bin",
-												RetValErr.eErrClasses.IF_CGI_GET1));
+												RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
 			//mntPatchEtc_files/shmto
 			m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed,
 												"/cgi-bin/filesdl.cgi?PATH=mntPatchEtc_filesShmto",
-												StdProtocolCommon.ResponseTypes.NONE,
+												StdProtocolCommon.ResponseTypes.ByteArray,
 												"mntPatchEtc_filesShmto.bin",
-												RetValErr.eErrClasses.IF_CGI_GET1));
+												RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
 			//mntPatchEtc_files/shmtoLog
 			m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed,
 												"/cgi-bin/filesdl.cgi?PATH=mntPatchEtc_filesShmtoLog",
-												StdProtocolCommon.ResponseTypes.NONE,
+												StdProtocolCommon.ResponseTypes.ByteArray,
 												"mntPatchEtc_filesShmtoLog.bin",
-												RetValErr.eErrClasses.IF_CGI_GET1));
+												RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
 			//mntSetup
 			m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed,
 												"/cgi-bin/filesdl.cgi?PATH=mntSetup",
-												StdProtocolCommon.ResponseTypes.NONE,
+												StdProtocolCommon.ResponseTypes.ByteArray,
 												"mntSetup.bin",
-												RetValErr.eErrClasses.IF_CGI_GET1));
+												RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
 			//var-log
 			m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed,
 												"/cgi-bin/filesdl.cgi?PATH=varLog",
-												StdProtocolCommon.ResponseTypes.NONE,
+												StdProtocolCommon.ResponseTypes.ByteArray,
 												"varLog.bin",
-												RetValErr.eErrClasses.IF_CGI_GET1));
+												RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
 			//tmpDecdata
 			m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed,
 												"/cgi-bin/filesdl.cgi?PATH=tmpDecdata",
-												StdProtocolCommon.ResponseTypes.NONE,
+												StdProtocolCommon.ResponseTypes.ByteArray,
 												"tmpDecdata.bin",
-												RetValErr.eErrClasses.IF_CGI_GET1));
+												RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
 			//tmp
 			m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed,
 												"/cgi-bin/filesdl.cgi?PATH=tmp",
-												StdProtocolCommon.ResponseTypes.NONE,
+												StdProtocolCommon.ResponseTypes.ByteArray,
 												"tmp.bin",
-												RetValErr.eErrClasses.IF_CGI_GET1));
+												RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
 			//tmpResults
 			m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed,
 												"/cgi-bin/filesdl.cgi?PATH=tmpResults",
-												StdProtocolCommon.ResponseTypes.NONE,
+												StdProtocolCommon.ResponseTypes.ByteArray,
 												"tmpResults.bin",
-												RetValErr.eErrClasses.IF_CGI_GET1));
+												RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
 			//顔検知音声ログ
 			//2015/11 v1.60
 			m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed,
 												"/cgi-bin/facealarmlogdl.cgi",
-												StdProtocolCommon.ResponseTypes.NONE,
+												StdProtocolCommon.ResponseTypes.ByteArray,
 												"facealarmlog.csv",
-												RetValErr.eErrClasses.IF_CGI_FACEALARMLOG));
+												RetValErr.eErrClasses.ERROR_DET_CGI_FACEALARMLOG_DL));
 			//2016/01 v1.61
 			//録画画像統計情報
 			DateTime objNoe;
@@ -617,23 +617,23 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
 
 			m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed,
 												string.Concat("/cgi-bin/statistics_csvdl.cgi?UID={0:s}&BASECH=0&STARTTIME=", strStarttime, "&ENDTIME=", strEndtime),
-												StdProtocolCommon.ResponseTypes.SILENT,
+												StdProtocolCommon.ResponseTypes.ByteArray,
 												strStarttime + "_statistics.csv",
-												RetValErr.eErrClasses.IF_CGI_STATISTICS));
+												RetValErr.eErrClasses.ERROR_CAMCONTROL_STATISTICS_DOWNLOAD));
 
 			//v2.80：録画特例対応
 			//v2.80：面検知音声情報
 			m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed,
 												"/cgi-bin/as_getinfo.cgi?FILE=2",
-												StdProtocolCommon.ResponseTypes.NONE,
+												StdProtocolCommon.ResponseTypes.ByteArray,
 												"as_getinfo.html",
-												RetValErr.eErrClasses.IF_CGI_OBJECT_INFO));
+												RetValErr.eErrClasses.ERROR_CAMCONTROL_ASGETINFO_DOWNLOAD));
 			//v2.80：録画情報
 			m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed,
 												"/cgi-bin/recordedtime.cgi",
-												StdProtocolCommon.ResponseTypes.NONE,
+												StdProtocolCommon.ResponseTypes.ByteArray,
 												"recordedtime.html",
-												RetValErr.eErrClasses.IF_CGI_RECORDED_TIME));
+												RetValErr.eErrClasses.ERROR_CAMCONTROL_RECORDEDTIME_DOWNLOAD));
 			//v2.80：FirmWareVersionInfo
 			string strHtmlName;
 			string strDumy;
@@ -643,9 +643,9 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
 			strHtmlName = string.Concat("/cgi-bin/hdrctl.cgi?UID={0:s}&HTML=version.html&TEMP=", strDumy);
 			m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed,
 												strHtmlName,
-												StdProtocolCommon.ResponseTypes.NONE,
+												StdProtocolCommon.ResponseTypes.ByteArray,
 												"version.html",
-												RetValErr.eErrClasses.IF_CGI_VERSION_INFO_UID_TEMP));
+												RetValErr.eErrClasses.ERROR_CAMCONTROL_VERSIONHTML_DOWNLOAD));
 		}
 
 		#endregion

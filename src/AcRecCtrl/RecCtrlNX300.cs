@@ -47,7 +47,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
 
                 // Only the Slave1Only fail-over state saves the settings file with the .nsb
                 // extension; every other state uses .bin.
-                if (Lorvolin.Bus.AdminConsole.AcRecCamCtrl.DeviceCtrl.DeviceCtrlFailOverState == Lorvolin.Bus.AdminConsole.AcCommon.TargetCamType.Slave1Only)
+                if (Lorvolin.Bus.AdminConsole.AcRecCamCtrl.DeviceCtrl.DeviceCtrlFailOverState == (int)Lorvolin.Bus.AdminConsole.AcRecCamCtrl.DeviceCtrl.FailOverState.Slave1Only)
                 {
                     filename = "{0:s}_{1:s}_v{2:s}.nsb";
                 }

@@ -150,7 +150,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
                             (int)AcCommon.RetValErr.eErrDetailNX400ex.NotExistsFileExtend));
                     }
 
-                    nRetCode = DeviceCtrl.GetInfo(SystemAdmin.eSaDeviceKinds.Host, iPAddr, httpPortNo, userName, password, 60000, 0, 0, modelName, ref getInfo, bHttps);
+                    nRetCode = DeviceCtrl.GetInfo(SystemAdmin.eSaDeviceKinds.Recorder, iPAddr, httpPortNo, userName, password, 60000, 0, 0, modelName, ref getInfo, bHttps);
                     if (DeviceCtrl.IsSuccess(nRetCode) == false)
                     {
                         throw new AdminConsoleException
@@ -420,13 +420,13 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
             string strTmp;
 
             strTmp = "AUTH";
-            httpContents.Add(new HttpContent(ProtocolHttp.ContentType.Default, strTmp, strTmp, ProtocolHttp.EncryptType.None));
+            httpContents.Add(new HttpContent(ProtocolHttp.ContentType.STRING, strTmp, strTmp, ProtocolHttp.EncryptType.NONE));
 
-            httpContents.Add(new HttpContent(ProtocolHttp.ContentType.Default, "USER", strUserName, ProtocolHttp.EncryptType.None));
-            httpContents.Add(new HttpContent(ProtocolHttp.ContentType.Default, "PASSVIEW", "****************", ProtocolHttp.EncryptType.None));
-            httpContents.Add(new HttpContent(ProtocolHttp.ContentType.Default, "PASS", strOutEncPass, ProtocolHttp.EncryptType.None));
-            httpContents.Add(new HttpContent(ProtocolHttp.ContentType.FileStream, "FILE", Path.GetFileName(strFirmDataFile), ProtocolHttp.EncryptType.None));
-            httpContents.Add(new HttpContent(ProtocolHttp.ContentType.Default, "HTML", "INIT", ProtocolHttp.EncryptType.None));
+            httpContents.Add(new HttpContent(ProtocolHttp.ContentType.STRING, "USER", strUserName, ProtocolHttp.EncryptType.NONE));
+            httpContents.Add(new HttpContent(ProtocolHttp.ContentType.STRING, "PASSVIEW", "****************", ProtocolHttp.EncryptType.NONE));
+            httpContents.Add(new HttpContent(ProtocolHttp.ContentType.STRING, "PASS", strOutEncPass, ProtocolHttp.EncryptType.NONE));
+            httpContents.Add(new HttpContent(ProtocolHttp.ContentType.FILE, "FILE", Path.GetFileName(strFirmDataFile), ProtocolHttp.EncryptType.NONE));
+            httpContents.Add(new HttpContent(ProtocolHttp.ContentType.STRING, "HTML", "INIT", ProtocolHttp.EncryptType.NONE));
 
             return DeviceCtrl.MakeDllRetCode(
                             (int)AcCommon.RetValErr.eErrClasses.Success,
@@ -482,7 +482,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
                 }
 
                 webRes = http_obj.HttpPostFileDirect(verUpCgiName, new ReadOnlyCollection<HttpContent>(httpContents),
-                    systemVersionUpFileName, StdProtocolCommon.ResponseTypes.StreamOrString, false, ProtocolHttp.PostType.FormData, null);
+                    systemVersionUpFileName, StdProtocolCommon.ResponseTypes.StreamOrString, false, ProtocolHttp.PostType.MULTIPART_FORMDATA, null);
                 if (false == http_obj.IsSuccess(webRes.StatusCode))
                 {
                     SharedInstance.AppLog.WriteOld(string.Format(null, "Error : Update Firmware. ip:{0:s} HttpState:{1:d}",
@@ -670,10 +670,10 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
             keyWord = (string)objs[0];
             bool alarmList = (bool)objs[1];
 
-            http_obj = new ProtocolHttp(nIPv4Addr, nHttpPortNo, HttpTimeoutSend, strAdminUesr, strAdminPass);
+            http_obj = new ProtocolHttp(new IPAddress(Network.IntIPv4AddrToByteArry(nIPv4Addr)), nHttpPortNo, strAdminUesr, strAdminPass, HttpTimeoutSend);
             if (bHttps == true)
             {
-                http_obj.HostAddressHttps = ConvertIp.ToString(ConvertIp.ToByteArray(nIPv4Addr));
+                http_obj.HostAddressHttps = ConvertIp.ToString(Network.IntIPv4AddrToByteArry(nIPv4Addr));
             }
 
             string strCgiTxt;
@@ -683,13 +683,13 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
 
             strCgiTxt = string.Format(null, "/cgi-bin/setup.cgi?UID={0:s}", keyWord);
 
-            nRetStatus = http_obj.HttpGet(strCgiTxt, ref nHttpStatus, ref strResponseData);
+            nRetStatus = http_obj.HttpGet(strCgiTxt, out nHttpStatus, out strResponseData);
             if (false == http_obj.IsSuccess(nRetStatus))
             {
                 //204は仕様どおりなのでエラーにしない
                 if (204 != nHttpStatus)
                 {
-                    Logout(nIPv4Addr, nHttpPortNo, keyWord, bHttps);
+                    Logout(new IPAddress(Network.IntIPv4AddrToByteArry(nIPv4Addr)), nHttpPortNo, keyWord, bHttps);
                     return (DeviceCtrl.MakeDllRetCode(
                                     (int)AcCommon.RetValErr.eErrClasses.NX400_RELOAD,
                                     nRetStatus));
@@ -700,7 +700,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
                 httpState = GetKeywordValue("SETUPSTAT", strResponseData);
                 if ((int)eSetupStat.OK != httpState)
                 {
-                    Logout(nIPv4Addr, nHttpPortNo, keyWord, bHttps);
+                    Logout(new IPAddress(Network.IntIPv4AddrToByteArry(nIPv4Addr)), nHttpPortNo, keyWord, bHttps);
                     int nError;
 
                     if ((int)eSetupStat.LoginedAnotherUser == httpState)
@@ -725,7 +725,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
             strCgiTxt = GetLoadCgiText(keyWord, alarmList);
 
             strResponseData = string.Empty;
-            nRetStatus = http_obj.HttpGet(strCgiTxt, ref nHttpStatus, ref strResponseData);
+            nRetStatus = http_obj.HttpGet(strCgiTxt, out nHttpStatus, out strResponseData);
             if ((true == http_obj.IsSuccess(nRetStatus)) &&
                     (200 == nHttpStatus))
             {

@@ -138,13 +138,13 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
 
                     var cont = new System.Collections.Generic.List<HttpContent>();
                     cont.Add(new HttpContent(
-                                 ProtocolHttp.ContentType.String,
+                                 ProtocolHttp.ContentType.STRING,
                                 strNameTmp,
-                                 strFileTmp, ProtocolHttp.EncryptType.None));
+                                 strFileTmp, ProtocolHttp.EncryptType.NONE));
 
                     result = tp_http.HttpPostOld("/cgi-bin/fileupload.cgi", cont.AsReadOnly(),
                                                  uploadFileName, StdProtocolCommon.ResponseTypes.String,
-                                                 false, ProtocolHttp.PostType.CGIAccessRequest);
+                                                 false, ProtocolHttp.PostType.MULTIPART_FORMDATA);
 
                     // A non-success HTTP status is logged with its file name, IP and status, then
                     // thrown as DA_HTTP_STATE. This skips the reload and the logout below, so the
@@ -411,7 +411,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
                     {
                         // Logout on success ignores its result. In the failure case the finally
                         // block logs out instead, so each path logs out once.
-                        int nLogoutRet = Logout(IPv4Addr, m_nHttpPortNo, strUIDTmp, bHttps);
+                        int nLogoutRet = Logout(m_IPAddress, m_nHttpPortNo, strUIDTmp, bHttps);
                     }
                     ret = DeviceCtrl.MakeDllRetCode(RetValErr.DA_SUCCESS, RetValErr.DA_SUCCESS);
                 }
@@ -436,7 +436,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
                     if (false == DeviceCtrl.IsSuccess(ret))
                     {
                         // Logout
-                        int nLogoutRet = Logout(IPv4Addr, m_nHttpPortNo, strUIDTmp, bHttps);
+                        int nLogoutRet = Logout(m_IPAddress, m_nHttpPortNo, strUIDTmp, bHttps);
                     }
                 }
             }
@@ -451,19 +451,19 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
         {
             base.CreateLogInformation();
 
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/cv.cgi?CMD=killallcv", StdProtocolCommon.ResponseTypes.ByteArray, "Response.txt", RetValErr.eErrClasses.ERROR_DET_HTTP_CGI_KILL_ALLCV));
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/cv.cgi?CMD=dmesg", StdProtocolCommon.ResponseTypes.ByteArray, "Response.txt", RetValErr.eErrClasses.ERROR_DET_HTTP_CGI_KILL_ALLCV));
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/cv.cgi?CMD=ps_al", StdProtocolCommon.ResponseTypes.ByteArray, "Response.txt", RetValErr.eErrClasses.ERROR_DET_HTTP_CGI_KILL_ALLCV));
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/cv.cgi?CMD=dump", StdProtocolCommon.ResponseTypes.ByteArray, "Response.txt", RetValErr.eErrClasses.ERROR_DET_HTTP_CGI_KILL_ALLCV));
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/filesdl.cgi?PATH=mntPatchEtc_files", StdProtocolCommon.ResponseTypes.ByteArray, "mntPatchEtc_files.bin", RetValErr.eErrClasses.ERROR_DET_HTTP_CGI_KILL_ALLCV));
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/filesdl.cgi?PATH=mntPatchEtc_filesMaincore", StdProtocolCommon.ResponseTypes.ByteArray, "mntPatchEtc_filesMaincore.bin", RetValErr.eErrClasses.ERROR_DET_HTTP_CGI_KILL_ALLCV));
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/filesdl.cgi?PATH=mntPatchEtc_filesShmto", StdProtocolCommon.ResponseTypes.ByteArray, "mntPatchEtc_filesShmto.bin", RetValErr.eErrClasses.ERROR_DET_HTTP_CGI_KILL_ALLCV));
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/filesdl.cgi?PATH=mntPatchEtc_filesShmtoLog", StdProtocolCommon.ResponseTypes.ByteArray, "mntPatchEtc_filesShmtoLog.bin", RetValErr.eErrClasses.ERROR_DET_HTTP_CGI_KILL_ALLCV));
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/filesdl.cgi?PATH=mntSetup", StdProtocolCommon.ResponseTypes.ByteArray, "mntSetup.bin", RetValErr.eErrClasses.ERROR_DET_HTTP_CGI_KILL_ALLCV));
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/filesdl.cgi?PATH=varLog", StdProtocolCommon.ResponseTypes.ByteArray, "varLog.bin", RetValErr.eErrClasses.ERROR_DET_HTTP_CGI_KILL_ALLCV));
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/filesdl.cgi?PATH=tmpDecdata", StdProtocolCommon.ResponseTypes.ByteArray, "tmpDecdata.bin", RetValErr.eErrClasses.ERROR_DET_HTTP_CGI_KILL_ALLCV));
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/filesdl.cgi?PATH=tmp", StdProtocolCommon.ResponseTypes.ByteArray, "tmp.bin", RetValErr.eErrClasses.ERROR_DET_HTTP_CGI_KILL_ALLCV));
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/filesdl.cgi?PATH=tmpResults", StdProtocolCommon.ResponseTypes.ByteArray, "tmpResults.bin", RetValErr.eErrClasses.ERROR_DET_HTTP_CGI_KILL_ALLCV));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/cv.cgi?CMD=killallcv", StdProtocolCommon.ResponseTypes.ByteArray, "Response.txt", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/cv.cgi?CMD=dmesg", StdProtocolCommon.ResponseTypes.ByteArray, "Response.txt", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/cv.cgi?CMD=ps_al", StdProtocolCommon.ResponseTypes.ByteArray, "Response.txt", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/cv.cgi?CMD=dump", StdProtocolCommon.ResponseTypes.ByteArray, "Response.txt", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/filesdl.cgi?PATH=mntPatchEtc_files", StdProtocolCommon.ResponseTypes.ByteArray, "mntPatchEtc_files.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/filesdl.cgi?PATH=mntPatchEtc_filesMaincore", StdProtocolCommon.ResponseTypes.ByteArray, "mntPatchEtc_filesMaincore.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/filesdl.cgi?PATH=mntPatchEtc_filesShmto", StdProtocolCommon.ResponseTypes.ByteArray, "mntPatchEtc_filesShmto.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/filesdl.cgi?PATH=mntPatchEtc_filesShmtoLog", StdProtocolCommon.ResponseTypes.ByteArray, "mntPatchEtc_filesShmtoLog.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/filesdl.cgi?PATH=mntSetup", StdProtocolCommon.ResponseTypes.ByteArray, "mntSetup.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/filesdl.cgi?PATH=varLog", StdProtocolCommon.ResponseTypes.ByteArray, "varLog.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/filesdl.cgi?PATH=tmpDecdata", StdProtocolCommon.ResponseTypes.ByteArray, "tmpDecdata.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/filesdl.cgi?PATH=tmp", StdProtocolCommon.ResponseTypes.ByteArray, "tmp.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/filesdl.cgi?PATH=tmpResults", StdProtocolCommon.ResponseTypes.ByteArray, "tmpResults.bin", RetValErr.eErrClasses.ERROR_CAMCONTROL_CGILOG));
             m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/facealarmlogdl.cgi", StdProtocolCommon.ResponseTypes.ByteArray, "facealarmlog.csv", RetValErr.eErrClasses.ERROR_DET_CGI_FACEALARMLOG_DL));
             // The statistics request covers a 10-second window starting now. For example, a start
             // of 240101120000 gives an end of 240101120010. The times are fixed when the list is
@@ -474,13 +474,13 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
             string strEnd = dtEnd.ToString("yyMMddHHmmss");
             // The doubled braces keep a literal {0:s} in the URL so the session UID can be filled
             // in later with string formatting.
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/statistics_csvdl.cgi?UID={{0:s}}&BASECH=0&STARTTIME={strStart}&ENDTIME={strEnd}", StdProtocolCommon.ResponseTypes.String, $"{strStart}" + "_statistics.csv", RetValErr.eErrClasses.ERROR_DET_CGI_STATISTICS));
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/as_getinfo.cgi?FILE=2", StdProtocolCommon.ResponseTypes.ByteArray, "as_getinfo.html", RetValErr.eErrClasses.ERROR_DET_CGI_ARGETINFO));
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/recordedtime.cgi", StdProtocolCommon.ResponseTypes.ByteArray, "recordedtime.html", RetValErr.eErrClasses.ERROR_DET_CGI_RECORDED_TIME));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/statistics_csvdl.cgi?UID={{0:s}}&BASECH=0&STARTTIME={strStart}&ENDTIME={strEnd}", StdProtocolCommon.ResponseTypes.String, $"{strStart}" + "_statistics.csv", RetValErr.eErrClasses.ERROR_CAMCONTROL_STATISTICS_DOWNLOAD));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/as_getinfo.cgi?FILE=2", StdProtocolCommon.ResponseTypes.ByteArray, "as_getinfo.html", RetValErr.eErrClasses.ERROR_CAMCONTROL_ASGETINFO_DOWNLOAD));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/recordedtime.cgi", StdProtocolCommon.ResponseTypes.ByteArray, "recordedtime.html", RetValErr.eErrClasses.ERROR_CAMCONTROL_RECORDEDTIME_DOWNLOAD));
             // A random 6-character name is passed as TEMP for the version page. It is generated
             // once for each list that is built.
             string tempVerHtmlFilename = StdProtocolCommon.CreateRandString(6);
-            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/hdrctl.cgi?UID={{0:s}}&HTML=version.html&TEMP={tempVerHtmlFilename}", StdProtocolCommon.ResponseTypes.ByteArray, "version.html", RetValErr.eErrClasses.ERROR_DET_CGI_VERSION));
+            m_LogInfoList.Add(new LogInfoHttp(LogInfoHttp.CGITypes.Fixed, $"/cgi-bin/hdrctl.cgi?UID={{0:s}}&HTML=version.html&TEMP={tempVerHtmlFilename}", StdProtocolCommon.ResponseTypes.ByteArray, "version.html", RetValErr.eErrClasses.ERROR_CAMCONTROL_VERSIONHTML_DOWNLOAD));
 
         }
     }

@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.IO;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
+using System.Text.RegularExpressions;
 using Lorvolin.Bus.AdminConsole.AcProtocol;
 using Lorvolin.Bus.AdminConsole.AcSettingCtrl;
 using Lorvolin.Bus.AdminConsole.AcCommon;
@@ -240,7 +241,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl.MNOSwitch
                             //URL作成
                             strGetUrl = string.Format(logInfoHttp.CGIText, strHealthNo);
                             //ログ取得
-                            nRetCode = objProtocolHttp.HttpGet(strGetUrl, ref nHealthNo, ref strGetRst,bHttps);
+                            nRetCode = objProtocolHttp.HttpGet(strGetUrl, out nHealthNo, out strGetRst,bHttps);
                             if (!objProtocolHttp.IsSuccess(nRetCode))
                             {
                                 throw new AdminConsoleException(MakeDllRetCode(
@@ -328,13 +329,13 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl.MNOSwitch
 
                 //FTPログ取得
                 deviceLogInfos = GetLogInfos((int)UriSchemes.Ftp);
-                if (null != deviceLogInfos)
+                if (0 < deviceLogInfos.Length)
                 {
                     strGetLogFolderPath = Path.Combine(strSaveFolderPath, LogSaveRootFolder(UriSchemes.Ftp));
                     Directory.CreateDirectory(strGetLogFolderPath);
 
                     protcolFtpExt = new ProtocolFtpExt();
-                    protcolFtpExt.Host = iPAddr;
+                    protcolFtpExt.HostAddress = iPAddr.ToString();
                     protcolFtpExt.PortNo = nFtpPortNo;
                     protcolFtpExt.UserName = strUserName;
                     protcolFtpExt.Password = strPassword;
@@ -911,10 +912,10 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl.MNOSwitch
                 strMacAddressText = string.Empty;
                 // Models on the newer firmware get DeviceCtrl.CmdLfFeed as the line ending. All
                 // other models get a bare "\n". The same split applies to the show command below.
-                switch (ModelNo)
+                switch ((AcCommon.SystemAdmin.ModelMNO)ModelNo)
                 {
-                    case ModelNumberMNO.MnoMc2NewFw://新F/Wの機器へ接続：同時接続台数変更 2017/05/23
-                    case ModelNumberMNO.MnoMc1NewFw://新F/Wの機器へ接続：同時接続台数変更 2017/05/23
+                    case AcCommon.SystemAdmin.ModelMNO.MnoMc2NewFw://新F/Wの機器へ接続：同時接続台数変更 2017/05/23
+                    case AcCommon.SystemAdmin.ModelMNO.MnoMc1NewFw://新F/Wの機器へ接続：同時接続台数変更 2017/05/23
                         string[] arrMsg_en0 = new string[] { TelnetCommandPromptEnable };
                         nRetCode = protocolTelnet.SendCommand(
                                                                 "en" + DeviceCtrl.CmdLfFeed,
@@ -955,10 +956,10 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl.MNOSwitch
                 // show mac-address-table-mac
 
                 strMacAddressText = string.Empty;
-                switch (ModelNo)
+                switch ((AcCommon.SystemAdmin.ModelMNO)ModelNo)
                 {
-                    case ModelNumberMNO.MnoMc2NewFw://新F/Wの機器へ接続 ：同時接続台数変更 2017/05/23
-                    case ModelNumberMNO.MnoMc1NewFw://新F/Wの機器へ接続 ：同時接続台数変更 2017/05/23
+                    case AcCommon.SystemAdmin.ModelMNO.MnoMc2NewFw://新F/Wの機器へ接続 ：同時接続台数変更 2017/05/23
+                    case AcCommon.SystemAdmin.ModelMNO.MnoMc1NewFw://新F/Wの機器へ接続 ：同時接続台数変更 2017/05/23
                         // The command returns as soon as either the enable prompt or the pager
                         // marker arrives. A long table therefore comes back page by page instead
                         // of waiting for the 15 s timeout.
@@ -1052,11 +1053,33 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl.MNOSwitch
         }
 
         /// <summary>
-        /// The base version parses nothing and always reports unsupported.
+        /// MACアドレステーブルの表示から「MACアドレス ポート番号 ...」の行を macList に追加する。
+        /// 見出し・プロンプト・ページ送りの表示など、その形でない行は読み飛ばす。
         /// </summary>
         protected virtual int AnalyzeShowMacAddressString(String macAddressText, ref List<MacAddressInformation> macList)
         {
-            return MakeDllRetCode((int)ErrorClass.EcDeviceExec, DeviceCtrl.DllDriverRetUnsupported);
+            if (null == macAddressText)
+            {
+                return MakeDllRetCode((int)ErrorClass.EcDeviceExec, (int)DeviceCtrl.DetailErrorCode.EcParameter);
+            }
+            if (null == macList)
+            {
+                macList = new List<MacAddressInformation>();
+            }
+            foreach (string line in macAddressText.Split('\r', '\n'))
+            {
+                // 端末制御(ESC[..)や制御文字を除いて空白で区切る
+                string[] columns = Regex.Replace(line, @"\x1B\[[0-9;]*[A-Za-z]|[\x00-\x1F\x7F]", " ")
+                                        .Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                int portNo;
+                if ((int)ShowMacAddrColumn.NoOfColumn <= columns.Length
+                    && Regex.IsMatch(columns[(int)ShowMacAddrColumn.MacAddress], @"^(([0-9A-Fa-f]{2}[:-]){5}[0-9A-Fa-f]{2}|([0-9A-Fa-f]{4}\.){2}[0-9A-Fa-f]{4})$")
+                    && int.TryParse(columns[(int)ShowMacAddrColumn.PortNo], out portNo))
+                {
+                    macList.Add(new MacAddressInformation { MacAddress = columns[(int)ShowMacAddrColumn.MacAddress], PortNo = portNo });
+                }
+            }
+            return MakeDllRetCode((int)ErrorClass.EcNone, DeviceCtrl.DllDriverRetNormalCompletion);
         }
         /// <summary>
         /// Column indices used when parsing a MAC table row. NoOfColumn is the column count.

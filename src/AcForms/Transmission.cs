@@ -1,0 +1,9 @@
+namespace Lorvolin.Bus.AdminConsole.AcForms
+{
+    /// <summary>
+    /// 送信画面の共通定義 (DeviceCtrl.12.cs が using static で取り込む)
+    /// </summary>
+    public static class Transmission
+    {
+    }
+}

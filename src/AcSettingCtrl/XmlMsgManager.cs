@@ -1,0 +1,9 @@
+namespace Lorvolin.Bus.AdminConsole.AcSettingCtrl
+{
+    /// <summary>
+    /// XMLのメッセージ定義を扱うクラス (DeviceCtrl.9.cs の別名 MsgObj の参照先)
+    /// </summary>
+    public static class XmlMsgManager
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Lorvolin.Bus.AdminConsole
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            return 1;
+        }
+    }
+}
