@@ -1,0 +1,9 @@
+using System;
+
+namespace Lorvolin.Bus.AdminConsole
+{
+    public static partial class Program
+    {
+        private static bool JobMno() { s_out.WriteLine("TODO"); return false; }
+    }
+}
