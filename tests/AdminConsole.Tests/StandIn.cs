@@ -24,25 +24,14 @@ namespace Lorvolin.Bus.AdminConsole.Tests
         {
             Work = Path.Combine(Path.GetTempPath(), "ac-test-" + Guid.NewGuid().ToString("N"));
             Folder = Path.Combine(Work, "device");
-            CopyFolder(Path.Combine(Root, "stubs", "devices", deviceName), Folder);
+            CopyFolder(Path.Combine(Devices, deviceName), Folder);
             Device = new DeviceStandIn(Folder) { UserName = User, Password = Password };
             configure?.Invoke(Device);
             Device.Start();
         }
 
-        /// <summary>The repository root (the folder holding stubs/devices).</summary>
-        public static string Root
-        {
-            get
-            {
-                string dir = AppDomain.CurrentDomain.BaseDirectory;
-                while (!Directory.Exists(Path.Combine(dir, "stubs", "devices")))
-                {
-                    dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
-                }
-                return dir;
-            }
-        }
+        /// <summary>The device folders, copied beside the tests from stubs/devices.</summary>
+        public static string Devices => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "devices");
 
         /// <summary>Output folder of a run.</summary>
         public string Out => Path.Combine(Work, "out");
