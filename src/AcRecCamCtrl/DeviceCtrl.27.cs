@@ -100,6 +100,8 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             CAMTITLE = 0,
             /// <summary>H.264/MPEG マルチキャスト配信設定</summary>
             H264ST = 1,
+            /// <summary>レコーダの最小設定(nsb)の書き込み: true なら設定再読込で再起動しない</summary>
+            MINIMUM_SETTING_CD = 2,
         }
         #endregion
 

@@ -1,6 +1,6 @@
 /*
- * Recorder and MNO-switch members of DeviceCtrl: the fail-over state values, the UploadCam index of
- * the recorder minimum-setting flag, the result-code vocabularies of the recorder and switch
+ * Recorder and MNO-switch members of DeviceCtrl: the fail-over state values,
+ * the result-code vocabularies of the recorder and switch
  * controllers, the mapping of a BinaryConvert result to a result code, and the public start of the
  * per-device fail-over state read (ThreadFailOverState).
  */
@@ -21,15 +21,6 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             NotActive = 0,
             /// <summary>待機系1台のみで稼働中</summary>
             Slave1Only = 1,
-        }
-
-        /// <summary>
-        /// UploadCam のレコーダ用添字
-        /// </summary>
-        public enum UPLOAD_CAM
-        {
-            /// <summary>最小設定(nsb)の書き込み: true なら設定再読込で再起動しない</summary>
-            MINIMUM_SETTING_CD = 2,
         }
 
         /// <summary>

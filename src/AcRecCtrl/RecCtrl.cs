@@ -546,7 +546,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
                 ftp = ConnectFtp(ipAddr, uid, http, bHttps);
                 FtpTransfer(ftp.UploadFile(uploadFileName, m_NewSetupFileName));
                 ftp.Disconnect();
-                WebResult res = http.HttpGet(GetLoadCgiText(uid, UploadCam != null && UploadCam[(int)UPLOAD_CAM.MINIMUM_SETTING_CD]));
+                WebResult res = http.HttpGet(GetLoadCgiText(uid, UploadCam != null && UploadCam[(int)UploadCamParam.MINIMUM_SETTING_CD]));
                 ret = IsSuccess(res.StatusCode) ? MakeDllRetCode(RetValErr.DA_SUCCESS, RetValErr.DA_SUCCESS)
                                                 : MakeDllRetCode((int)RetValErr.eErrClasses.NX400_LOAD, GetDllErrDetail(res.StatusCode));
             }

@@ -164,7 +164,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
                         object[] rgParamsReload = new object[2];
                         rgParamsReload[0] = strUIDTmp;
 
-                        if (true == DeviceCtrl.UploadCam[(int)DeviceCtrl.UPLOAD_CAM.MINIMUM_SETTING_CD])
+                        if (true == DeviceCtrl.UploadCam[(int)DeviceCtrl.UploadCamParam.MINIMUM_SETTING_CD])
                         {
                             rgParamsReload[1] = true;
                         }
@@ -205,7 +205,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
                             SharedInstance.AppLog.WriteOld($"Err: Reload request for setup file. IP:{ConvertIp.ToString(iPAddr.GetAddressBytes()):s} ret:={ret:d}");
                             return ret;
                         }
-                        else if (DeviceCtrl.UploadCam[(int)DeviceCtrl.UPLOAD_CAM.MINIMUM_SETTING_CD] == true)
+                        else if (DeviceCtrl.UploadCam[(int)DeviceCtrl.UploadCamParam.MINIMUM_SETTING_CD] == true)
                         {
                             if (DeviceCtrl.IsSuccess(nLogoutRet) == false)
                             {

@@ -107,7 +107,7 @@ namespace Lorvolin.Bus.AdminConsole
         private static void Usage()
         {
             s_out.WriteLine("usage: AdminConsole.exe <command> --ip ADDR [--http-port N] [--ftp-port N] [--telnet-port N] [--https-port N]");
-            s_out.WriteLine("                        [--user U] [--password W] [--https] [--no-ping] [--out DIR] [options]");
+            s_out.WriteLine("                        [--user U] [--password W] [--https] [--no-ping] [--timeout MS] [--out DIR] [options]");
             s_out.WriteLine("commands:");
             foreach (KeyValuePair<string, KeyValuePair<Func<bool>, string>> cmd in s_commands)
             {
@@ -146,6 +146,10 @@ namespace Lorvolin.Bus.AdminConsole
             SharedInstance.AppLog = new AppLogCtrl(Path.Combine(SharedInstance.AppDataPath, "AdminConsole.log"));
             SharedInstance.EnableLog = true;
             SharedInstance.DefaultPortNoTelnet = OptInt("telnet-port", 23);
+            // 設定アップロード時の除外チェック (UploadCamParam の添字): コンソールの既定どおり除外なし
+            DeviceCtrl.UploadCam = new bool[Enum.GetValues(typeof(DeviceCtrl.UploadCamParam)).Length];
+            DeviceCtrl.HttpSendTimeout = OptInt("timeout", 0);
+            DeviceCtrl.HttpRecvTimeout = OptInt("timeout", 0);
             DeviceCtrl.CreateStaticVariables();
         }
 
@@ -199,6 +203,29 @@ namespace Lorvolin.Bus.AdminConsole
             dev.ModelName = Opt("model", dev.ModelName);
             dev.Version = Opt("version", string.Empty);
             return dev;
+        }
+
+        /// <summary>
+        /// 機器から情報を取得し、コンソールの機器一覧と同じく種別・機種番号・機種名・版数・MAC・シリアルを機器に入れる
+        /// </summary>
+        /// <returns>GetInfo の結果</returns>
+        private static int Identify(TargetDeviceInfo dev, out DeviceCtrl.StGetInfo info)
+        {
+            info = null;
+            int result = DeviceCtrl.GetInfo(dev, ref info);
+            if (DeviceCtrl.IsSuccess(result))
+            {
+                int devType = -1, modelNo = -1;
+                DeviceInfoBasic.ChangeModelNo(info.name, info.altname, ref devType, ref modelNo);
+                dev.DevType = devType;
+                dev.ModelNo = modelNo;
+                dev.ModelName = info.name;
+                dev.AltName = info.altname;
+                dev.Version = info.ver;
+                dev.MacAddr = ConvertMAC.ToByteArry(info.mac);
+                dev.SerialNo = info.serialNo;
+            }
+            return result;
         }
 
         /// <summary>
