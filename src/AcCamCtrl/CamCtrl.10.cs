@@ -136,6 +136,22 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
         }
 
         /// <summary>
+        /// カメラの設定データ (/cgi-bin/setdata の応答) を読み、camera.Setdata に入れる。
+        /// 接続には m_nHttpPortNo と管理者情報 (m_strAdminUserName / m_strAdminPassword) を使う
+        /// </summary>
+        /// <returns>戻り値(エラーコード上位2バイト、エラーコード下位2バイト)</returns>
+        public override int RefreshSetdata(IPAddress ipAddr, DevSettingData camera, bool bHttps)
+        {
+            byte[] setdata = null;
+            int ret = GetSetdata(ipAddr, ref setdata, bHttps);
+            if (IsSuccess(ret))
+            {
+                camera.Setdata = Encoding.UTF8.GetString(setdata);
+            }
+            return ret;
+        }
+
+        /// <summary>
         /// カメラの撮像モード (getdata IMAGE_CAPTURE_MODE が "FDH" / "5M" / "4K") を返す
         /// </summary>
         /// <returns>SystemAdmin.eCameraResolutionKinds。取得できなければその既定値</returns>

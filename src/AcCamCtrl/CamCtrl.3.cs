@@ -648,11 +648,11 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 									string jpgFileNm = string.Format($"{tempRecogTimeFileDat}_Area{Area.ToString()}_{tempFourNumber}.jpeg");
 
 									// 認識結果画像 保存ディレクトリ
-									string jpgFileDir = savePath + "\\" + "JpegFiles";
+									string jpgFileDir = Path.Combine(savePath, "JpegFiles");
 									if (!Directory.Exists(jpgFileDir)) Directory.CreateDirectory(jpgFileDir);
 
 									// 認識結果画像 保存先フルパス
-									string fullJpgFilePath = jpgFileDir + "\\" + jpgFileNm;
+									string fullJpgFilePath = Path.Combine(jpgFileDir, jpgFileNm);
 
 									// 保存ディレクトリ外を指すファイル名は保存しない
 									if (IsPathInsideDir(jpgFileDir, fullJpgFilePath))

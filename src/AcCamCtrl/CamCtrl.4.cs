@@ -423,7 +423,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
             StreamReader sr = null;
             bool retValue = false;
 
-            string tempStr = string.Format(@"{0}\Result.csv", LoadPath);
+            string tempStr = Path.Combine(LoadPath, "Result.csv");
 
             try
             {
@@ -711,13 +711,13 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
             bool retValue = false;
             Exception ex_1 = null;
             ArgumentOutOfRangeException ex = null;
-            string missFilePath = savePath + @"\MissingDataInfo.csv";
-            string resultFilePath= savePath + @"\Result.csv";
+            string missFilePath = Path.Combine(savePath, "MissingDataInfo.csv");
+            string resultFilePath= Path.Combine(savePath, "Result.csv");
             FileStream fs2 = null;
             StreamWriter sw2 = null;
             FileStream fs3 = null;
             StreamWriter sw3 = null;
-            string outXmlFilePath = savePath + @"\info.xml";              // NC用XMLファイル  
+            string outXmlFilePath = Path.Combine(savePath, "info.xml");              // NC用XMLファイル  
 
             try
             {

@@ -76,7 +76,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 int _iFileInfoOffset = 0;
                 int _iPCSWriteSizeOffset = 0;
                 int _iPCSWriteSizeInfoLenByte = 0;
-                string _filename = $"{strWinSavePath}\\{strWinSaveFileName}.dat";
+                string _filename = Path.Combine(strWinSavePath, strWinSaveFileName + ".dat");
                 string tmpFileInfo = null;
                 // The companion .dat file, if present, is read whole and copied verbatim right
                 // after the header. Its length goes into the header. If it is absent, its length
@@ -153,7 +153,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 if (Directory.Exists(strWinSavePath))
                 {
                     //■PCSファイル生成
-                    tmpFileInfo = $"{strWinSavePath}\\{strWinSaveFileName}.pcs";
+                    tmpFileInfo = Path.Combine(strWinSavePath, strWinSaveFileName + ".pcs");
                     // FileMode.Create truncates any existing .pcs file of the same name. A failed
                     // run can therefore leave a partial or empty file behind.
                     fswriter = new FileStream(tmpFileInfo, FileMode.Create, FileAccess.Write);
@@ -444,7 +444,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 int _iFileInfoOffset = 0;
                 int _iPCSWriteSizeOffset = 0;
                 int _iPCSWriteSizeInfoLenByte = 0;
-                string _filename = $"{strWinSavePath}\\{strWinSaveFileName}.dat";
+                string _filename = Path.Combine(strWinSavePath, strWinSaveFileName + ".dat");
                 string tmpFileInfo = null;
                 if (File.Exists(_filename))
                 {
@@ -508,7 +508,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 if (Directory.Exists(strWinSavePath))
                 {
                     //■PCSファイル生成
-                    tmpFileInfo = $"{strWinSavePath}\\{strWinSaveFileName}.pcs";
+                    tmpFileInfo = Path.Combine(strWinSavePath, strWinSaveFileName + ".pcs");
                     // As in version 1, an existing .pcs file is truncated.
                     fswriter = new FileStream(tmpFileInfo, FileMode.Create, FileAccess.Write);
 
@@ -804,7 +804,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 int _iPCSWriteSizeOffset = 0;
                 int _iPCSWriteSizeInfoLenByte = 0;
                 int _iPCSWriteSizeInfoLenByteWork = 0;
-                string _filename = $"{strWinSavePath}\\{strWinSaveFileName}.dat";
+                string _filename = Path.Combine(strWinSavePath, strWinSaveFileName + ".dat");
                 if (File.Exists(_filename))
                 {
                     // ファイルを読み込む
@@ -887,7 +887,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 if (Directory.Exists(strWinSavePath))
                 {
                     //■PCSファイル生成
-                    _strPCSPath = $"{strWinSavePath}\\{strWinSaveFileName}.pcs";
+                    _strPCSPath = Path.Combine(strWinSavePath, strWinSaveFileName + ".pcs");
                     // As in the single-record variants, an existing .pcs file is truncated.
                     fswriter = new FileStream(_strPCSPath, FileMode.Create, FileAccess.Write);
 

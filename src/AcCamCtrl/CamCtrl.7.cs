@@ -217,7 +217,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 			return MakeDllRetCode(5000, 5000);
 		}
 
-		protected int SDCardChangeCamera(IPAddress ipAddr, string strWinSavePath, string strWinSaveFileName, [MarshalAs(UnmanagedType.U1)] bool bHttps)
+		public int SDCardChangeCamera(IPAddress ipAddr, string strWinSavePath, string strWinSaveFileName, [MarshalAs(UnmanagedType.U1)] bool bHttps)
 		{
 			int result = default;
 			string modelName = null;
@@ -247,7 +247,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 						modelName = "SW458M";
 					}
 				}
-				string settingsDir = Path.Combine(strWinSavePath, "SD\\SETTINGS");
+				string settingsDir = Path.Combine(strWinSavePath, "SD", "SETTINGS");
 				if (!Directory.Exists(settingsDir))
 				{
 					Directory.CreateDirectory(settingsDir);

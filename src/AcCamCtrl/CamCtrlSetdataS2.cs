@@ -884,7 +884,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
     /// <param name="strWinSaveFileName"></param>
     /// <param name="bHttps"></param>
     /// <returns></returns>
-    protected virtual int SDCardChangeCameraS2(IPAddress ipAddr, String strWinSavePath, String strWinSaveFileName, [MarshalAs(UnmanagedType.U1)] Boolean bHttps)
+    public virtual int SDCardChangeCameraS2(IPAddress ipAddr, String strWinSavePath, String strWinSaveFileName, [MarshalAs(UnmanagedType.U1)] Boolean bHttps)
     {
         int ret = default(int);
         Boolean bFlg = true;
@@ -907,7 +907,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
         // ------------------------------------------------------------
 
 
-        strSDCardPath = Path.Combine(strWinSavePath, @"SD\SETTINGS");
+        strSDCardPath = Path.Combine(strWinSavePath, "SD", "SETTINGS");
         if (!Directory.Exists(strSDCardPath))
         {
             Directory.CreateDirectory(strSDCardPath);

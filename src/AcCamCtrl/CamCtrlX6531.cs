@@ -198,7 +198,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
         /// <param name="strWinSaveFileName">グループ名 + カメラ名</param>
         /// <param name="bHttps">https使用フラグ</param>
         /// <returns>エラーコード</returns>
-        protected override int SDCardChangeCameraS2(IPAddress ipAddr, string strWinSavePath, string strWinSaveFileName, bool bHttps)
+        public override int SDCardChangeCameraS2(IPAddress ipAddr, string strWinSavePath, string strWinSaveFileName, bool bHttps)
         {
             // True constant for the bool comparisons below; it is not an error code.
             const bool RET_OK = true;
@@ -210,7 +210,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 
             // The SD\SETTINGS subfolder is created outside the try block, so a failure to create
             // it escapes this method as an exception.
-            string strSdAdmSettingsFolderPath = Path.Combine(strWinSavePath, "SD\\SETTINGS");
+            string strSdAdmSettingsFolderPath = Path.Combine(strWinSavePath, "SD", "SETTINGS");
             if (Directory.Exists(strSdAdmSettingsFolderPath) == false)
             {
                 Directory.CreateDirectory(strSdAdmSettingsFolderPath);

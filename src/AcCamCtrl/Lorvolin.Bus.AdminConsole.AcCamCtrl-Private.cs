@@ -89,7 +89,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 #region datファイル情報取得
 
                 // 呼出し元から渡されたファイルパスを作成する。 [get parameter print]
-                filePath = string.Format(strWinSavePath + "\\" + strWinSaveFileName + ".dat");
+                filePath = Path.Combine(strWinSavePath, strWinSaveFileName + ".dat");
 
                 // datファイルが存在する場合 [if dat file exist]
                 if (System.IO.File.Exists(filePath) == true)
@@ -195,7 +195,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 {
                     // FileMode.Create overwrites an existing .pcs of the same name. If the folder
                     // is missing, nothing is written and rtn keeps its default.
-                    tmpPcs = string.Format(strWinSavePath + "\\" + strWinSaveFileName + ".pcs");
+                    tmpPcs = Path.Combine(strWinSavePath, strWinSaveFileName + ".pcs");
                     FileStream fs = new FileStream(tmpPcs, FileMode.Create, FileAccess.Write);
                     #region PCSファイルヘッダー生成
 
@@ -487,7 +487,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 #region datファイル情報取得
 
                 // 呼出し元から渡されたファイルパスを作成する。 [get parameter print]
-                filePath = string.Format(strWinSavePath + "\\" + strWinSaveFileName + ".dat");
+                filePath = Path.Combine(strWinSavePath, strWinSaveFileName + ".dat");
 
                 // datファイルが存在する場合 [if dat file exist]
                 if (System.IO.File.Exists(filePath) == true)
@@ -577,7 +577,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 // 保存先フォルダが存在する場合 [If the save folder exists]
                 if (Directory.Exists(strWinSavePath))
                 {
-                    tmpPcs = string.Format(strWinSavePath + "\\" + strWinSaveFileName + ".pcs");
+                    tmpPcs = Path.Combine(strWinSavePath, strWinSaveFileName + ".pcs");
                     // Overwrites any existing .pcs. Nothing is written if the folder is missing.
                     FileStream fs = new FileStream(tmpPcs, FileMode.Create, FileAccess.Write);
                     #region PCSファイルヘッダー生成

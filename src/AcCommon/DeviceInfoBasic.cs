@@ -34,6 +34,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCommon
             new KeyValuePair<string, int>("X8570", 251),
             new KeyValuePair<string, int>("X6533L", (int)SystemAdmin.ModelCamera.MODEL_CAMERA_WV_X6533LN),
             new KeyValuePair<string, int>("X1551L", 288),
+            new KeyValuePair<string, int>("S8544", 361),
             new KeyValuePair<string, int>("TW310", 310),
             new KeyValuePair<string, int>("GXE500", (int)SystemAdmin.ModelCamera.GXE500),
         };

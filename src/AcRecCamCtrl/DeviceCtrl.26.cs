@@ -38,7 +38,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 
         /// <summary>
         /// getinfo の応答(1行に「キー=値」)を解析する。
-        /// name, ver, mac, serial, altname, exp1..exp9 を読み、suffix には機種名の接尾辞を入れる。
+        /// name, ver, mac, serial, altname, exp1..exp9, cgiLogDownload (1: 設定・ログを CGI で取得する機器) を読み、suffix には機種名の接尾辞を入れる。
         /// </summary>
         /// <param name="getInfoHttpResponseText">応答</param>
         /// <param name="modelSuffix">登録済み機種名の数字より後ろ</param>
@@ -58,6 +58,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             getInfo.serialNo = GetInfoValue(values, "serial");
             getInfo.altname = GetInfoValue(values, "altname") ?? string.Empty;
             getInfo.suffix = modelSuffix ?? string.Empty;
+            getInfo.cgiLogDownload = "1" == GetInfoValue(values, "cgiLogDownload");
             string[] exp = GetInfoExp(values);
             getInfo.exp1 = exp[0]; getInfo.exp2 = exp[1]; getInfo.exp3 = exp[2];
             getInfo.exp4 = exp[3]; getInfo.exp5 = exp[4]; getInfo.exp6 = exp[5];
@@ -84,6 +85,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             getInfo.serialNo = GetInfoValue(values, "serial");
             getInfo.altname = GetInfoValue(values, "altname") ?? string.Empty;
             getInfo.suffix = modelSuffix ?? string.Empty;
+            getInfo.cgiLogDownload = "1" == GetInfoValue(values, "cgiLogDownload");
             string[] exp = GetInfoExp(values);
             getInfo.exp1 = exp[0]; getInfo.exp2 = exp[1]; getInfo.exp3 = exp[2];
             getInfo.exp4 = exp[3]; getInfo.exp5 = exp[4]; getInfo.exp6 = exp[5];

@@ -203,6 +203,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
         /// <summary>
         /// 設定シートの送信テーブル(CgiSendTable)をカメラへ送信する。
         /// CgiCreate の指定があれば、送信前に設定値から送信テーブルを作成する。
+        /// 送信後、camera.SaveFilePath の指定があれば設定データを読み戻し(RefreshSetdata)、そのファイルに保存する。
         /// 送信後は機器情報を取り直して getInfo に返す(取れなければ元のまま)。
         /// </summary>
         /// <param name="camera">送信する設定(ログインは eProp_UserId / eProp_Password)</param>
@@ -234,6 +235,18 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 {
                     camera.SetItemValue(DevSettingData.DeviceProperty.ApplySettingResult, DevSettingData.eState.error);
                     throw new AdminConsoleException(MakeDllRetCode(25001, GetDllErrDetail(ret)));
+                }
+                if (!string.IsNullOrEmpty(camera.SaveFilePath))
+                {
+                    m_strAdminUserName = (string)user;
+                    m_strAdminPassword = (string)pass;
+                    m_nHttpPortNo = httpPortNo;
+                    ret = RefreshSetdata(ipAddr, camera, bHttps);
+                    if (!IsSuccess(ret))
+                    {
+                        throw new AdminConsoleException(ret);
+                    }
+                    File.WriteAllText(camera.SaveFilePath, camera.Setdata ?? string.Empty);
                 }
                 StGetInfo info = null;
                 if (IsSuccess(GetInfo(ipAddr, httpPortNo, (string)user, (string)pass, string.Empty, ref info, bHttps)))

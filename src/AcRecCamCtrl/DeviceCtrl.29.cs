@@ -52,7 +52,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
         /// <summary>
         /// 拡張アプリ情報を取得し、設定データに反映する。
         /// MprId にカメラID、ModelNo に機種番号、ExtensionAppInfo (2ch目以降は DevicePropertyCh.ExtensionInfo) に
-        /// インストール済みアプリ (機能IDで既存の要素を更新し、無ければ追加) と解除キーの登録状態を入れる
+        /// インストール済みアプリ (機能IDで既存の要素を更新し、無ければ追加)・その設定 (MakeUserAppInfo) と解除キーの登録状態を入れる
         /// </summary>
         /// <param name="devInfo">対象機器</param>
         /// <param name="devSetting">設定データ</param>
@@ -123,6 +123,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 int remain;
                 info.RemainTraialTime = int.TryParse(app.AppInfo.RemainTrialTime, out remain) ? remain : 0;
                 info.EnableDownload = !string.IsNullOrEmpty(info.InstallId);
+                MakeUserAppInfo(devInfo, ref info, ch);
             }
 
             // 解除キーの登録状態: カメラが自分の機能IDで持っていれば登録済(1)

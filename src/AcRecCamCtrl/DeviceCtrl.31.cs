@@ -14,7 +14,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
         /// <remarks>
         /// 機種番号は各クラスの ModelNo (持たないクラスは SystemAdmin の機種番号)、
         /// バージョンキーはクラス名の版数 (v10x → "1.0*", v42 → "4.2*", 版数なし → "*.*") に従う。
-        /// 同じ機種では版数付きのキーを先に登録する (FindCtrlClass はメジャー "*" のキーで探索を終えるため)。
+        /// 数字の版数は古い順に登録する (版数なしの CreateInstance は後に登録した新しい版を選ぶため)。
         /// </remarks>
         protected static void RegisterDeviceCtrlClasses()
         {
@@ -37,8 +37,8 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             AddDeviceCtrlClassTable(cam, 244, typeof(CamCtrlS4150), "*.*");
             AddDeviceCtrlClassTable(cam, 202, typeof(CamCtrlSP104Wv42), "4.2*");
             AddDeviceCtrlClassTable(cam, 106, typeof(CamCtrlSW175v42), "4.2*");
-            AddDeviceCtrlClassTable(cam, 55, typeof(CamCtrlSC384v42), "4.2*");
             AddDeviceCtrlClassTable(cam, 55, typeof(CamCtrlSC384v18), "1.8*");
+            AddDeviceCtrlClassTable(cam, 55, typeof(CamCtrlSC384v42), "4.2*");
             AddDeviceCtrlClassTable(cam, 173, typeof(CamCtrlSC364), "*.*");
             AddDeviceCtrlClassTable(cam, 178, typeof(CamCtrlSC382), "*.*");
             AddDeviceCtrlClassTable(cam, 58, typeof(CamCtrlSW355), "*.*");
@@ -48,8 +48,8 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             AddDeviceCtrlClassTable(cam, 100, typeof(CamCtrlGXE100), "*.*");
             AddDeviceCtrlClassTable(cam, (int)SystemAdmin.ModelCamera.GXE500, typeof(CamCtrlGXE500), "*.*");
             AddDeviceCtrlClassTable(cam, 230, typeof(CamCtrlNP502v7), "7.*");
-            AddDeviceCtrlClassTable(cam, 234, typeof(CamCtrlSW598v16), "1.6*");
             AddDeviceCtrlClassTable(cam, 234, typeof(CamCtrlSW598v15), "1.5*");
+            AddDeviceCtrlClassTable(cam, 234, typeof(CamCtrlSW598v16), "1.6*");
 
             // レコーダ
             AddDeviceCtrlClassTable(rec, (int)SystemAdmin.ModelRecorder.NU101, typeof(RecCtrlNU101v10x), "1.0*");
@@ -64,12 +64,12 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             AddDeviceCtrlClassTable(rec, (int)SystemAdmin.ModelRecorder.NX410, typeof(RecCtrlNX410v10x), "1.0*");
             AddDeviceCtrlClassTable(rec, (int)SystemAdmin.ModelRecorder.NX510, typeof(RecCtrlNX510v10x), "1.0*");
             AddDeviceCtrlClassTable(rec, (int)SystemAdmin.ModelRecorder.NX210, typeof(RecCtrlNX210v10x), "1.0*");
-            AddDeviceCtrlClassTable(rec, (int)SystemAdmin.ModelRecorder.NX200, typeof(RecCtrlNX200v40x), "4.0*");
-            AddDeviceCtrlClassTable(rec, (int)SystemAdmin.ModelRecorder.NX200, typeof(RecCtrlNX200v23x), "2.3*");
             AddDeviceCtrlClassTable(rec, (int)SystemAdmin.ModelRecorder.NX200, typeof(RecCtrlNX200), "1.*");
+            AddDeviceCtrlClassTable(rec, (int)SystemAdmin.ModelRecorder.NX200, typeof(RecCtrlNX200v23x), "2.3*");
+            AddDeviceCtrlClassTable(rec, (int)SystemAdmin.ModelRecorder.NX200, typeof(RecCtrlNX200v40x), "4.0*");
             AddDeviceCtrlClassTable(rec, (int)SystemAdmin.ModelRecorder.NX300, typeof(RecCtrlNX300), "*.*");
-            AddDeviceCtrlClassTable(rec, (int)SystemAdmin.ModelRecorder.NX400, typeof(RecCtrlNX400v40x), "4.0*");
             AddDeviceCtrlClassTable(rec, (int)SystemAdmin.ModelRecorder.NX400, typeof(RecCtrlNX400), "1.*");
+            AddDeviceCtrlClassTable(rec, (int)SystemAdmin.ModelRecorder.NX400, typeof(RecCtrlNX400v40x), "4.0*");
 
             // MNO スイッチ
             AddDeviceCtrlClassTable(mno, (int)SystemAdmin.ModelMNO.MnoMc1NewFw, typeof(MNOControl), "*.*");

@@ -428,24 +428,17 @@ namespace Lorvolin.Bus.AdminConsole.AcSettingCtrl
         }
 
         /// <summary>
-        /// 拡張モジュールの状態文字列を値に変換する
+        /// 拡張モジュールの状態 (getIoTComponentStatus の "status" の数値、取得失敗は "0") を値に変換する
         /// </summary>
         /// <returns>1:enable 0:disable -1:不明</returns>
         public int GetIotExtStatus(string extStatus)
         {
-            if (string.Equals(extStatus, "enable", StringComparison.OrdinalIgnoreCase))
-            {
-                return 1;
-            }
-            if (string.Equals(extStatus, "disable", StringComparison.OrdinalIgnoreCase))
-            {
-                return 0;
-            }
-            return -1;
+            int status;
+            return int.TryParse(extStatus, out status) ? status : -1;
         }
 
         /// <summary>
-        /// "KEY=VALUE" (または "KEY,VALUE") 行から値を取り出す。無ければ空文字
+        /// KEY=VALUE (または設定データの KEY,"VALUE") 行から値を取り出す。値を囲む引用符は除く。無ければ空文字
         /// </summary>
         internal static string GetDataValue(string key, string text)
         {
@@ -453,7 +446,7 @@ namespace Lorvolin.Bus.AdminConsole.AcSettingCtrl
             {
                 return string.Empty;
             }
-            Match m = Regex.Match(text, "(?m)^" + Regex.Escape(key) + @"\s*[,=](.*?)\r?$");
+            Match m = Regex.Match(text, "(?m)^" + Regex.Escape(key) + @"\s*[,=]""?(.*?)""?\r?$");
             return m.Success ? m.Groups[1].Value : string.Empty;
         }
     }

@@ -28,8 +28,8 @@ namespace Lorvolin.Bus.AdminConsole
         private static readonly Dictionary<string, KeyValuePair<Func<bool>, string>> s_commands = new Dictionary<string, KeyValuePair<Func<bool>, string>>
         {
             { "getinfo",      Job(JobGetInfo,        "identify a device (model, version, MAC, serial)") },
-            { "reboot",       Job(JobReboot,         "reboot and wait; --action serial|openport|closeport [--port-type ftp|telnet]") },
-            { "logdownload",  Job(JobLogDownload,    "collect info, logs, settings, snapshot and scene into --out [--no-log --no-settings --no-snapshot --no-scene]") },
+            { "reboot",       Job(JobReboot,         "--action reboot|serial|openport|closeport [--port-type ftp|telnet]") },
+            { "logdownload",  Job(JobLogDownload,    "info, logs, settings, snapshot, scene into --out [--no-log --no-settings --no-snapshot --no-scene --jpeg640]") },
             { "camlog",       Job(JobCamLog,         "diagnostic log download into --out") },
             { "loganalysis",  Job(JobLogAnalysis,    "boot count and active time from the log archive into --out [--clock-rework]") },
             { "cgisend",      Job(JobCgiSend,        "send settings --set NAME=VALUE ... with diff check, read-back saved to --out") },
@@ -43,20 +43,20 @@ namespace Lorvolin.Bus.AdminConsole
             { "sdbackup",     Job(JobSdBackup,       "memory-card settings backup") },
             { "easyip",       Job(JobEasyIp,         "Easy-IP detail set --set CameraTitle=...") },
             { "failover",     Job(JobFailOver,       "recorder fail-over state") },
-            { "firmselect",   Job(JobFirmSelect,     "choose firmware from --dir for the device or --model/--version") },
-            { "firmup",       Job(JobFirmUp,         "firmware update with --file") },
+            { "firmselect",   Job(JobFirmSelect,     "choose firmware from --dir for the device or --model/--version [--bises --type T --search S --state-transition]") },
+            { "firmup",       Job(JobFirmUp,         "firmware update with --file, or the one firmselect picks from --dir") },
             { "extinfo",      Job(JobExtInfo,        "extension-app information") },
             { "extkeyget",    Job(JobExtKeyGet,      "fetch unlock keys from --key-server URL") },
             { "extkeyregist", Job(JobExtKeyRegist,   "register unlock keys --key KEY ...") },
             { "extapp",       Job(JobExtApp,         "--action list|config|install|update|start|stop|uninstall|restart [--file --app]") },
             { "iot",          Job(JobIot,            "--action mode|install|update|uninstall|setting|key [--file --value]") },
             { "aionsite",     Job(JobAiOnsite,       "--action send|get|list|start|stop|link [--file --value]") },
-            { "cert",         Job(JobCert,           "--action csr|key|ca|install|info|delete|download [--file --out]") },
+            { "cert",         Job(JobCert,           "--action csr|key|ca|install|info|delete|download [--file F --pfx-password P | --dir D]") },
             { "adminsetup",   Job(JobAdminSetup,     "initial administrator setup --new-user --new-password") },
             { "adminreset",   Job(JobAdminReset,     "reset/resolve the administrator account") },
-            { "audio",        Job(JobAudio,          "--action register|delete --no N [--file --name --comment]") },
-            { "lpr",          Job(JobLpr,            "collect licence-plate results for --seconds into --out") },
-            { "mno",          Job(JobMno,            "--action log|mac|flash|aging|reboot [--value N --out DIR]") },
+            { "audio",        Job(JobAudio,          "--action register|delete --no N --set MAX_SIZE_AUDIO_FILE=N --set DIGOTAL_BROACAST_FILEFILTER=wav [--file --name --comment]") },
+            { "lpr",          Job(JobLpr,            "collect licence-plate results for --seconds into --out [--cycle S --num N]") },
+            { "mno",          Job(JobMno,            "--action log|mac|flash|aging|reboot [--value N] [--model MnoMc1NewFw|MnoMc2NewFw]") },
         };
 
         /// <summary>オプション (--name value、値なしは "true")</summary>

@@ -29,6 +29,8 @@ namespace Lorvolin.Bus.AdminConsole.Stubs
         public string Auth = "both";
         /// <summary>Licence-server mode: HTTP only, every request is refused (403); no key is ever issued.</summary>
         public bool KeyServer;
+        /// <summary>Settings store: a form POST/PUT (application/x-www-form-urlencoded) sets its pairs as lines name,"value" of the stored file (a camera's setdata answer), keeping the other lines.</summary>
+        public bool MergeForms;
         /// <summary>Receives one line per HTTP request, FTP command and Telnet line (null = silent).</summary>
         public Action<string> Log;
 
@@ -145,11 +147,17 @@ namespace Lorvolin.Bus.AdminConsole.Stubs
             return Path.Combine(Folder, Virtual(dir, path).TrimStart('/').Replace('/', Path.DirectorySeparatorChar));
         }
 
-        /// <summary>Normalised virtual path ("/a/b") of path taken relative to dir, with safe segment names.</summary>
+        /// <summary>The file that "&lt;file&gt;.link" names (a path in the folder), else file: e.g. a recorder's current setup file is the one last uploaded.</summary>
+        string Linked(string file)
+        {
+            return File.Exists(file + ".link") ? Resolve("/", File.ReadAllText(file + ".link").Trim()) : file;
+        }
+
+        /// <summary>Normalised virtual path ("/a/b") of path taken relative to dir, with safe segment names; a drive ("C:", "C:\x") starts at the root (folder C_).</summary>
         static string Virtual(string dir, string path)
         {
             List<string> parts = new List<string>();
-            foreach (string seg in ((path.StartsWith("/") ? "" : dir + "/") + path).Replace('\\', '/').Split('/'))
+            foreach (string seg in ((path.StartsWith("/") || (path.Length > 1 && path[1] == ':') ? "" : dir + "/") + path).Replace('\\', '/').Split('/'))
             {
                 if (seg == "..")
                 {
@@ -179,7 +187,7 @@ namespace Lorvolin.Bus.AdminConsole.Stubs
 
         /// <summary>
         /// Runs until killed: DeviceStandIn [--dir D] [--http-port N] [--ftp-port N] [--telnet-port N]
-        /// [--user U] [--password P] [--auth both|digest|basic] [--keyserver]. Ports default to 0 (free port).
+        /// [--user U] [--password P] [--auth both|digest|basic] [--merge-forms] [--keyserver]. Ports default to 0 (free port).
         /// </summary>
         public static int Main(string[] args)
         {
@@ -190,6 +198,7 @@ namespace Lorvolin.Bus.AdminConsole.Stubs
                 switch (args[i])
                 {
                     case "--keyserver": s.KeyServer = true; continue;
+                    case "--merge-forms": s.MergeForms = true; continue;
                     case "--dir": s.Folder = Path.GetFullPath(v); break;
                     case "--http-port": s.HttpPort = int.Parse(v); break;
                     case "--ftp-port": s.FtpPort = int.Parse(v); break;
@@ -198,7 +207,7 @@ namespace Lorvolin.Bus.AdminConsole.Stubs
                     case "--password": s.Password = v; break;
                     case "--auth": s.Auth = v; break;
                     default:
-                        Console.Error.WriteLine("usage: DeviceStandIn [--dir D] [--http-port N] [--ftp-port N] [--telnet-port N] [--user U] [--password P] [--auth both|digest|basic] [--keyserver]");
+                        Console.Error.WriteLine("usage: DeviceStandIn [--dir D] [--http-port N] [--ftp-port N] [--telnet-port N] [--user U] [--password P] [--auth both|digest|basic] [--merge-forms] [--keyserver]");
                         return 2;
                 }
                 i++;

@@ -35,7 +35,7 @@ namespace Lorvolin.Bus.AdminConsole.Stubs
                     {
                         arg = arg.IndexOf(' ') < 0 ? "" : arg.Substring(arg.IndexOf(' ') + 1).Trim(); // LIST -la [path]
                     }
-                    string path = Resolve(cwd, arg);
+                    string path = Linked(Resolve(cwd, arg));
                     if (!loggedIn && cmd != "USER" && cmd != "PASS" && cmd != "QUIT")
                     {
                         Reply("530 Not logged in");

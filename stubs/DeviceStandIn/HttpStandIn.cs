@@ -70,7 +70,7 @@ namespace Lorvolin.Bus.AdminConsole.Stubs
             }
             else if (method == "GET" || method == "HEAD")
             {
-                string file = Array.Find(MapTarget(target), File.Exists);
+                string file = Array.Find(Array.ConvertAll(MapTarget(target), Linked), File.Exists);
                 status = file == null ? "404 Not Found" : status;
                 data = file == null ? Latin1.GetBytes("<HTML><BODY>404 Not Found</BODY></HTML>\r\n") : File.ReadAllBytes(file);
                 type = file == null ? type : ContentType(file);
@@ -84,7 +84,9 @@ namespace Lorvolin.Bus.AdminConsole.Stubs
             {
                 string[] files = MapTarget(target);
                 Store(files[0], Header("Content-Type"), body);
-                string canned = Array.Find(Array.ConvertAll(files, f => f + ".response"), File.Exists);
+                // A form body on a path without query picks its answer as a query would ("adam.cgi_methodName=getCameraId.response").
+                bool form = target.IndexOf('?') < 0 && (Header("Content-Type") ?? "").StartsWith("application/x-www-form-urlencoded", StringComparison.OrdinalIgnoreCase);
+                string canned = Array.Find(Array.ConvertAll(form ? MapTarget(target + "?" + Latin1.GetString(body)) : files, f => f + ".response"), File.Exists);
                 type = "text/plain";
                 data = canned != null ? File.ReadAllBytes(canned) : Latin1.GetBytes("OK\r\n");
             }
@@ -93,10 +95,18 @@ namespace Lorvolin.Bus.AdminConsole.Stubs
                 status = "405 Method Not Allowed";
                 data = new byte[0];
             }
+            // A device file or answer starting with a status line ("HTTP/1.1 409 Conflict", blank line, body) answers with that status.
+            string reply = status == "200 OK" ? Latin1.GetString(data) : "";
+            if (reply.StartsWith("HTTP/1.1 ") && reply.IndexOf("\r\n\r\n") > 0)
+            {
+                status = reply.Substring(9, reply.IndexOf("\r\n") - 9);
+                data = Latin1.GetBytes(reply.Substring(reply.IndexOf("\r\n\r\n") + 4));
+            }
+            // Noted before answering, so the log keeps the order the client sees.
+            Note("HTTP " + method + " " + target + " -> " + status);
             Write(ns, Latin1.GetBytes("HTTP/1.1 " + status + "\r\n" + challenge + "Content-Type: " + type + "\r\nContent-Length: "
                 + (length < 0 ? data.Length : length) + "\r\nConnection: close\r\n\r\n"));
             Write(ns, data);
-            Note("HTTP " + method + " " + target + " -> " + status);
             // Graceful close: let the client read the answer even if it is still sending a body.
             client.Client.Shutdown(SocketShutdown.Send);
             ns.ReadTimeout = 2000;
@@ -154,7 +164,7 @@ namespace Lorvolin.Bus.AdminConsole.Stubs
             int b = contentType == null ? -1 : contentType.IndexOf("boundary=", StringComparison.OrdinalIgnoreCase);
             if (b < 0 || !contentType.StartsWith("multipart/", StringComparison.OrdinalIgnoreCase))
             {
-                File.WriteAllBytes(file, body);
+                File.WriteAllBytes(file, MergeForms && (contentType ?? "").StartsWith("application/x-www-form-urlencoded", StringComparison.OrdinalIgnoreCase) ? Merged(file, body) : body);
                 return;
             }
             string separator = "--" + contentType.Substring(b + 9).Split(';')[0].Trim(' ', '"');
@@ -181,6 +191,20 @@ namespace Lorvolin.Bus.AdminConsole.Stubs
                 }
             }
             File.WriteAllBytes(file, Latin1.GetBytes(fields.ToString()));
+        }
+
+        /// <summary>MergeForms: the file's lines with each form pair (URL-decoded) set as a line name,"value" (a camera's setdata answer), replacing the line of that name.</summary>
+        static byte[] Merged(string file, byte[] body)
+        {
+            List<string> lines = File.Exists(file) ? new List<string>(File.ReadAllLines(file)) : new List<string>();
+            foreach (string pair in Encoding.UTF8.GetString(body).Split('&'))
+            {
+                string[] nv = Uri.UnescapeDataString(pair.Replace('+', ' ')).Split(new[] { '=' }, 2);
+                string line = nv[0] + ",\"" + (nv.Length > 1 ? nv[1] : "") + "\"";
+                int i = lines.FindIndex(l => l.Split(',', '=')[0] == nv[0]);
+                if (i < 0) lines.Add(line); else lines[i] = line;
+            }
+            return Encoding.UTF8.GetBytes(string.Join("\r\n", lines) + "\r\n");
         }
 
         static string ContentType(string file)

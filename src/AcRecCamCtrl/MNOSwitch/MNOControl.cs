@@ -480,6 +480,54 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl.MNOSwitch
         }
 
         /// <summary>
+        /// スイッチのリブート: 機種の再起動コマンドファイル(AdminConsoleConfig.xml DeviceControl/MNO/&lt;機種&gt; の
+        /// RebootCommandFile、1行1コマンド)を Telnet で送り、PingIntervalTimeAfterReboot 待ってからその間隔の ping で
+        /// 起動を待ち、応答後 WaitTimeAfterRebootPingOK 待つ。Telnet はこのインスタンスの Telnet ポートを使う。
+        /// </summary>
+        public override int Reboot(IPAddress iPAddr, int httpPortNo, string userName, string password)
+        {
+            int nRetCode;
+            XmlDeviceInfomationMNO xmlDev = null;
+            ProtocolTelnet protocolTelnet = new ProtocolTelnet();
+            string strResult = string.Empty;
+            try
+            {
+                xmlDev = (XmlDeviceInfomationMNO)m_xmlDeviceInformation[AcCommon.SystemAdmin.eSaDeviceKinds.Storage][ModelNo];
+                string[] commands = File.ReadAllLines(Path.Combine(SharedInstance.DataPath, xmlDev.FileNameRebootCommand));
+                nRetCode = protocolTelnet.Connect(iPAddr, m_portNotelnet, SharedInstance.DefaultTimeoutTelnetConnValues, userName, password,
+                                    TelnetCommandPromptNormal, ref strResult);
+                if (!protocolTelnet.IsSuccess(nRetCode))
+                {
+                    return MakeDllRetCode((int)ErrorClass.EcDeviceExec, nRetCode);
+                }
+                // 再起動で切断されるので、各コマンドの応答は問わない
+                foreach (string command in commands)
+                {
+                    protocolTelnet.SendCommand(command + DeviceCtrl.CmdLfFeed, (Int32)Timeout.CmdReboot,
+                                    new string[] { TelnetCommandPromptNormal, TelnetCommandPromptEnable }, ref strResult);
+                }
+            }
+            catch (Exception ex)
+            {
+                WriteAppLog(ex);
+                return MakeDllRetCode((int)ErrorClass.EcDeviceExec, DeviceCtrl.DllDriverRetUnexpectedError);
+            }
+            finally
+            {
+                protocolTelnet.Disconnect();
+            }
+            Thread.Sleep(xmlDev.TimePingIntervalAfterReboot);
+            nRetCode = WaitForReboot(iPAddr, userName, password,
+                            (int)DeviceCtrl.eMaxValue.RetryCountStartDetectAfterInitialMnoSwitch * xmlDev.TimePingIntervalAfterReboot,
+                            xmlDev.TimePingIntervalAfterReboot);
+            if (IsSuccess(nRetCode))
+            {
+                Thread.Sleep(xmlDev.TimeWaitAfterRebootPingOK);
+            }
+            return nRetCode;
+        }
+
+        /// <summary>
         /// The account comes from the stored admin settings. A failure in download or parsing is
         /// returned without being wrapped.
         /// </summary>

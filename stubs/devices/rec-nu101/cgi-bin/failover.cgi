@@ -1,0 +1,1 @@
+FAILOVER=0
