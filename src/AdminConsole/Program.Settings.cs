@@ -141,13 +141,15 @@ namespace Lorvolin.Bus.AdminConsole
             return PrintResult(result);
         }
 
-        /// <summary>easyip: Easy IP の詳細設定 (--set CameraTitle=...)。完了通知は DeviceCtrl の通知で受ける</summary>
+        /// <summary>easyip: Easy IP の詳細設定 (--set CameraTitle=...。DeviceCtrl.StartSetEasyIpDetail、完了通知は CallbackChangedExecuteState へ)</summary>
         private static bool JobEasyIp()
         {
             Dictionary<string, string> keys;
             DevSettingData dsd = Settings(out keys);
             TargetDeviceInfo dev = Device();
-            new DeviceCtrl().StartSetEasyIpDetail(dev, new CancellationTokenSource(), dsd).Join();
+            DeviceCtrl ctrl = new DeviceCtrl();
+            ctrl.CallbackChangedExecuteState = new DeviceCtrl.DelegateCallbackChangedExecuteState(OnStateChanged);
+            ctrl.StartSetEasyIpDetail(dev, new CancellationTokenSource(), dsd).Join();
             return PrintResult(dev.Result);
         }
 
