@@ -20,13 +20,7 @@ namespace Lorvolin.Bus.AdminConsole
         /// </summary>
         private static bool JobCert()
         {
-            TargetDeviceInfo dev = Device();
-            DeviceCtrl.StGetInfo info;
-            int result = Identify(dev, out info);
-            if (!DeviceCtrl.IsSuccess(result))
-            {
-                return PrintResult(result);
-            }
+            TargetDeviceInfo dev = IdentifiedDevice(out DeviceCtrl.StGetInfo info);
             string action = RequiredOpt("action");
             string mac = ConvertMAC.ToString(dev.MacAddr, "-");
             string pem = Path.Combine(OutDir(), mac + ".pem");
@@ -112,13 +106,7 @@ namespace Lorvolin.Bus.AdminConsole
         /// </summary>
         private static bool RunUserAuth(ParameterizedThreadStart body, string newUser, string newPassword)
         {
-            TargetDeviceInfo dev = Device();
-            DeviceCtrl.StGetInfo info;
-            int result = Identify(dev, out info);
-            if (!DeviceCtrl.IsSuccess(result))
-            {
-                return PrintResult(result);
-            }
+            TargetDeviceInfo dev = IdentifiedDevice(out DeviceCtrl.StGetInfo info);
             Dictionary<string, string> cameraKeys;
             DevSettingData dsd = Settings(out cameraKeys);
             dsd.UserAuth_User = newUser;
@@ -184,13 +172,7 @@ namespace Lorvolin.Bus.AdminConsole
         /// </summary>
         private static bool JobLpr()
         {
-            TargetDeviceInfo dev = Device();
-            DeviceCtrl.StGetInfo info;
-            int result = Identify(dev, out info);
-            if (!DeviceCtrl.IsSuccess(result))
-            {
-                return PrintResult(result);
-            }
+            TargetDeviceInfo dev = IdentifiedDevice(out DeviceCtrl.StGetInfo info);
             string dir = OutDir();
             Dictionary<string, string> cameraKeys;
             DevSettingData dsd = Settings(out cameraKeys);

@@ -31,13 +31,8 @@ namespace Lorvolin.Bus.AdminConsole
         /// </summary>
         private static bool JobReboot()
         {
-            TargetDeviceInfo dev = Device();
-            DeviceCtrl.StGetInfo info;
-            int result = Identify(dev, out info);
-            if (!DeviceCtrl.IsSuccess(result))
-            {
-                return PrintResult(result);
-            }
+            TargetDeviceInfo dev = IdentifiedDevice(out DeviceCtrl.StGetInfo info);
+            int result;
             SystemAdmin.eSaDeviceKinds kind = (SystemAdmin.eSaDeviceKinds)dev.DevType;
             string action = Opt("action", "reboot");
             if ("serial" == action)

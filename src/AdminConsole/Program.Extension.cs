@@ -18,13 +18,7 @@ namespace Lorvolin.Bus.AdminConsole
         /// </summary>
         private static bool JobExtInfo()
         {
-            TargetDeviceInfo dev = Device();
-            DeviceCtrl.StGetInfo info;
-            int result = Identify(dev, out info);
-            if (!DeviceCtrl.IsSuccess(result))
-            {
-                return PrintResult(result);
-            }
+            TargetDeviceInfo dev = IdentifiedDevice(out DeviceCtrl.StGetInfo info);
             DevSettingData dsd = Settings(out _);
             object[] p = new object[(int)DeviceCtrl.eThreadParmGetExtensionInfo.Max];
             p[(int)DeviceCtrl.eThreadParmGetExtensionInfo.DeviceInfo] = dev;
@@ -82,13 +76,8 @@ namespace Lorvolin.Bus.AdminConsole
         /// </summary>
         private static bool JobExtKeyRegist()
         {
-            TargetDeviceInfo dev = Device();
-            DeviceCtrl.StGetInfo info;
-            int result = Identify(dev, out info);
-            if (!DeviceCtrl.IsSuccess(result))
-            {
-                return PrintResult(result);
-            }
+            TargetDeviceInfo dev = IdentifiedDevice(out DeviceCtrl.StGetInfo info);
+            int result;
             List<ExtensionAppInfo> apps = Opts("key").ConvertAll(key => new ExtensionAppInfo { RegistrationKey = key });
             if (0 == apps.Count)
             {
@@ -172,13 +161,7 @@ namespace Lorvolin.Bus.AdminConsole
         /// </summary>
         private static bool JobIot()
         {
-            TargetDeviceInfo dev = Device();
-            DeviceCtrl.StGetInfo info;
-            int result = Identify(dev, out info);
-            if (!DeviceCtrl.IsSuccess(result))
-            {
-                return PrintResult(result);
-            }
+            TargetDeviceInfo dev = IdentifiedDevice(out DeviceCtrl.StGetInfo info);
             string action = RequiredOpt("action");
             DeviceCtrl.eThreadCamIotSetType type;
             switch (action)

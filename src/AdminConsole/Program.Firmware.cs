@@ -42,13 +42,8 @@ namespace Lorvolin.Bus.AdminConsole
         /// </summary>
         private static bool JobFirmUp()
         {
-            TargetDeviceInfo dev = Device();
-            DeviceCtrl.StGetInfo info;
-            int result = Identify(dev, out info);
-            if (!DeviceCtrl.IsSuccess(result))
-            {
-                return PrintResult(result);
-            }
+            TargetDeviceInfo dev = IdentifiedDevice(out DeviceCtrl.StGetInfo info);
+            int result;
             if ((int)SystemAdmin.eSaDeviceKinds.Recorder == dev.DevType)
             {
                 return FirmUpRecorder(dev, RequiredOpt("file"));

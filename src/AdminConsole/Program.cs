@@ -95,7 +95,7 @@ namespace Lorvolin.Bus.AdminConsole
             }
             catch (AdminConsoleException ex)
             {
-                s_out.WriteLine("error: {0}", FormatResult(ex.ErrorCode));
+                PrintResult(ex.ErrorCode);
             }
             catch (ArgumentException ex)
             {
@@ -226,6 +226,20 @@ namespace Lorvolin.Bus.AdminConsole
                 dev.SerialNo = info.serialNo;
             }
             return result;
+        }
+
+        /// <summary>
+        /// オプションの機器を識別する。識別できなければ GetInfo の結果でジョブを終える
+        /// </summary>
+        private static TargetDeviceInfo IdentifiedDevice(out DeviceCtrl.StGetInfo info)
+        {
+            TargetDeviceInfo dev = Device();
+            int result = Identify(dev, out info);
+            if (!DeviceCtrl.IsSuccess(result))
+            {
+                throw new AdminConsoleException(result);
+            }
+            return dev;
         }
 
         /// <summary>
