@@ -183,19 +183,14 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                         foreach (DeviceLogInfo info in telnetInfos)
                         {
                             LogInfoTelnet unit = (LogInfoTelnet)info;
-                            telnet.SetOption(ProtocolTelnet.OptionTelnet.UnixCharset, unit.Charset);
-                            StringBuilder text = new StringBuilder();
-                            foreach (TelnetUnixCommandInformation command in unit.GetCommand())
+                            string text;
+                            ret = ExecuteTelnetLogCommands(telnet, unit, out text);
+                            if (!telnet.IsSuccess(ret))
                             {
-                                ret = telnet.SendCommand(command.Command, command.ExecuteAfterWaitTime, ref output);
-                                if (!telnet.IsSuccess(ret))
-                                {
-                                    throw new AdminConsoleException(ret);
-                                }
-                                text.Append("\r").Append(output);
+                                throw new AdminConsoleException(ret);
                             }
                             string localDir = string.IsNullOrEmpty(unit.SaveFolderName) ? dir : Path.Combine(dir, unit.SaveFolderName);
-                            SaveLogFile(Encoding.UTF8.GetBytes(text.ToString()), Path.Combine(localDir, unit.SaveFileName), 5007);
+                            SaveLogFile(Encoding.UTF8.GetBytes(text), Path.Combine(localDir, unit.SaveFileName), 5007);
                         }
                     }
                     finally

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text;
 using System.Threading;
 using Lorvolin.Bus.AdminConsole.AcCommon;
 using Lorvolin.Bus.AdminConsole.AcProtocol;
@@ -24,6 +25,31 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
         protected ProtocolHttp CreateHttpCtrl()
         {
             return CreateHttpCtrl(m_IPAddress, m_nHttpPortNo, m_strAdminUserName, m_strAdminPassword);
+        }
+
+        /// <summary>
+        /// Telnet ログ項目のコマンドを接続中のセッションで順に実行し、出力をつないで返す。
+        /// </summary>
+        /// <param name="text">[O] 各コマンドの出力(先頭に CR)をつないだもの。失敗時は null</param>
+        /// <returns>最初に失敗した SendCommand の戻り値、全て成功ならその成功値</returns>
+        internal static int ExecuteTelnetLogCommands(ProtocolTelnet telnet, LogInfoTelnet unit, out string text)
+        {
+            int ret = 0;
+            string output = string.Empty;
+            StringBuilder builder = new StringBuilder();
+            text = null;
+            telnet.SetOption(ProtocolTelnet.OptionTelnet.UnixCharset, unit.Charset);
+            foreach (TelnetUnixCommandInformation command in unit.GetCommand())
+            {
+                ret = telnet.SendCommand(command.Command, command.ExecuteAfterWaitTime, ref output);
+                if (!telnet.IsSuccess(ret))
+                {
+                    return ret;
+                }
+                builder.Append("\r").Append(output);
+            }
+            text = builder.ToString();
+            return ret;
         }
 
         /// <summary>

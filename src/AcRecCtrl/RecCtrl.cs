@@ -331,19 +331,14 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
                     foreach (DeviceLogInfo info in telnetInfos)
                     {
                         LogInfoTelnet unit = (LogInfoTelnet)info;
-                        telnet.SetOption(ProtocolTelnet.OptionTelnet.UnixCharset, unit.Charset);
-                        StringBuilder text = new StringBuilder();
-                        foreach (TelnetUnixCommandInformation command in unit.GetCommand())
+                        string text;
+                        ret = ExecuteTelnetLogCommands(telnet, unit, out text);
+                        if (!telnet.IsSuccess(ret))
                         {
-                            ret = telnet.SendCommand(command.Command, command.ExecuteAfterWaitTime, ref output);
-                            if (!telnet.IsSuccess(ret))
-                            {
-                                throw new AdminConsoleException(MakeDllRetCode(RetValErr.DA_CGI_NET, GetDllErrDetail(ret)));
-                            }
-                            text.Append("\r").Append(output);
+                            throw new AdminConsoleException(MakeDllRetCode(RetValErr.DA_CGI_NET, GetDllErrDetail(ret)));
                         }
                         string localDir = string.IsNullOrEmpty(unit.SaveFolderName) ? dir : Path.Combine(dir, unit.SaveFolderName);
-                        SaveLog(Encoding.UTF8.GetBytes(text.ToString()), Path.Combine(localDir, unit.SaveFileName), saved);
+                        SaveLog(Encoding.UTF8.GetBytes(text), Path.Combine(localDir, unit.SaveFileName), saved);
                     }
                 }
                 ret = MakeDllRetCode(RetValErr.DA_SUCCESS, RetValErr.DA_SUCCESS);
