@@ -54,7 +54,7 @@ public class Model356CamCtrl : CamCtrlBase {
 
 				iCgiNameCount++;
 
-				iCGIhttpMethodList.Add( (int)HttpMethods.Post );
+				iCGIhttpMethodList.Add( (int)HttpMethods.Get );
 				strCGINameList.Add( string.Format( "/cgi-bin/set_basic" ) );
 				strCGIParmList.Add( string.Format( "cam_title={0}", camTitle ) );
 				brebootList.Add( false );
@@ -89,7 +89,7 @@ public class Model356CamCtrl : CamCtrlBase {
 
 			if (lstMuti.Count > 0) {
 				iCgiNameCount++;
-				iCGIhttpMethodList.Add( (int)HttpMethods.Post );
+				iCGIhttpMethodList.Add( (int)HttpMethods.Get );
 				strCGINameList.Add( string.Format( "/cgi-bin/set_h264" ) );
 				strCGIParmList.Add( CombainCGIParms( lstMuti ) );
 				// Cleared so the second request starts with an empty list.
@@ -113,7 +113,7 @@ public class Model356CamCtrl : CamCtrlBase {
 			if (lstMuti.Count > 0) {
 				iCgiNameCount++;
 
-				iCGIhttpMethodList.Add( (int)HttpMethods.Post );
+				iCGIhttpMethodList.Add( (int)HttpMethods.Get );
 				strCGINameList.Add( string.Format( "/cgi-bin/set_h264_2" ) );
 				strCGIParmList.Add( CombainCGIParms( lstMuti ) );
 				lstMuti.Clear();

@@ -646,6 +646,34 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
         }
         #endregion
 
+        #region ポート制御
+        /// <summary>
+        /// FTPポートを開ける: カメラのFTPサーバーを使用する設定にする(SetFTPserver、ftpserver=1)。Telnet は基底の結果。
+        /// </summary>
+        public override int OpenPort(UriSchemes typ, ProtocolHttp http, string uid, bool bHttps)
+        {
+            return UriSchemes.Ftp == typ ? ChangeFtpServer(http, 1, bHttps) : base.OpenPort(typ, http, uid, bHttps);
+        }
+
+        /// <summary>
+        /// FTPポートを閉じる: カメラのFTPサーバーを使用しない設定にする(SetFTPserver、ftpserver=0)。Telnet は基底の結果。
+        /// </summary>
+        public override int ClosePort(UriSchemes typ, ProtocolHttp http, string uid, bool bHttps)
+        {
+            return UriSchemes.Ftp == typ ? ChangeFtpServer(http, 0, bHttps) : base.ClosePort(typ, http, uid, bHttps);
+        }
+
+        private int ChangeFtpServer(ProtocolHttp http, int setftpserver, bool bHttps)
+        {
+            int ret = SetFTPserver(IPAddress.Parse(http.HostAddress), setftpserver, bHttps);
+            if (IsSuccess(ret))
+            {
+                m_OpenedPortStateArry[(int)UriSchemes.Ftp] = 1 == setftpserver;
+            }
+            return ret;
+        }
+        #endregion
+
         #region 機器情報
         /// <summary>
         /// 機器情報(getinfo)からシリアル番号を取得する。

@@ -194,11 +194,6 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 				m_nFtpPortNo       = ftpPortNo;
 				m_nHttpPortNo      = httpPortNo;
 
-				// S2系の設定ファイル(.dat)は機種のS2用アップロードで送る
-				if( 0 == string.Compare( Path.GetExtension( uploadFileName ), ".dat", true, CultureInfo.CurrentCulture ) ){
-					return UploadPropertyS2( ipAddr, httpPortNo, userName, password, uploadFileName, modelName, bHttps );
-				}
-
 				string strVer                      = getInfo.ver;                            // "B2.20" iVer
 
 				// 拡張子が .pcs 以外の場合

@@ -148,6 +148,11 @@ namespace Lorvolin.Bus.AdminConsole.AcProtocol
             return Result(Send("POST", uri, bHttps, contentType, Encoding.UTF8.GetBytes(body ?? string.Empty), AuthModes.Challenge, ResponseTypes.String, RetryCnt), out httpStatus, out response);
         }
 
+        public int HttpPut(string uri, string contentType, string body, ref int httpStatus, ref string response, bool bHttps = false)
+        {
+            return Result(Send("PUT", uri, bHttps, contentType, Encoding.UTF8.GetBytes(body ?? string.Empty), AuthModes.Challenge, ResponseTypes.String, RetryCnt), out httpStatus, out response);
+        }
+
         /// <summary>絶対 URI(https://...)へ POST する</summary>
         public int HttpsPost(string uri, string contentType, string body, ref int httpStatus, ref string response)
         {

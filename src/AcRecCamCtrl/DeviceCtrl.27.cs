@@ -143,6 +143,19 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
         }
 
         /// <summary>
+        /// 設定ファイルをアップロードする(アップロードスレッドの機種別の呼び分け): S2 機種のカメラは UploadPropertyS2、それ以外は UploadProperty。
+        /// </summary>
+        internal int UploadPropertyByModel(IPAddress ipAddr, int httpPortNo, int ftpPortNo, string userName, string password,
+                                           string uploadFileName, string modelName, ref StGetInfo getInfo, bool bHttps)
+        {
+            if (DeviceInfoBasic.IsModelUniphierS2((SystemAdmin.ModelCamera)DeviceInfoBasic.ChangeModelNo(SystemAdmin.eSaDeviceKinds.Camera, getInfo.name, getInfo.altname)))
+            {
+                return UploadPropertyS2(ipAddr, httpPortNo, userName, password, uploadFileName, modelName, bHttps);
+            }
+            return UploadProperty(ipAddr, httpPortNo, ftpPortNo, userName, password, uploadFileName, modelName, ref getInfo, bHttps);
+        }
+
+        /// <summary>
         /// 言語ファイルをアップロードする。この機器種別では未対応。
         /// </summary>
         public virtual int UploadPropertyLanguage(IPAddress ipAddr, int httpPortNo, int ftpPortNo, string userName, string password,

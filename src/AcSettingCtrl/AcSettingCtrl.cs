@@ -75,6 +75,10 @@ namespace Lorvolin.Bus.AdminConsole.AcSettingCtrl
                 {
                     ret = http.HttpGet(uri, out status, out text, bHttps);
                 }
+                else if ((int)DevSettingData.HTTP_METHODS_OPTION.PUT == httpMethodsType)
+                {
+                    ret = http.HttpPut(uri.Substring(0, pos), FORM_CONTENT_TYPE, uri.Substring(pos + 1), ref status, ref text, bHttps);
+                }
                 else
                 {
                     ret = http.HttpPost(uri.Substring(0, pos), FORM_CONTENT_TYPE, uri.Substring(pos + 1), ref status, ref text, bHttps);

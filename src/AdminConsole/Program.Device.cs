@@ -31,6 +31,11 @@ namespace Lorvolin.Bus.AdminConsole
         /// </summary>
         private static bool JobReboot()
         {
+            string portType = Opt("port-type", "ftp");
+            if ("ftp" != portType && "telnet" != portType)
+            {
+                throw new ArgumentException("--port-type takes ftp|telnet: " + portType);
+            }
             TargetDeviceInfo dev = IdentifiedDevice(out DeviceCtrl.StGetInfo info);
             int result;
             SystemAdmin.eSaDeviceKinds kind = (SystemAdmin.eSaDeviceKinds)dev.DevType;
@@ -49,14 +54,14 @@ namespace Lorvolin.Bus.AdminConsole
                 return PrintResult(result);
             }
             s_out.WriteLine("controller={0}", ctrl.GetType().Name);
-            DeviceCtrl.UriSchemes port = "telnet" == Opt("port-type", "ftp") ? DeviceCtrl.UriSchemes.Telnet : DeviceCtrl.UriSchemes.Ftp;
+            ctrl.IPAddr = dev.IpAddress;
+            ctrl.HttpPortNo = dev.HttpPort;
+            ctrl.AdminUserName = dev.UserName;
+            ctrl.AdminPassword = dev.Password;
+            DeviceCtrl.UriSchemes port = "telnet" == portType ? DeviceCtrl.UriSchemes.Telnet : DeviceCtrl.UriSchemes.Ftp;
             switch (action)
             {
                 case "reboot":
-                    ctrl.IPAddr = dev.IpAddress;
-                    ctrl.HttpPortNo = dev.HttpPort;
-                    ctrl.AdminUserName = dev.UserName;
-                    ctrl.AdminPassword = dev.Password;
                     result = ctrl.Reboot();
                     break;
                 case "openport":

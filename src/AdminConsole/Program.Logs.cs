@@ -30,7 +30,7 @@ namespace Lorvolin.Bus.AdminConsole
             p[(int)DeviceCtrl.eThreadParmDownloadLog.ChkBoxLog] = !Flag("no-log");
             p[(int)DeviceCtrl.eThreadParmDownloadLog.ChkBoxSetup] = !Flag("no-settings");
             p[(int)DeviceCtrl.eThreadParmDownloadLog.ChkBox1Shot] = !Flag("no-snapshot");
-            p[(int)DeviceCtrl.eThreadParmDownloadLog.ChkBoxScene] = !Flag("no-scene");
+            p[(int)DeviceCtrl.eThreadParmDownloadLog.ChkBoxScene] = Flag("scene");
             p[(int)DeviceCtrl.eThreadParmDownloadLog.CancelTokenSrc] = new CancellationTokenSource();
             p[(int)DeviceCtrl.eThreadParmDownloadLog.JPEGDownload640Fixed] = Flag("jpeg640");
             bool success = RunThread(DeviceCtrl.ThreadLogDownloadSub, p, dev);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Lorvolin.Bus.AdminConsole.AcCommon;
 using Lorvolin.Bus.AdminConsole.AcFileIO;
 using Lorvolin.Bus.AdminConsole.AcRecCamCtrl;
@@ -11,7 +10,7 @@ namespace Lorvolin.Bus.AdminConsole
     public static partial class Program
     {
         /// <summary>
-        /// MNO スイッチ (MNOControl): --action log|mac|flash|aging|reboot。--model は SystemAdmin.ModelMNO の名前 (既定 MnoMc1NewFw)
+        /// MNO スイッチ (MNOControl): --action mac|flash|aging|reboot (ログは logdownload が集める)。--model は SystemAdmin.ModelMNO の名前 (既定 MnoMc1NewFw)
         /// </summary>
         private static bool JobMno()
         {
@@ -33,19 +32,6 @@ namespace Lorvolin.Bus.AdminConsole
             mno.AdminPassword = SharedInstance.DefaultAdminPasswordMNO;
             switch (RequiredOpt("action"))
             {
-                case "log":
-                    string root = OutDir();
-                    DeviceCtrl.StGetInfo info = new DeviceCtrl.StGetInfo { name = model, ver = dev.Version };
-                    result = mno.DownloadLog(dev.IpAddress, dev.HttpPort, dev.FtpPort, dev.TelnetPort, mno.AdminUserName, mno.AdminPassword, root, model, ref info, dev.Https);
-                    foreach (string dir in Directory.GetDirectories(root, "*", SearchOption.AllDirectories))
-                    {
-                        s_out.WriteLine("folder={0}", dir.Substring(root.Length + 1));
-                    }
-                    foreach (string file in Directory.GetFiles(root, "*", SearchOption.AllDirectories))
-                    {
-                        s_out.WriteLine("file={0}", file.Substring(root.Length + 1));
-                    }
-                    break;
                 case "mac":
                     List<MacAddressInformation> macList = null;
                     result = mno.DownloadShowMacAddressList(ref macList);
@@ -64,7 +50,7 @@ namespace Lorvolin.Bus.AdminConsole
                     result = mno.Reboot();
                     break;
                 default:
-                    throw new ArgumentException("--action takes log|mac|flash|aging|reboot");
+                    throw new ArgumentException("--action takes mac|flash|aging|reboot");
             }
             return PrintResult(result);
         }

@@ -86,7 +86,7 @@ namespace Lorvolin.Bus.AdminConsole
         }
 
         /// <summary>
-        /// upload: --file を機種の UploadProperty (.dat は S2 用)、--type scene は UploadPropertySceneFile、
+        /// upload: --file を機種の UploadProperty (S2 機種は UploadPropertyS2)、--type scene は UploadPropertySceneFile、
         /// --type language は UploadPropertyLanguage で送る。録画装置は設定ファイルのアップロード
         /// </summary>
         private static bool JobUpload()
@@ -104,7 +104,7 @@ namespace Lorvolin.Bus.AdminConsole
             switch (Opt("type", "settings"))
             {
                 case "settings":
-                    return PrintResult(ctrl.UploadProperty(dev.IpAddress, dev.HttpPort, dev.FtpPort, dev.UserName, dev.Password, file, dev.ModelName, ref info, dev.Https));
+                    return PrintResult(ctrl.UploadPropertyByModel(dev.IpAddress, dev.HttpPort, dev.FtpPort, dev.UserName, dev.Password, file, dev.ModelName, ref info, dev.Https));
                 case "scene":
                     return PrintResult(((CamCtrl)ctrl).UploadPropertySceneFile(dev.IpAddress, dev.HttpPort, dev.UserName, dev.Password, file, dev.ModelName, dev.Https));
                 case "language":

@@ -29,7 +29,7 @@ namespace Lorvolin.Bus.AdminConsole
         {
             { "getinfo",      Job(JobGetInfo,        "identify a device (model, version, MAC, serial)") },
             { "reboot",       Job(JobReboot,         "--action reboot|serial|openport|closeport [--port-type ftp|telnet]") },
-            { "logdownload",  Job(JobLogDownload,    "info, logs, settings, snapshot, scene into --out [--no-log --no-settings --no-snapshot --no-scene --jpeg640]") },
+            { "logdownload",  Job(JobLogDownload,    "info, logs, settings, snapshot, scene into --out [--no-log --no-settings --no-snapshot --scene --jpeg640]") },
             { "camlog",       Job(JobCamLog,         "diagnostic log download into --out") },
             { "loganalysis",  Job(JobLogAnalysis,    "boot count and active time from the log archive into --out [--clock-rework]") },
             { "cgisend",      Job(JobCgiSend,        "send settings --set NAME=VALUE ... with diff check, read-back saved to --out") },
@@ -56,7 +56,7 @@ namespace Lorvolin.Bus.AdminConsole
             { "adminreset",   Job(JobAdminReset,     "reset/resolve the administrator account") },
             { "audio",        Job(JobAudio,          "--action register|delete --no N --set MAX_SIZE_AUDIO_FILE=N --set DIGOTAL_BROACAST_FILEFILTER=wav [--file --name --comment]") },
             { "lpr",          Job(JobLpr,            "collect licence-plate results for --seconds into --out [--cycle S --num N]") },
-            { "mno",          Job(JobMno,            "--action log|mac|flash|aging|reboot [--value N] [--model MnoMc1NewFw|MnoMc2NewFw]") },
+            { "mno",          Job(JobMno,            "--action mac|flash|aging|reboot [--value N] [--model MnoMc1NewFw|MnoMc2NewFw]") },
         };
 
         /// <summary>オプション (--name value、値なしは "true")</summary>
@@ -97,7 +97,7 @@ namespace Lorvolin.Bus.AdminConsole
             {
                 PrintResult(ex.ErrorCode);
             }
-            catch (ArgumentException ex)
+            catch (Exception ex) when (ex is ArgumentException || ex is FormatException || ex is OverflowException || ex is IOException)
             {
                 s_out.WriteLine("error: {0}", ex.Message);
             }

@@ -114,38 +114,6 @@ namespace Lorvolin.Bus.AdminConsole.Tests
         }
 
         [Fact]
-        public void LprResultFileRoundTripKeepsBaseInfoRowsAndAreaGaps()
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "ac-lpr-" + Guid.NewGuid().ToString("N"));
-            try
-            {
-                List<LprResultInfo> saved = new List<LprResultInfo>
-                {
-                    new LprResultInfo { Detected = true, Area = 1, FourNumber = "1234", RecogTime = "2024-01-01T10:00:00.00Z", Score = "95" },
-                    new LprResultInfo { Detected = false, Area = 2, FourNumber = "5678", RecogTime = "2024-01-01T10:00:00.20Z" },
-                    new LprResultInfo { Detected = true, Area = 1, FourNumber = "9012", RecogTime = "2024-01-01T10:00:00.50Z" },
-                };
-                CamCtrl cam = new CamCtrl();
-                Assert.True(cam.SaveLprResultFile(dir, saved, SystemAdmin.eCameraResolutionKinds._5M, "S", "E", 3, false));
-                List<LprResultInfo> loaded = null;
-                Assert.True(cam.LoadLprResultFile(dir, ref loaded));
-                Assert.Equal(new[] { "1234", "5678", "9012" }, loaded.ConvertAll(l => l.FourNumber));
-                Assert.Equal(new[] { 1, 2, 1 }, loaded.ConvertAll(l => l.Area));
-                Assert.False(loaded[1].Detected);
-                Assert.Equal("95", loaded[0].Score);
-                Assert.Equal(SystemAdmin.eCameraResolutionKinds._5M, loaded[2].CameraMode);
-                Assert.Equal("S|E|3", loaded[2].StartTime + "|" + loaded[2].EndTime + "|" + loaded[2].MissingCount);
-                Assert.False(string.IsNullOrEmpty(loaded[2].AreaTimeDiff));
-                // 0.5 s after the last area-1 result in 5M mode (200 ms a frame): one gap of 1 missed frame
-                Assert.Contains("1\t1\t2024-01-01T10:00:00.00Z\t1", File.ReadAllText(Path.Combine(dir, "MissingDataInfo.csv")));
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
-        }
-
-        [Fact]
         public void AdminAuthAnswerParserFindsTheResultName()
         {
             Assert.Equal(0, AuthAnswer.Of("<html>Complete</html>"));

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -49,6 +50,14 @@ namespace Lorvolin.Bus.AdminConsole.Tests
                 r = cam.Run("reboot", "--action", "serial");
                 Assert.True(0 == r.ExitCode, r.ToString());
                 Assert.Contains("serial=XA0000001", r.Output);
+
+                // A camera opens and closes its FTP port by switching its FTP server (set_server).
+                r = cam.Run("reboot", "--action", "openport", "--port-type", "ftp");
+                Assert.True(0 == r.ExitCode, r.ToString());
+                Assert.Equal("ftpserver=1", File.ReadAllText(Path.Combine(cam.Folder, "cgi-bin", "set_server")));
+                r = cam.Run("reboot", "--action", "closeport");
+                Assert.True(0 == r.ExitCode, r.ToString());
+                Assert.Equal("ftpserver=0", File.ReadAllText(Path.Combine(cam.Folder, "cgi-bin", "set_server")));
             }
             using (StandIn rec = Start("device-recorder", requests))
             {

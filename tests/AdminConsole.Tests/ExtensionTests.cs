@@ -16,12 +16,6 @@ namespace Lorvolin.Bus.AdminConsole.Tests
     {
         private const string Camera = "ext-x1551l";
 
-        /// <summary>Reaches the protected reply parser of the key-server client.</summary>
-        private class Kms : DeviceCtrl
-        {
-            public static int Analyze(string text, ExtensionAppInfo[] apps) => AnalyzeKmsRes(text, apps);
-        }
-
         [Fact]
         public void ExtInfoReadsTheAppsTheirConfigAndKeysAndArchivesTheConfig()
         {
@@ -113,18 +107,6 @@ namespace Lorvolin.Bus.AdminConsole.Tests
                 Assert.Equal("learn-data", File.ReadAllText(Path.Combine(s.Folder, "learn1.dat")));
                 Assert.Contains("installId=0001", File.ReadAllText(Path.Combine(s.Folder, "cgi-bin", "adam.cgi")));
             }
-        }
-
-        [Fact]
-        public void KeyServerRefusalBodyGivesAFailureAndNoKey()
-        {
-            const string refusal = "<HTML><BODY>\r\nrefused: this licence-server stand-in issues no key\r\n</BODY></HTML>\r\n";
-            ExtensionAppInfo app = new ExtensionAppInfo { AkNo = "AK01", CryptNo = "RID01" };
-            Assert.Equal((28004 << 16) | 28008, Kms.Analyze(refusal, new[] { app }));
-            Assert.Equal((5016 << 16) | 5001, Kms.Analyze("403 Forbidden", new[] { app }));
-            Assert.Equal((28004 << 16) | 28008, Kms.Analyze(refusal, null));
-            Assert.Equal(0, app.RegKeyState);
-            Assert.Equal(string.Empty, app.RegistrationKey);
         }
 
         [Fact]

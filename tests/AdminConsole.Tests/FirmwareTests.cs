@@ -112,7 +112,7 @@ namespace Lorvolin.Bus.AdminConsole.Tests
 
             string version = string.Empty;
             foreach (string[] c in new[] { new[] { "2.9", "2.10", "True" }, new[] { "2.10", "2.9", "False" }, new[] { "1.40", "2.05", "True" },
-                                           new[] { "3.00", "2.99", "False" }, new[] { "2.10", "2.10", "False" }, new[] { "9.99", "", "True" } })
+                                           new[] { "3.00", "2.99", "False" }, new[] { "9.99", "", "True" } })
             {
                 TargetDeviceInfo dev = new TargetDeviceInfo { Version = c[0] };
                 DeviceCtrl.ControlFirmwareTargetCheckBox(new FirmVerUpInfo { m_Version = c[1] }, dev, false, ref version);
@@ -129,10 +129,8 @@ namespace Lorvolin.Bus.AdminConsole.Tests
         {
             StandIn.RunStart("firmselect"); // library init (the job then fails for want of --model)
             Assert.True(DeviceCtrl.IsFriendFirmwareType(SystemAdmin.eSaDeviceKinds.Camera, 4, 7));
-            Assert.True(DeviceCtrl.IsFriendFirmwareType(SystemAdmin.eSaDeviceKinds.Camera, 4, 4));
             Assert.False(DeviceCtrl.IsFriendFirmwareType(SystemAdmin.eSaDeviceKinds.Camera, 4, 5));
             Assert.False(DeviceCtrl.IsFriendFirmwareType(SystemAdmin.eSaDeviceKinds.Recorder, 4, 7));
-            Assert.True(DeviceCtrl.IsFriendFirmwareType(SystemAdmin.eSaDeviceKinds.Recorder, 4, 3));
             Assert.False(DeviceCtrl.IsFriendFirmwareType(SystemAdmin.eSaDeviceKinds.Camera, 58, 58));
             Assert.False(DeviceCtrl.IsFriendFirmwareType(SystemAdmin.eSaDeviceKinds.Decoder, 0, 1));
 

@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Linq;
 using Lorvolin.Bus.AdminConsole.AcCamCtrl;
 using Lorvolin.Bus.AdminConsole.AcCommon;
 using Lorvolin.Bus.AdminConsole.AcRecCamCtrl;
@@ -17,6 +20,19 @@ namespace Lorvolin.Bus.AdminConsole.Tests
             Assert.Contains("logdownload", none.Output);
             Assert.Equal(1, StandIn.RunStart("nosuchjob").ExitCode);
             Assert.Equal(1, StandIn.RunStart("getinfo", "ip").ExitCode);
+        }
+
+        [Fact]
+        public void MistakesOnTheCommandLineEndInAnErrorLine()
+        {
+            string missing = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".txt");
+            foreach (string[] args in new[] { new[] { "mno", "--action", "aging", "--value", "5min" }, new[] { "cgilist", "--file", missing },
+                                              new[] { "reboot", "--port-type", "xyz" } })
+            {
+                StandIn.Result r = StandIn.RunStart(args.Concat(new[] { "--ip", "127.0.0.1" }).ToArray());
+                Assert.Equal(1, r.ExitCode);
+                Assert.StartsWith("error: ", r.Output);
+            }
         }
 
         [Fact]

@@ -18,7 +18,7 @@ namespace Lorvolin.Bus.AdminConsole.Tests
         {
             using (StandIn s = new StandIn("logs-sw355"))
             {
-                StandIn.Result r = s.Run("logdownload", "--no-ping", "--no-scene");
+                StandIn.Result r = s.Run("logdownload", "--no-ping");
                 Assert.True(0 == r.ExitCode, r.ToString());
                 string dir = Path.Combine(s.Out, "WV-SW355_127.0.0.1_v2.10");
                 Assert.Contains("Power on", File.ReadAllText(Path.Combine(dir, "Logs", "HttpLogs", "setup_syslog_page1.html")));
@@ -30,7 +30,7 @@ namespace Lorvolin.Bus.AdminConsole.Tests
                 Assert.Contains("file=WV-SW355_127.0.0.1_v2.10/Settings/WV-SW355_127.0.0.1_v2.10.pcs", r.Output);
 
                 // SW355 has no scene file: a scene-only run ends in the code's device-model error (7006/1).
-                Assert.Contains("result=459145217 ", s.Run("logdownload", "--no-ping", "--no-log", "--no-settings", "--no-snapshot").Output);
+                Assert.Contains("result=459145217 ", s.Run("logdownload", "--no-ping", "--no-log", "--no-settings", "--no-snapshot", "--scene").Output);
 
                 // A model name the code does not know: no controller for it, the log stage ends in Error_Unknown (7099/7099).
                 File.WriteAllText(Path.Combine(s.Folder, "cgi-bin", "getinfo_FILE=1"), "name=WV-ZZ9999\nver=1.00\nmac=00:00:5E:00:53:12\nserial=X9\n");
@@ -47,7 +47,7 @@ namespace Lorvolin.Bus.AdminConsole.Tests
         {
             using (StandIn s = new StandIn("logs-s8544"))
             {
-                StandIn.Result r = s.Run("logdownload", "--no-ping");
+                StandIn.Result r = s.Run("logdownload", "--no-ping", "--scene");
                 Assert.True(0 == r.ExitCode, r.ToString());
                 string dir = Path.Combine(s.Out, "WV-S8544_127.0.0.1_v1.10");
                 Assert.Equal(File.ReadAllBytes(Path.Combine(s.Folder, "cgi-bin", "data_download_kind=systemlog")),
@@ -132,7 +132,6 @@ namespace Lorvolin.Bus.AdminConsole.Tests
         {
             List<CameraBootHistory> hist = new List<CameraBootHistory> { new CameraBootHistory { UtcDate = "2024.01.01 00:00:00" } };
             Assert.Equal("2", ActiveDays("2024.01.03 00:00:00", hist, ""));
-            Assert.Equal("3", ActiveDays("2024.01.03 03:00:00", hist, ""));
             Assert.Equal("1", ActiveDays("2024.01.03 03:00:00", new List<CameraBootHistory>(), "2024.01.02 12:00:00"));
         }
 

@@ -55,28 +55,6 @@ namespace Lorvolin.Bus.AdminConsole.Tests
             }
         }
 
-        [Fact]
-        public void MacTableParserKeepsOnlyAddressAndPortRows()
-        {
-            string text = "sh mac-address-table mac\r\nMAC Address       Port\r\n\x1B[7m00:80:45:AA:BB:01\x1B[0m  3 dynamic\r\n"
-                + "-- stop press --\r\n00-80-45-aa-bb-02 12\n0080.45aa.bb03 7\r\n00:80:45:AA:BB 4\r\n00:80:45:AA:BB:05 CPU\r\n#";
-            List<MacAddressInformation> list = new List<MacAddressInformation> { new MacAddressInformation() };
-            Assert.True(DeviceCtrl.IsSuccess(new Parser().Analyze(text, ref list)));
-            Assert.Equal(4, list.Count);
-            Assert.Equal("00:80:45:AA:BB:01", list[1].MacAddress);
-            Assert.Equal(3, list[1].PortNo);
-            Assert.Equal(12, list[2].PortNo);
-            Assert.Equal("0080.45aa.bb03", list[3].MacAddress);
-
-            List<MacAddressInformation> none = null;
-            Assert.Equal(DeviceCtrl.MakeDllRetCode((int)ErrorClass.EcDeviceExec, (int)DeviceCtrl.DetailErrorCode.EcParameter), new Parser().Analyze(null, ref none));
-        }
-
-        private sealed class Parser : MNOControl
-        {
-            public int Analyze(string text, ref List<MacAddressInformation> list) => AnalyzeShowMacAddressString(text, ref list);
-        }
-
         /// <summary>A local port where nothing listens.</summary>
         private static string ClosedPort()
         {

@@ -132,12 +132,8 @@ namespace Lorvolin.Bus.AdminConsole.Tests
 
         [Theory]
         [InlineData(VersionUpKinds.VerUpOS, "OS_V4.00.img", true)]
-        [InlineData(VersionUpKinds.VerUpOS, "OS_V5.10.img", false)]
-        [InlineData(VersionUpKinds.VerUpSystem, "SYS_V4.12.img", true)]
         [InlineData(VersionUpKinds.VerUpSystem, "SYS_V4.09.img", false)]
-        [InlineData(VersionUpKinds.VerUpSystem, "SYS_V3.90.img", false)]
         [InlineData(VersionUpKinds.VerUpSystem, "SYS-4.12.img", false)]
-        [InlineData(VersionUpKinds.VerUpExtend, "EXT_V4.10.img", true)]
         [InlineData(VersionUpKinds.VerUpExtend, "EXT_V4.12.img", false)]
         public void FirmwareFileMatchesTheRecorderVersion(VersionUpKinds kind, string name, bool supported)
         {

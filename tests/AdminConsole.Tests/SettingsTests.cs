@@ -24,10 +24,14 @@ namespace Lorvolin.Bus.AdminConsole.Tests
             }
         }
 
-        /// <summary>A CGI-send job: --set BRIGHTNESS=9 reaches the stand-in's settings.</summary>
-        private static void Sends(string command)
+        /// <summary>A CGI-send job: --set BRIGHTNESS=9 reaches the stand-in's settings with the job's HTTP method.</summary>
+        private static void Sends(string command, string method)
         {
-            Run(command, (r, s, log) => Assert.Contains("BRIGHTNESS,\"9\"", File.ReadAllText(Path.Combine(s.Folder, "cgi-bin", "setdata"))), "--set", "BRIGHTNESS=9");
+            Run(command, (r, s, log) =>
+            {
+                Assert.Contains("BRIGHTNESS,\"9\"", File.ReadAllText(Path.Combine(s.Folder, "cgi-bin", "setdata")));
+                Assert.Contains("HTTP " + method + " /cgi-bin/setdata -> 200 OK", log);
+            }, "--set", "BRIGHTNESS=9");
         }
 
         [Fact]
@@ -43,16 +47,16 @@ namespace Lorvolin.Bus.AdminConsole.Tests
         }
 
         [Fact]
-        public void SheetSendSendsItsSettings() => Sends("sheetsend");
+        public void SheetSendSendsItsSettings() => Sends("sheetsend", "PUT");
 
         [Fact]
-        public void InitSettingsSendsItsSettings() => Sends("initsettings");
+        public void InitSettingsSendsItsSettings() => Sends("initsettings", "POST");
 
         [Fact]
-        public void AdjustSendSendsItsSettings() => Sends("adjustsend");
+        public void AdjustSendSendsItsSettings() => Sends("adjustsend", "PUT");
 
         [Fact]
-        public void Ieee8021xSendsItsSettings() => Sends("ieee8021x");
+        public void Ieee8021xSendsItsSettings() => Sends("ieee8021x", "PUT");
 
         [Fact]
         public void AdjustBackupSavesWhatTheCameraAnswered()
@@ -76,14 +80,59 @@ namespace Lorvolin.Bus.AdminConsole.Tests
         }
 
         [Fact]
-        public void UploadOfMissingSettingsFileEndsInModelMismatch()
+        public void UploadOfSavedSettingsSwitchesTheFtpServerOnForTheFileAndOffAgain()
         {
-            using (StandIn s = new StandIn("set-sw355"))
+            // The camera's FTP server is off (FTPSERVER=0, FTPS "0" in its settings): its settings are saved, then loaded back.
+            List<string> steps = new List<string>();
+            using (StandIn s = new StandIn("set-sw355", d => d.Log = line =>
+            {
+                lock (steps)
+                {
+                    if (line.StartsWith("FTP STOR"))
+                        steps.Add(line);
+                    else if (line.StartsWith("HTTP POST /cgi-bin/set_server -> 200"))
+                        steps.Add(File.ReadAllText(Path.Combine(d.Folder, "cgi-bin", "set_server")));
+                }
+            }))
+            {
+                File.WriteAllText(Path.Combine(s.Folder, "cgi-bin", "getdata_req=FTPSERVER"), "FTPSERVER=0\n");
+                File.AppendAllText(Path.Combine(s.Folder, "cgi-bin", "setdata"), "FTPS,\"0\"\r\n");
+                StandIn.Result save = s.Run("logdownload", "--no-log", "--no-snapshot");
+                Assert.True(0 == save.ExitCode, save.ToString());
+                lock (steps) steps.Clear();
+                StandIn.Result r = s.Run("upload", "--file", Path.Combine(s.Out, "WV-SW355_127.0.0.1_v2.10", "Settings", "WV-SW355_127.0.0.1_v2.10.pcs"));
+                Assert.True(0 == r.ExitCode, r.ToString());
+                Assert.Equal(new[] { "ftpserver=1", "FTP STOR iprosetup.dat", "ftpserver=0" }, steps);
+            }
+        }
+
+        [Fact]
+        public void UploadTakesDatFilesOnlyOnS2CamerasAndSendsNothingForAMissingOrForeignFile()
+        {
+            ConcurrentQueue<string> log = new ConcurrentQueue<string>();
+            string dat = Path.Combine(Path.GetTempPath(), "ac-" + System.Guid.NewGuid().ToString("N") + ".dat");
+            File.WriteAllText(dat, "SETUPDATA");
+            using (StandIn s = new StandIn("set-sw355", d => d.Log = log.Enqueue))
             {
                 StandIn.Result r = s.Run("upload", "--no-ping", "--file", Path.Combine(s.Work, "none.pcs"));
                 Assert.Equal(1, r.ExitCode);
                 Assert.Contains("result=" + DeviceCtrl.MakeDllRetCode(ERRCODE_UPLOADPROPERTY.CODE_MODELNO_MISMATCH, ERRCODE_UPLOADPROPERTY.STEP_MATCHINGINITFILE) + " ", r.Output);
+                // SW355 is not an S2 model: a .dat is not its settings file.
+                r = s.Run("upload", "--no-ping", "--file", dat);
+                Assert.Equal(1, r.ExitCode);
+                Assert.Contains("result=" + DeviceCtrl.MakeDllRetCode(ERRCODE_UPLOADPROPERTY.CODE_NG_SYSTEM, ERRCODE_UPLOADPROPERTY.STEP_MATCHINGINITFILE) + " ", r.Output);
+                Assert.All(log, line => Assert.StartsWith("HTTP GET /cgi-bin/getinfo?FILE=1 ", line));
             }
+            using (StandIn s = new StandIn("logs-s8544"))
+            {
+                // An S2 camera takes it through data_upload (answered 500 here, so no reboot wait follows).
+                File.WriteAllText(Path.Combine(s.Folder, "cgi-bin", "data_upload.response"), "HTTP/1.1 500 Internal Server Error\r\n\r\nbusy");
+                StandIn.Result r = s.Run("upload", "--no-ping", "--file", dat);
+                Assert.Equal(1, r.ExitCode);
+                Assert.Contains("result=" + DeviceCtrl.MakeDllRetCode(5005, 500) + " ", r.Output);
+                Assert.Equal("SETUPDATA", File.ReadAllText(Path.Combine(s.Folder, Path.GetFileName(dat))));
+            }
+            File.Delete(dat);
         }
 
         [Fact]
