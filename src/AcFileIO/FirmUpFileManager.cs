@@ -14,13 +14,16 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
     {
         private List<FirmVerUpInfo> m_firmList = new List<FirmVerUpInfo>();
         private List<FirmVerUpInfo> m_intermediateList = new List<FirmVerUpInfo>();
+        private double m_deviceVersion;
 
         /// <summary>
         /// フォルダ内のファームを読み込む。形式に合わないファイルは除く
         /// </summary>
         /// <param name="folderPath">ファームウエアフォルダ</param>
-        public FirmUpFileManager(string folderPath)
+        /// <param name="deviceVersion">対象機器の版数 (これ以下の中間ファームは当てない)</param>
+        public FirmUpFileManager(string folderPath, string deviceVersion)
         {
+            m_deviceVersion = ToVersionNumber(deviceVersion ?? string.Empty);
             foreach (string path in Directory.GetFiles(folderPath, "*.bin"))
             {
                 ResultCheckFirmwareFileName result = null;
@@ -29,15 +32,12 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
                 {
                     continue;
                 }
-                int major = 0;
-                int minor = 0;
-                file.SplitVersion(result.Version, ref major, ref minor);
                 FirmVerUpInfo info = new FirmVerUpInfo();
                 info.m_fullPath = path;
                 info.m_fileName = Path.GetFileName(path);
                 info.m_FirewareName = result.FirmwareName;
                 info.m_Version = result.Version;
-                info.m_dVersion = double.Parse(string.Format(CultureInfo.InvariantCulture, "{0}.{1:d2}", major, minor), CultureInfo.InvariantCulture);
+                info.m_dVersion = ToVersionNumber(result.Version);
                 info.m_update = File.GetLastWriteTime(path);
                 (result.IsIntermediate ? m_intermediateList : m_firmList).Add(info);
             }
@@ -70,13 +70,25 @@ namespace Lorvolin.Bus.AdminConsole.AcFileIO
         }
 
         /// <summary>
-        /// firmVerUpInfo が同じファーム名の最新版で、中間ファームより新しいか (先に中間ファームを当てる必要があるか)
+        /// firmVerUpInfo が同じファーム名の最新版で、中間ファームより新しく、中間ファームが機器の版数より新しいか (先に中間ファームを当てる必要があるか)
         /// </summary>
         public bool IsCamTypeMaxVersion(FirmVerUpInfo firmVerUpInfo, FirmVerUpInfo intermediateFirmVerUpInfo)
         {
             FirmVerUpInfo max = GetMaxFirmVerUpInfoByLimitVersion(firmVerUpInfo.m_FirewareName, double.MaxValue);
             return max != null && max.m_dVersion == firmVerUpInfo.m_dVersion
-                && intermediateFirmVerUpInfo.m_dVersion < firmVerUpInfo.m_dVersion;
+                && intermediateFirmVerUpInfo.m_dVersion < firmVerUpInfo.m_dVersion
+                && m_deviceVersion < intermediateFirmVerUpInfo.m_dVersion;
+        }
+
+        /// <summary>
+        /// 版数 ("2.05"、"B2.20") を比べられる数 (メジャー.マイナー2桁) にする
+        /// </summary>
+        private static double ToVersionNumber(string version)
+        {
+            int major = 0;
+            int minor = 0;
+            new VersionUpFile().SplitVersion(version, ref major, ref minor);
+            return double.Parse(string.Format(CultureInfo.InvariantCulture, "{0}.{1:d2}", major, minor), CultureInfo.InvariantCulture);
         }
     }
 }

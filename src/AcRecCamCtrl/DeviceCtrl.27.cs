@@ -337,6 +337,14 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             {
                 return ret;
             }
+            // 制御クラスを作るとフェールオーバ状態は未取得(-1)に戻るので、NX 録画装置は設定ファイル名を決める前に読み直す
+            AcRecCtrl.RecCtrl rec = iptr as AcRecCtrl.RecCtrl;
+            if (null != rec && DeviceInfoBasic.IsModelRecorderNx((SystemAdmin.ModelRecorder)modelNo))
+            {
+                int failOverState = -1;
+                rec.FailOverStateGet(iPAddr, httpPortNo, userName, password, bHttps, ref failOverState);
+                DeviceCtrlFailOverState = failOverState;
+            }
             iptr.AISetProperty(aiPropertyData);
             string fileName = string.Empty;
             return iptr.DownloadProperty(iPAddr, httpPortNo, ftpPortNo, userName, password, savePath, modelName, ref fileName, ref getInfo, bHttps, httpsPortNo);

@@ -28,7 +28,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
         public static unsafe FirmVerUpInfo SelectCameraFirmware(string firmwareFolder, TargetDeviceInfo devInfo, SystemAdmin.eFirmVerUpKinds firmVerUpKind,
             ref DevSettingData.eFirmUploadType uploadType, bool firmwareStateTransitionLimit, eFimwareSearchType searchType)
         {
-            FirmUpFileManager firmUpFileManager = new FirmUpFileManager(firmwareFolder);
+            FirmUpFileManager firmUpFileManager = new FirmUpFileManager(firmwareFolder, devInfo.Version);
             // 通常型式 561 とバイセス型式 561
             m_CamTypeMaxVersion = new ArrayList(new object[561 * 2]);
             int activeFileCount = 0;

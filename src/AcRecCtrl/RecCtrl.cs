@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Text;
@@ -524,6 +525,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
 
         /// <summary>
         /// ログイン済みのセッション(UID)で、ファイルを m_NewSetupFileName として FTP で送り、設定を再読込させる。
+        /// グループファイル(.grp)は recgroup.bin として送り、再読込しない。
         /// bKeepOpenFtpPort でなければ最後に FTP ポートを閉じてログアウトする。
         /// </summary>
         /// <returns>戻り値(エラーコード上位2バイト、エラーコード下位2バイト)</returns>
@@ -534,16 +536,20 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
             ProtocolHttp http = CreateHttp(ipAddr, m_nHttpPortNo, m_strAdminUserName, m_strAdminPassword, bHttps);
             try
             {
-                if (string.IsNullOrEmpty(m_NewSetupFileName))
+                string deviceFileName = 0 == string.Compare(Path.GetExtension(uploadFileName), ".grp", true, CultureInfo.InvariantCulture) ? "recgroup.bin" : m_NewSetupFileName;
+                if (string.IsNullOrEmpty(deviceFileName))
                 {
                     throw new AdminConsoleException(MakeDllRetCode(5006, 5001));
                 }
                 ftp = ConnectFtp(ipAddr, uid, http, bHttps);
-                FtpTransfer(ftp.UploadFile(uploadFileName, m_NewSetupFileName));
+                FtpTransfer(ftp.UploadFile(uploadFileName, deviceFileName));
                 ftp.Disconnect();
-                WebResult res = http.HttpGet(GetLoadCgiText(uid, UploadCam != null && UploadCam[(int)UploadCamParam.MINIMUM_SETTING_CD]));
-                ret = IsSuccess(res.StatusCode) ? MakeDllRetCode(RetValErr.DA_SUCCESS, RetValErr.DA_SUCCESS)
-                                                : MakeDllRetCode((int)RetValErr.eErrClasses.NX400_LOAD, GetDllErrDetail(res.StatusCode));
+                ret = MakeDllRetCode(RetValErr.DA_SUCCESS, RetValErr.DA_SUCCESS);
+                if ("recgroup.bin" != deviceFileName)
+                {
+                    WebResult res = http.HttpGet(GetLoadCgiText(uid, UploadCam != null && UploadCam[(int)UploadCamParam.MINIMUM_SETTING_CD]));
+                    ret = IsSuccess(res.StatusCode) ? ret : MakeDllRetCode((int)RetValErr.eErrClasses.NX400_LOAD, GetDllErrDetail(res.StatusCode));
+                }
             }
             catch (AdminConsoleException ex)
             {

@@ -157,7 +157,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
 
                     // Only a setup bin file asks the device to reload. A group file upload goes
                     // straight to logout with ret still holding the login result.
-                    if (true == IsSetupBinFile(uploadFileName))
+                    if (true == IsSetupBinFile(strFileTmp))
                     {
                         // The reload parameters are the session UID from login, followed by
                         // whether the MINIMUM_SETTING_CD upload flag is set.

@@ -46,15 +46,16 @@ namespace Lorvolin.Bus.AdminConsole
             int result;
             if ((int)SystemAdmin.eSaDeviceKinds.Recorder == dev.DevType)
             {
-                return FirmUpRecorder(dev, RequiredOpt("file"));
+                return FirmUpRecorder(dev, null == Opt("os") && null == Opt("extend") ? RequiredOpt("file") : Opt("file"));
             }
             string file = Opt("file");
             if (null == file)
             {
                 FirmVerUpInfo firm = SelectFirmware(dev);
-                if (null == firm)
+                if (null == firm || !dev.CheckBox)
                 {
-                    return PrintResult(dev.Result);
+                    // 規則が更新対象から外した機器には送らない (ControlFirmwareTargetCheckBox がファームなしの機器に付ける対象外の結果)
+                    return PrintResult(327945163);
                 }
                 file = firm.m_fullPath;
             }

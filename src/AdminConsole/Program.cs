@@ -44,7 +44,7 @@ namespace Lorvolin.Bus.AdminConsole
             { "easyip",       Job(JobEasyIp,         "Easy-IP detail set --set CameraTitle=...") },
             { "failover",     Job(JobFailOver,       "recorder fail-over state") },
             { "firmselect",   Job(JobFirmSelect,     "choose firmware from --dir for the device or --model/--version [--bises --type T --search S --state-transition]") },
-            { "firmup",       Job(JobFirmUp,         "firmware update with --file, or the one firmselect picks from --dir") },
+            { "firmup",       Job(JobFirmUp,         "firmware update with --file, or the one firmselect picks from --dir; recorders: --file SYSTEM --os FILE --extend FILE (any of them)") },
             { "extinfo",      Job(JobExtInfo,        "extension-app information") },
             { "extkeyget",    Job(JobExtKeyGet,      "fetch unlock keys from --key-server URL") },
             { "extkeyregist", Job(JobExtKeyRegist,   "register unlock keys --key KEY ...") },

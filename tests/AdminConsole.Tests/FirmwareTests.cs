@@ -39,6 +39,11 @@ namespace Lorvolin.Bus.AdminConsole.Tests
                 Assert.Contains("update=True", r.Output);
                 Assert.Contains("other=SW355_V2.20.bin", r.Output);
 
+                // A device already at the intermediate's version goes straight to the newest file.
+                r = StandIn.RunStart("firmselect", "--dir", dir, "--model", "SW355", "--version", "2.15", "--appdata", Path.Combine(s.Work, "appdata"));
+                Assert.Contains("firmware=SW355_V2.20.bin", r.Output);
+                Assert.Contains("update=True", r.Output);
+
                 r = StandIn.RunStart("firmselect", "--dir", dir, "--model", "SW175", "--version", "1.00", "--appdata", Path.Combine(s.Work, "appdata"));
                 Assert.Equal(1, r.ExitCode);
                 Assert.Contains("result=327945163", r.Output);
@@ -59,6 +64,15 @@ namespace Lorvolin.Bus.AdminConsole.Tests
                 Assert.Equal("SW355_V2.20.bin", File.ReadAllText(Path.Combine(s.Folder, "SW355_V2.20.bin")));
                 Assert.True(File.Exists(Path.Combine(s.Folder, "cgi-bin", "setup_verup")));
                 Assert.False(File.Exists(Path.Combine(s.Folder, "SW355_V2.15_MID.bin")));
+
+                // A camera newer than every file: the rules say no update, so nothing is sent.
+                File.WriteAllText(Path.Combine(s.Folder, "cgi-bin", "getinfo_FILE=1"), "name=WV-SW355\nver=3.00\nmac=00:00:5E:00:53:02\nserial=XA0000002\n");
+                File.Delete(Path.Combine(s.Folder, "SW355_V2.20.bin"));
+                r = s.Run("firmup", "--dir", dir);
+                Assert.Equal(1, r.ExitCode);
+                Assert.Contains("update=False", r.Output);
+                Assert.Contains("result=327945163 ", r.Output);
+                Assert.Empty(Directory.GetFiles(s.Folder, "*.bin"));
             }
         }
 
@@ -100,7 +114,7 @@ namespace Lorvolin.Bus.AdminConsole.Tests
             string root = Path.Combine(Path.GetTempPath(), "ac-fw-" + System.Guid.NewGuid().ToString("N"));
             try
             {
-                FirmUpFileManager manager = new FirmUpFileManager(FirmwareFolder(root, "SC385_V1.9.bin", "SC385_V1.12.bin", "SC385_V1.100.txt", "SC385.bin"));
+                FirmUpFileManager manager = new FirmUpFileManager(FirmwareFolder(root, "SC385_V1.9.bin", "SC385_V1.12.bin", "SC385_V1.100.txt", "SC385.bin"), "1.00");
                 Assert.Equal(new[] { "SC385_V1.12.bin", "SC385_V1.9.bin" }, manager.FirmVerUpInfoList.Select(f => f.m_fileName));
                 Assert.Equal(1.09, manager.FirmVerUpInfoList[1].m_dVersion);
                 Assert.Equal("SC385_V1.9.bin", manager.GetMaxFirmVerUpInfoByLimitVersion("SC385", 1.10).m_fileName);

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using Lorvolin.Bus.AdminConsole.AcCommon;
 using Lorvolin.Bus.AdminConsole.AcFileIO;
@@ -37,6 +39,12 @@ namespace Lorvolin.Bus.AdminConsole.Tests
                 Assert.Equal(File.ReadAllBytes(Path.Combine(s.Folder, "nx400save.bin")), File.ReadAllBytes(settings + ".bin"));
                 Assert.Equal(File.ReadAllBytes(Path.Combine(s.Folder, "recgroup.bin")), File.ReadAllBytes(settings + ".grp"));
                 Assert.Contains("4E 58 34 30 30", File.ReadAllText(Path.Combine(dir, "Settings", "ViewingData", "WJ-NX400_127.0.0.1_v4.00.txt")));
+
+                // Fail-over off: the settings are saved as .nsb.
+                File.WriteAllText(Path.Combine(s.Folder, "cgi-bin", "failover.cgi"), "FAILOVER=0\n");
+                r = s.Run("logdownload", "--no-ping", "--no-log", "--https-port", "0");
+                Assert.True(0 == r.ExitCode, r.ToString());
+                Assert.Equal(File.ReadAllBytes(Path.Combine(s.Folder, "nx400save.bin")), File.ReadAllBytes(settings + ".nsb"));
             }
         }
 
@@ -59,14 +67,30 @@ namespace Lorvolin.Bus.AdminConsole.Tests
         }
 
         [Fact]
-        public void UploadOfAMissingFileEndsInTheControllersParameterError()
+        public void UploadToNx400SendsAGroupFileAsRecgroupWithoutReloadOverFtpAndCgi()
         {
-            using (StandIn s = new StandIn("rec-nx400"))
+            List<string> requests = new List<string>();
+            using (StandIn s = new StandIn("rec-nx400", d => d.Log = line => { lock (requests) requests.Add(line); }))
             {
                 StandIn.Result r = s.Run("upload", "--file", Path.Combine(s.Work, "none.bin"));
                 Assert.Equal(1, r.ExitCode);
                 Assert.Contains("(class 5006, detail 5001) failure", r.Output);
+
+                string group = Path.Combine(s.Work, "mine.grp"), setup = Path.Combine(s.Work, "mine.bin");
+                File.WriteAllText(group, "GROUP");
+                File.WriteAllText(setup, "SETUP");
+                Assert.Equal(0, s.Run("upload", "--file", group, "--https-port", "0").ExitCode);
+                Assert.Equal("GROUP", File.ReadAllText(Path.Combine(s.Folder, "recgroup.bin")));
+                Assert.Equal(0, s.Run("upload", "--file", setup, "--https-port", "0").ExitCode);
+                Assert.Equal("SETUP", File.ReadAllText(Path.Combine(s.Folder, "nx400save.bin")));
+                // Over CGI (cgiLogDownload): the form names the device file; only the setup file is reloaded.
+                File.AppendAllText(Path.Combine(s.Folder, "cgi-bin", "getinfo_FILE=1"), "cgiLogDownload=1\n");
+                Assert.Equal(0, s.Run("upload", "--file", group, "--https-port", "0").ExitCode);
+                Assert.Equal("RECGROUP_BIN=recgroup.bin", File.ReadAllText(Path.Combine(s.Folder, "cgi-bin", "fileupload.cgi")).Trim());
+                Assert.Equal(0, s.Run("upload", "--file", setup, "--https-port", "0").ExitCode);
             }
+            Assert.Equal(new[] { "HTTP GET /cgi-bin/setupload.cgi?UID=ab12cd&REBOOT=1", "HTTP GET /cgi-bin/setup.cgi?UID=ab12cd", "HTTP GET /cgi-bin/setupload.cgi?UID=ab12cd&REBOOT=1" },
+                requests.Where(x => x.Contains("/cgi-bin/setup") && !x.EndsWith("401 Unauthorized")).Select(x => x.Substring(0, x.IndexOf(" -> "))));
         }
 
         [Fact]
@@ -79,7 +103,12 @@ namespace Lorvolin.Bus.AdminConsole.Tests
                 {
                     File.WriteAllText(Path.Combine(s.Work, f), f);
                 }
-                StandIn.Result r = s.Run("firmup", "--file", Path.Combine(s.Work, files[0]), "--os", Path.Combine(s.Work, files[1]), "--extend", Path.Combine(s.Work, files[2]));
+                // The OS file alone is an update of its own.
+                StandIn.Result r = s.Run("firmup", "--os", Path.Combine(s.Work, files[1]));
+                Assert.True(0 == r.ExitCode, r.ToString());
+                Assert.Equal(files[1], File.ReadAllText(Path.Combine(s.Folder, files[1])));
+                Assert.False(File.Exists(Path.Combine(s.Folder, files[0])));
+                r = s.Run("firmup", "--file", Path.Combine(s.Work, files[0]), "--os", Path.Combine(s.Work, files[1]), "--extend", Path.Combine(s.Work, files[2]));
                 Assert.True(0 == r.ExitCode, r.ToString());
                 Assert.Contains(Success, r.Output);
                 foreach (string f in files)

@@ -1,0 +1,1 @@
+SETUPSTAT=0
