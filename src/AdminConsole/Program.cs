@@ -97,7 +97,7 @@ namespace Lorvolin.Bus.AdminConsole
             {
                 PrintResult(ex.ErrorCode);
             }
-            catch (Exception ex) when (ex is ArgumentException || ex is FormatException || ex is OverflowException || ex is IOException)
+            catch (Exception ex) when (ex is ArgumentException || ex is FormatException || ex is OverflowException || ex is IOException || ex is UnauthorizedAccessException)
             {
                 s_out.WriteLine("error: {0}", ex.Message);
             }
