@@ -94,6 +94,26 @@ namespace Lorvolin.Bus.AdminConsole.Tests
             }
         }
 
+        [Theory]
+        [InlineData("127.0.0.1", "result=13107200 ")]
+        [InlineData("127.0.0.3", "result=1837329834 ")]
+        public void IotSettingSendsTheStationHelpersEntryOfTheCameraThenStartsIt(string address, string result)
+        {
+            ConcurrentQueue<string> requests = new ConcurrentQueue<string>();
+            using (StandIn s = new StandIn(Camera, d => d.Log = requests.Enqueue))
+            {
+                string stations = Path.Combine(s.Work, "stations.txt");
+                File.WriteAllLines(stations, new[] { "127.0.0.2,aws,https://iot.example/b,KEYB", address + ",azure,https://hub.example/a,KEYA" });
+                StandIn.Result r = s.Run("iot", "--no-ping", "--action", "setting", "--file", stations);
+                Assert.Contains(result, r.Output);
+                bool sent = "127.0.0.1" == address;
+                List<string> log = new List<string>(requests);
+                int set = log.IndexOf("HTTP GET /cgi-bin/cadam.cgi?methodName=setConfigIoTComponent&componentType=azure&platformURL=https://hub.example/a&key=KEYA -> 200 OK");
+                Assert.Equal(sent, 0 <= set && set < log.IndexOf("HTTP GET /cgi-bin/cadam.cgi?methodName=startIoTComponent -> 200 OK"));
+                Assert.DoesNotContain(log, l => l.Contains("setConfigIoTComponent") && !(sent && l.Contains("&key=KEYA ")));
+            }
+        }
+
         [Fact]
         public void AiOnsiteSendPostsTheLearningFileToTheApp()
         {
