@@ -39,7 +39,7 @@ namespace Lorvolin.Bus.AdminConsole.Stubs
                     reason = ex.Message;
                 }
             }
-            for (int i = 0; null == code && null != lines && i < lines.Length; i++)
+            for (int i = 0; null == code && i < lines.Length; i++)
             {
                 if (lines[i].Trim().Length == 0)
                 {
