@@ -173,9 +173,9 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 				userAuthUser = camera.UserAuth_User;
 				userAuthPass = camera.UserAuth_Password;
 
-				// The ID and password go into the form body exactly as read from the
-				// DevSettingData object.
-				var cmdString = $"Func=Admin&Kind=1&Mode=3&ID={userAuthUser}&Pass={userAuthPass}";
+				// The ID and password are read from the DevSettingData object and
+				// form-encoded into the body.
+				var cmdString = $"Func=Admin&Kind=1&Mode=3&ID={WebUtility.UrlEncode(userAuthUser)}&Pass={WebUtility.UrlEncode(userAuthPass)}";
 
 				//認証情報設定CGI(POST)送信
 				iCgiResultCode = httpProtocol.HttpPost("Set", "application/x-www-form-urlencoded", cmdString, ref iResponceCode, ref response, bHttps);
