@@ -577,7 +577,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 											break;
 										}
 									}
-									if(!replaced) ListLprResult.Add(curResult);
+									if(!replaced) { ListLprResult.Add(curResult); index = ListLprResult.Count - 1; }
 								}
 							}
 						}
@@ -625,7 +625,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 											break;
 										}
 									}
-									if (!replaced) ListLprResult.Add(curResult);
+									if (!replaced) { ListLprResult.Add(curResult); index = ListLprResult.Count - 1; }
 								}
 							}
 						}
@@ -659,6 +659,8 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 									{
 										// ファイルが存在する場合は上書きモードでオープン
 										fs = new FileStream(fullJpgFilePath, FileMode.Create);
+										try
+										{
 
 										byte[] b = new byte[2];
 										int nn = readOffset + dataBeginPosi;
@@ -681,8 +683,12 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 
 										}
 
-										// クローズ
-										fs.Close();
+										}
+										finally
+										{
+											// クローズ
+											fs.Close();
+										}
 
 										string yen = "\\";
 										ListLprResult[index].JpegSavePath = yen + "JpegFiles" + yen + jpgFileNm;
