@@ -309,6 +309,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                     }
                     else
                     {
+                        typevalue = -1;
                         flag = 0;
                     }
 
@@ -405,6 +406,10 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
             }
             finally
             {
+                if (null != fs)
+                {
+                    fs.Close();
+                }
             }
 
             return retValue;
