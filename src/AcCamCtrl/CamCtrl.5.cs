@@ -110,11 +110,16 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 result = this.GetFTPInfo(ipAddr, strWinSavePath, strWinSaveFileName, camNwInfo, bHttps);
                 if (false == DeviceCtrl.IsSuccess(result))
                 {
+                    if (false == camNwInfo.CanAccessFtp)
+                    {
+                        // FTPサーバー使用しない設定
+                        this.SetFTPserver(ipAddr, 0, bHttps);
+                    }
                     return result;
                 }
 
                 // Switching FTP back off happens only if this method switched it on; if GetFTPInfo
-                // failed, the early return above skips this and the camera is left with FTP on.
+                // failed, it is switched off before the early return above.
                 if (false == camNwInfo.CanAccessFtp)
                 {
                     // FTPサーバー使用しない設定
@@ -156,8 +161,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 // PCS xmlファイル組み立て
                 if (intSetVer != 2)
                 {
-                    // The result of building the PCS file is not checked; the method goes on to
-                    // the diff copy and can still report success.
+                    // A failure building the PCS file is returned at once, before the diff copy.
                     result = this.CreatePCSFile(strWinSavePath, strWinSaveFileName, ref setData, ref numData, ref addData, ref sizeData, ref resData);
                 }
                 else
@@ -165,6 +169,10 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                     // Only a version of exactly 2 selects the Ver2 layout; any other value,
                     // including 0 or 3, uses the version 1 layout.
                     result = this.CreatePCSFileVer2(strWinSavePath, strWinSaveFileName, ref setData, ref numData, ref addData, ref sizeData, ref resData);
+                }
+                if (false == DeviceCtrl.IsSuccess(result))
+                {
+                    return result;
                 }
 
                 // diff見直し領域
@@ -319,6 +327,11 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 result = this.GetFTPInfo(ipAddr, strWinSavePath, strWinSaveFileName, camNwInfo, bHttps);
                 if (false == DeviceCtrl.IsSuccess(result))
                 {
+                    if (false == camNwInfo.CanAccessFtp)
+                    {
+                        // FTPサーバー使用しない設定
+                        this.SetFTPserver(ipAddr, 0, bHttps);
+                    }
                     return result;
                 }
 
@@ -392,6 +405,10 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 else
                 {
                     result = this.CreatePCSFile_MultiVer2(strWinSavePath, strWinSaveFileName, ref setData, ref NumDataList, ref AddDataList, ref SizeDataList, ref ResDataList);
+                }
+                if (false == DeviceCtrl.IsSuccess(result))
+                {
+                    return result;
                 }
 
                 // diff見直し領域
