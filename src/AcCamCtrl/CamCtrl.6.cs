@@ -386,6 +386,11 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                                                 string.Format("【所要時間】PCSファイル生成処理: {0}秒 結果:{1}",
                                                 objTs.TotalSeconds,
                                                 strOutLogStatus));
+
+                if (null != fswriter)
+                {
+                    fswriter.Close();
+                }
             }
             return iRet;
         }
@@ -727,6 +732,11 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                                                 string.Format("【所要時間】PCSファイル生成処理: {0}秒 結果:{1}",
                                                 objTs.TotalSeconds,
                                                 strOutLogStatus));
+
+                if (null != fswriter)
+                {
+                    fswriter.Close();
+                }
             }
             return iRet;
         }
@@ -1107,6 +1117,11 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                                                 string.Format("【所要時間】PCSファイル生成処理: {0}秒 結果:{1}",
                                                 objTs.TotalSeconds,
                                                 strOutLogStatus));
+
+                if (null != fswriter)
+                {
+                    fswriter.Close();
+                }
             }
             return iRet;
         }
