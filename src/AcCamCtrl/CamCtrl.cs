@@ -305,10 +305,8 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 				                                ,bEncryption	: ProtocolHttp.EncryptType.NONE));			
 
 				strIp = ConvertIp.ToString( iPAddr.GetAddressBytes() );
-				// The install ID is concatenated into the format string itself, so braces in it
-				// would be read as format placeholders and make String.Format throw; that lands in
-				// the general catch with detail 28002.
-				SharedInstance.AppLog.WriteOldDebug(String.Format("IP:{0} after /cgi-bin/addon_update?InstallID="+strInstallID ,strIp ));
+				// The install ID is passed as a format argument, so braces in it are logged as given.
+				SharedInstance.AppLog.WriteOldDebug(String.Format("IP:{0} after /cgi-bin/addon_update?InstallID={1}" ,strIp, strInstallID ));
 				nHttpRetCode = p.HttpPostFileDirect("/cgi-bin/addon_update" , new ReadOnlyCollection<HttpContent>(listParams), strExtentionFile , 
 				                                        ref nHttpStatus,  ref strHttpBody, false, ProtocolHttp.PostType.MULTIPART_FORMDATA);
 
