@@ -153,13 +153,19 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
             bool isAIChanege = false;
             string UploadAIVMDInstallId = string.Empty;
             // File names containing "adamAppPref_" are treated as AI preference files. The text
-            // between that marker and the next underscore picks the app kind; if there is no next
-            // underscore, Substring throws.
+            // between that marker and the next underscore picks the app kind; a name with no next
+            // underscore is refused.
             if (-1 != strExtentionFile.IndexOf("adamAppPref_"))
             {
                 // AI-VMDのexeを含んだ場合のみ、設定されているか確認した。
                 string strKindExe = strExtentionFile.Substring(strExtentionFile.IndexOf("adamAppPref_") + "adamAppPref_".Length);
-                strKindExe = strKindExe.Substring(0, strKindExe.IndexOf("_"));
+                int nKindEnd = strKindExe.IndexOf("_");
+                if (-1 == nKindEnd)
+                {
+                    nRet = DeviceCtrl.MakeDllRetCode(7021, 5034);
+                    throw new AdminConsoleException(nRet);
+                }
+                strKindExe = strKindExe.Substring(0, nKindEnd);
                 // An 8-character kind without "X" is mapped to "XAE200" before matching against
                 // the installed app list.
                 if (-1 == strKindExe.IndexOf("X") && 8 == strKindExe.Length)
@@ -396,7 +402,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
             finally
             {
                 //基本認証になってたら、PIC権限を戻す
-                if (false == bAuthType && false == bUploadSetData)
+                if (false == bAuthType && (false == bUploadSetData || isAIChanege))
                 {
                     httpCtrlLogout = new ProtocolHttp(iPAddr, nHttpPortNo, strUserName, strPassword);
                     httpCtrl = httpCtrlLogout;
@@ -409,7 +415,8 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                     strPostDataResMessage = "user=0";
                     
                     httpCtrl.HttpPost("/cgi-bin/reg_user", "application/x-www-form-urlencoded", strPostDataResMessage, ref iSize, ref strPostDataResLength, bHttps);
-                    nRet = DeviceCtrl.MakeDllRetCode(5000, 5000);
+                    if (null == acoex && null == ex)
+                        nRet = DeviceCtrl.MakeDllRetCode(5000, 5000);
                 }
             }
 
@@ -470,9 +477,8 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 
                 if (false == httpCtrl.IsSuccess(nRet))
                 {
-                    // The log line reads URI and error text from HttpCtrl, not from the local
-                    // httpCtrl instance created above.
-                    SharedInstance.AppLog.WriteOld(string.Format("CGI Err: Uri:{0:s} cgi:{1:s} httpState:{2:d} httpRes:{3:s} .NetErrText{4:s}", HttpCtrl.UriText, "upload", nHttpState, strResponse, HttpCtrl.LastOsError));
+                    // The log line reads URI and error text from the httpCtrl instance created above.
+                    SharedInstance.AppLog.WriteOld(string.Format("CGI Err: Uri:{0:s} cgi:{1:s} httpState:{2:d} httpRes:{3:s} .NetErrText{4:s}", httpCtrl.UriText, "upload", nHttpState, strResponse, httpCtrl.LastOsError));
                     throw new AdminConsoleException(DeviceCtrl.MakeDllRetCode(7021, nHttpState));
                 }
 
