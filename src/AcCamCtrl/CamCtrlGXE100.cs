@@ -69,6 +69,10 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 
             if (!AcRecCamCtrl.DeviceCtrl.IsSuccess(nResult))
             {
+                if (null != receiveFile)
+                {
+                    receiveFile.Dispose();
+                }
                 return nResult;
             }
 
@@ -95,6 +99,13 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 AcCommon.SharedInstance.AppLog.WriteOld(excp.ToString());
                 nResult = AcRecCamCtrl.DeviceCtrl.MakeDllRetCode(7007, 5002);
                 return nResult;
+            }
+            finally
+            {
+                if (null != receiveFile)
+                {
+                    receiveFile.Dispose();
+                }
             }
         }
 
@@ -300,7 +311,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                     if (0 == string.Compare(fileext, ".conf", true, MySys::Globalization.CultureInfo.CurrentCulture))
                     {
                         //ファイルアップロードを行う（FTPコマンド：STOR
-                        nResult = ftp.UploadFile(strFileDataAll[j], strFileDataAllList[j]);
+                        nResult = ftp.UploadFile(strFileDataAllList[j], strFileDataAllList[j]);
 
                         //アップロードに失敗した場合
                         if (false == ftp.IsSuccess(nResult))
