@@ -197,6 +197,16 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 SharedInstance.AppLog.WriteOld(e.ToString());
                 iRet = DeviceCtrl.MakeDllRetCode(7007, (int)DeviceCtrl.eErrDetail.OTHERS);
             }
+            finally
+            {
+                for (i = 0; i < bmp.Length; i++)
+                {
+                    if (null != bmp[i])
+                    {
+                        bmp[i].Dispose();
+                    }
+                }
+            }
 
             // GXE500 4chしか撮らないよ。
             return iRet;
@@ -398,9 +408,8 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                     // The extension compare ignores case, so ".CONF" is uploaded as well.
                     if (0 == string.Compare(extensionName, ".conf", true, System.Globalization.CultureInfo.CurrentCulture))
                     {
-                        // The loop indexes FileList but uploads strFileDataAll[i]. The two arrays
-                        // line up only while no entry was dropped by the filter above.
-                        iRet = ftpCli.UploadFile(strFileDataAll[i], FileList[i]);
+                        // The loop indexes FileList and uploads from FileList as well.
+                        iRet = ftpCli.UploadFile(FileList[i], FileList[i]);
 
                         if (!ftpCli.IsSuccess(iRet))
                         {
@@ -606,8 +615,8 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                             iRet = SetFTPserver(ipAddr, 1, bHttps);
                             if (!DeviceCtrl.IsSuccess(iRet))
                             {
-                                // If the upload fails, the method throws before FTP is switched
-                                // back off, so the device keeps FTP enabled.
+                                // If the upload fails, FTP is switched back off before the
+                                // method throws.
                                 throw new AdminConsoleException(iRet);
                             }
                         }
@@ -616,6 +625,10 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                         iRet = UploadFTPInfoConf(ipAddr, null, confFileArray, camNwInfo, bHttps);
                         if (!DeviceCtrl.IsSuccess(iRet))
                         {
+                            if (!camNwInfo.CanAccessFtp)
+                            {
+                                SetFTPserver(ipAddr, 0, bHttps);
+                            }
                             throw new AdminConsoleException(iRet);
                         }
                         else
@@ -1335,9 +1348,9 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                     string extensionName = Path.GetExtension(FileList[i]);
                     if (0 == string.Compare(extensionName, ".conf",true,System.Globalization.CultureInfo.CurrentCulture))
                     {
-                        // As in UploadFTPInfo, the source path is taken from strFileDataAll and
-                        // the target from FileList, so the two must stay index-aligned.
-                        iRet = ftpCli.UploadFile(strFileDataAll[i], FileList[i]);
+                        // As in UploadFTPInfo, the loop indexes FileList and uploads from FileList
+                        // as well.
+                        iRet = ftpCli.UploadFile(FileList[i], FileList[i]);
 
                         if (!ftpCli.IsSuccess(iRet))
                         {
