@@ -81,6 +81,10 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 {
                     // Clears the slot before it is passed by ref, so a partial image from the
                     // failed loop is not reused.
+                    if (bm[0] != null)
+                    {
+                        bm[0].Dispose();
+                    }
                     bm[0] = null;
                     retUnitCode = this.GetSnapshotCameraImage(
                         iPAddr,
@@ -132,6 +136,13 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
             }
             finally
             {
+                foreach (Bitmap b in bm)
+                {
+                    if (b != null)
+                    {
+                        b.Dispose();
+                    }
+                }
             }
             return retUnitCode;
         }
