@@ -108,6 +108,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
             string[] updReqAdd = null;
             string[] updReqSize = null;
             string[] sysIsIp = null;
+            bool bFtpSwitchedOn = false;
             try
             {
                 if (null == ipAddr)
@@ -226,6 +227,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                         //FTP禁止状態ならば設定変更
                         if (false == stGetFTPinfo.CanAccessFtp)
                         {
+                            bFtpSwitchedOn = true;
                             errCode = this.SetFTPserver(ipAddr, 1, bHttps);
                             if (DeviceCtrl.IsSuccess(errCode) == false)
                             {
@@ -300,6 +302,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 
                         //古い設定内容値を文字列に変換
                         strOldSetdata = System.Text.Encoding.UTF8.GetString(oldSetdata);
+                        bFtpSwitchedOn = false;
 
                         //upload前の同期設定に戻す
                         errCode = this.UploadSetdata3(ipAddr, strOldSetdata, stGetFTPinfo, lWaitmSec, bHttps);
@@ -335,6 +338,14 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 // IO例外やその他例外
                 Debug.WriteLine(ex.ToString());
                 errCode = DeviceCtrl.MakeDllRetCode(5005, 5002);
+            }
+            finally
+            {
+                //途中で失敗した場合はFTPサーバー使用しない設定に戻す
+                if (bFtpSwitchedOn)
+                {
+                    this.SetFTPserver(ipAddr, 0, bHttps);
+                }
             }
 
             return errCode;
