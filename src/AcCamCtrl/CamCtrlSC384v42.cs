@@ -365,9 +365,9 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                     string strRestoreRes = string.Empty;
                     strCGI = "user=0";
                     HttpCtrl.HttpPost("/cgi-bin/reg_user", "application/x-www-form-urlencoded", strCGI, ref nRestoreType, ref strRestoreRes, bHttps);
-                    // This also replaces any error code from the try block, including the early
-                    // returns, so the caller sees success in that case.
-                    result = DeviceCtrl.MakeDllRetCode(DeviceCtrl.ApplicationName.ASNP_MODE, DeviceCtrl.DetailCode.SUCCESS);
+                    // An error code caught from the try block is kept.
+                    if (ace == null && ex == null)
+                        result = DeviceCtrl.MakeDllRetCode(DeviceCtrl.ApplicationName.ASNP_MODE, DeviceCtrl.DetailCode.SUCCESS);
                 }
             }
 
