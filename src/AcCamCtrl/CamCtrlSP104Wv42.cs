@@ -393,7 +393,6 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                     strCGIParm = "user=0";
 
                     p.HttpPost("/cgi-bin/reg_user", "application/x-www-form-urlencoded", strCGIParm, ref dummy1, ref delResponse, bHttps);
-                    nRet = MakeDllRetCode(5000, 5000);
 
                 }
             }
