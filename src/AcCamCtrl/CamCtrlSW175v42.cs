@@ -493,7 +493,6 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                     strUserRegistResult = string.Empty;
                     strWriteUserConfigForm4 = "user=0";
                     httpCtrl6.HttpPost("/cgi-bin/reg_user", "application/x-www-form-urlencoded", strWriteUserConfigForm4, ref httpState, ref strUserRegistResult, bHttps);
-                    nRet = DeviceCtrl.MakeDllRetCode((int)DeviceCtrl.AC_COMMAND_CODE.AC_CMD_NOP, (int)DeviceCtrl.AC_RETURN_VALUE_DLL.AC_NOP_ERR_SUCCESS);
                 }
             }
             return nRet;
