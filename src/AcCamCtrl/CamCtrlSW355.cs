@@ -287,7 +287,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
 
                 // The three arrays are indexed together. Each CGI name has a method flag and a
                 // parameter string at the same index.
-                for (int i = 0; strCGIName.Length > i; i++)
+                for (int i = 0; null != strCGIName && strCGIName.Length > i; i++)
                 {
                     // A flag of 1 means POST with the parameters in the body. Any other value
                     // means GET, with the parameters joined to the CGI name as a query string.
@@ -638,6 +638,10 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 // The value is the text between "var sMaskArea=" and the next semicolon. 14 is the
                 // length of that marker. For example, `var sMaskArea=ABC;` gives "ABC".
                 index = strResult.IndexOf("var sMaskArea=", 0);
+                if (index < 0)
+                {
+                    throw new FormatException("var sMaskArea= not found");
+                }
                 int start_index = index + 14;
                 int end_index = strResult.IndexOf(";", start_index);
                 int length = end_index - start_index;
@@ -835,7 +839,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                                 break;
                             }
 
-                            string strSpec = strSetData.Substring(offset - 1, 1);
+                            string strSpec = (offset == 0) ? "\n" : strSetData.Substring(offset - 1, 1);
                             if (strSpec == "\n")
                             {
                                 //前の文字が改行だったら正常
