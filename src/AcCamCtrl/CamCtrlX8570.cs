@@ -70,6 +70,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 pcret = GetSnapshotCameraImage(iPAddr, nHttpPortNo, strUserName, strPassword, 640, ref bitimg[i], bHttps, i);
                 if (!DeviceCtrl.IsSuccess(pcret))
                 {
+                    DisposeBitmaps(bitimg);
                     return pcret;
                 }
             }
@@ -96,8 +97,23 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 SharedInstance.AppLog.WriteOld(e.ToString());
                 pcret = DeviceCtrl.MakeDllRetCode(DeviceCtrl.RetTypes.RET_ERR_SNAPSHOT, DeviceCtrl.RetDetailSnapshot.NG_EXCEPTION);
             }
+            finally
+            {
+                DisposeBitmaps(bitimg);
+            }
 
             return pcret;
+        }
+
+        private static void DisposeBitmaps(Bitmap[] bitmaps)
+        {
+            foreach (Bitmap bmp in bitmaps)
+            {
+                if (bmp != null)
+                {
+                    bmp.Dispose();
+                }
+            }
         }
 
         /// <summary>
