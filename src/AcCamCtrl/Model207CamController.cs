@@ -317,7 +317,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
             finally
             {
                 // Runs only when user=1 may have been posted (bAuthType false) and the upload did
-                // not complete. It posts user=0 and sets nRet to success.
+                // not complete. It posts user=0 and sets nRet to success unless an exception was caught.
                 if (!bAuthType && !bRestore)
                 {
                     ProtocolHttp phttpPostDefaultAuth = new ProtocolHttp(iPAddr, nHttpPortNo, strUserName, strPassword);
@@ -333,7 +333,10 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                     phttpPostDefaultAuth.HttpPost(
                         "/cgi-bin/reg_user", "application/x-www-form-urlencoded", szFromItsCGI_Auth,
                         ref nStatusCode, ref strRes, bHttps);
-                    nRet = DeviceCtrl.MakeDllRetCode(5000, 5000);
+                    if (expObject == null && expAll == null)
+                    {
+                        nRet = DeviceCtrl.MakeDllRetCode(5000, 5000);
+                    }
                 }
             }
             return nRet;
