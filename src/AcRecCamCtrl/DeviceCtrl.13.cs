@@ -366,6 +366,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
         if( FLAG_TRUE == m_bOnDownUploadError )
         {
           iRetCode = 0x61A961AA;     // エラー アップロードエラー
+          aDevInfo.Result = 0x61A961AA;
         }
         else
         {
