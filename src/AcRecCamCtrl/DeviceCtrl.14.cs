@@ -167,6 +167,12 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 // branch at the end.
                 if (target.DevType == 1)
                 {
+                    if (null == s)
+                    {
+                        target.DeviceState = eProgressDeviceStates.Finished;
+                        callBackChangedProgress(target);
+                        return;
+                    }
                     // BB and H.265 models are refused with the same code before any settings are
                     // prepared.
                     if (DeviceInfoBasic.IsModelCameraBB((ModelCamera)target.ModelNo))
