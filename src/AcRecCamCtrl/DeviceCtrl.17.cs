@@ -258,6 +258,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 int iReturn = 0;
                 int iResultNum;
                 int iRetErrCode;
+                bool bSaveFailed = false;
 
                 if (objTargetDevInfo.DevType == (int)SystemAdmin.eSaDeviceKinds.Camera)
                 {
@@ -409,9 +410,10 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                             objTargetDevInfo.DeviceState = eProgressDeviceStates.ProcessResultFile;
                             objFuncCallBack(objTargetDevInfo);
 
-                            // A failed save is only logged; the job still ends with Success.
+                            // A failed save is logged and the job ends with UnknownError.
                             if (!camCtrl.SaveLprResultFile(strFilePath, camCtrl.m_listResultInfo, CamCtrl.m_CameraMode, CamCtrl.startTime, CamCtrl.endTime, iTimeSlept, IsTopDownFill))
                             {
+                                bSaveFailed = true;
                                 SharedInstance.AppLog.Write(LogLevel.Level_2, objTargetDevInfo.ModelName, 
                                     ConvertIp.ToString(objTargetDevInfo.IpAddress.GetAddressBytes()), "ResultFileファイルの保存み", "ThreadResolveUserAuthConfiguration", "Exception", "", "SaveLprResultFile");
                             }
@@ -427,7 +429,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 }
 
                 // Also reached for non-camera devices, which skip all polling.
-                objTargetDevInfo.Result = progressResult.Success;
+                objTargetDevInfo.Result = bSaveFailed ? progressResult.UnknownError : progressResult.Success;
             }
             catch (AdminConsoleException exAdmin)
             {
