@@ -1756,6 +1756,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 // names or an unknown model, and keeps the exception in acExp so it can be logged
                 // and rethrown.
                 acExp = ex;
+                m_xmlDeviceInformation = null;
                 // Logging is skipped when no application log exists yet; the exception is still
                 // rethrown either way.
                 if (null != SharedInstance.AppLog)
@@ -1773,6 +1774,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 // This catch must stay after the AdminConsoleException catch, because C# rejects a
                 // specific catch placed after a general one.
                 exp = ex;
+                m_xmlDeviceInformation = null;
                 if (null != SharedInstance.AppLog)
                 {
                     // Logs the full ToString of the exception, message and stack trace included,
