@@ -194,15 +194,16 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         // ChangeModelNo maps the reported name and alternate name to a kind and
                         // model. When it fails, IsModelCameraBB decides between falling back to a
                         // generic camera and stopping with a model-info error. On the fallback,
-                        // only targetInfo gets MODEL_CAMERA_132; the local DevType and ModelNo
-                        // keep whatever ChangeModelNo left, and those locals are what DownloadLog
-                        // receives.
+                        // targetInfo and the local DevType and ModelNo all get the generic camera
+                        // values, and those locals are what DownloadLog receives.
                         if (true != AcCommon.DeviceInfoBasic.ChangeModelNo(getInfo.name, getInfo.altname, ref DevType, ref ModelNo))
                         {
                             if (false == AcCommon.DeviceInfoBasic.IsModelCameraBB((SystemAdmin.ModelCamera)ModelNo))
                             {
                                 targetInfo.DevType = (int)SystemAdmin.eSaDeviceKinds.Camera;
                                 targetInfo.ModelNo = (int)SystemAdmin.ModelCamera.MODEL_CAMERA_132;
+                                DevType = targetInfo.DevType;
+                                ModelNo = targetInfo.ModelNo;
                             } else {
                                 targetInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                                 targetInfo.Result = (int)AcCommon.eResultCode.SAAINGCodeDeviceModelInfoError;
