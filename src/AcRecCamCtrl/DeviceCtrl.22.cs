@@ -341,7 +341,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
       }
 
       // Uses the same search as GetKeywordString, but tries "key," first. The value is read from
-      // one character past the matched text, and double quotes are always removed.
+      // just past "key," or one character past a bare key, and double quotes are always removed.
       string strTmp = string.Format("{0:s},", strKeyword);
       int nPos = strCgiResponse.IndexOf(strTmp, StringComparison.CurrentCultureIgnoreCase);
       if (0 > nPos)
@@ -360,7 +360,8 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
         lineEndPos = strCgiResponse.Length;
       }
 
-      string strValue = strCgiResponse.Substring(nPos + strTmp.Length + 1, lineEndPos - nPos - strTmp.Length - 1);
+      int nValueStart = nPos + strTmp.Length + (strTmp == strKeyword ? 1 : 0);
+      string strValue = strCgiResponse.Substring(nValueStart, lineEndPos - nValueStart);
       strValue = strValue.Trim();
       strValue = strValue.Replace("\"", "");
 
