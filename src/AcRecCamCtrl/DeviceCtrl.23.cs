@@ -1072,6 +1072,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
 					_tmpStr = arrayItem[loopCounter];
 					if (get_Item(_tmpStr, key) == value)
 					{
+						return_value = _tmpStr;
 						//項目の末尾に"}"がついていない場合は付加する
 						if (!_tmpStr.EndsWith("}"))
 						{
