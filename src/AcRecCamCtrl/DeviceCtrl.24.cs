@@ -217,11 +217,13 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 return;
             }
 
+            bool bLocked = false;
             try
             {
                 // The lock serialises the counter update and the forwarding between worker threads
                 // that report at the same time.
                 Lock(LockKids.RequestAsync, true);
+                bLocked = true;
 
                 ///< アップロード完了状態のタイミング、要求中の件数をカウントする
                 if (SystemAdmin.eProgressDeviceStates.Finished == deviceInfo.DeviceState)
@@ -256,8 +258,6 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 // Forwarded while the lock is held, so the outer subscriber receives one report at
                 // a time.
                 m_delegateCallbackChangedExecuteState(deviceInfo);
-
-                Lock(LockKids.RequestAsync, false);
             }
             catch (Exception e)
             {
@@ -265,6 +265,13 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 // Errors from locking or from the subscriber are logged and swallowed, so this
                 // callback does not throw back into the worker thread.
                 SharedInstance.AppLog.WriteOld(exc.ToString());
+            }
+            finally
+            {
+                if (bLocked)
+                {
+                    Lock(LockKids.RequestAsync, false);
+                }
             }
         }
 
@@ -283,9 +290,11 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 return;
             }
 
+            bool bLocked = false;
             try
             {
                 Lock(LockKids.RequestAsync, true);
+                bLocked = true;
 
                 if (SystemAdmin.eProgressDeviceStates.Finished == deviceInfo.DeviceState)
                 {
@@ -307,13 +316,18 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 }
 
                 m_delegateCallbackChangedExecuteState(deviceInfo);
-
-                Lock(LockKids.RequestAsync, false);
             }
             catch (Exception e)
             {
                 exc = e;
                 SharedInstance.AppLog.WriteOld(exc.ToString());
+            }
+            finally
+            {
+                if (bLocked)
+                {
+                    Lock(LockKids.RequestAsync, false);
+                }
             }
         }
 
@@ -633,14 +647,14 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             pInfo.OriginalProductName = productName;
 
             // 先頭「英文字」と「ハイフン」を削除
-            string regex = GetSubString(productName, @"\w{2}-");
+            string regex = GetSubString(productName ?? string.Empty, @"\w{2}-");
             // The first pattern matches two word characters followed by a hyphen anywhere in the
             // name, not only at its start.
             if (regex.Length == 0)
             {
                 // Fallback for names whose hyphen follows only one word character: Z-9 fails the
                 // first pattern and matches here.
-                regex = GetSubString(productName, "Z-");
+                regex = GetSubString(productName ?? string.Empty, "Z-");
             }
             if (regex.Length != 0)
             {
@@ -1131,11 +1145,10 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             if (folderName.Contains(separator))
             {
                 // Returns the text between the first and last underscore, so rec_abc_01 gives abc.
-                // A name with a single underscore gives Substring a length of -1 and throws, and a
-                // name with no underscore returns empty.
+                // A name with a single underscore or with no underscore returns empty.
                 int start = folderName.IndexOf(separator) + 1;
                 int end = folderName.LastIndexOf(separator);
-                ip = folderName.Substring(start, (end - start));
+                ip = folderName.Substring(start, Math.Max(0, end - start));
             }
             return ip;
         }
