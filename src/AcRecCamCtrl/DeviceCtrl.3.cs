@@ -73,11 +73,11 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     // replacement, and the exception goes to the caller.
                     int num3 = Convert.ToInt32(text);
                     int num4 = Convert.ToInt32(text2);
-                    // An entry replaces the current pick when either part is not smaller than the
-                    // kept one. Trace from 0.0 with keys "1.*" then "2.10": 1.9 is taken, then
-                    // 2.10. A later "1.20" would also be taken, because 10 <= 20. The result
-                    // therefore depends on dictionary enumeration order.
-                    if (num <= num3 || num2 <= num4)
+                    // An entry replaces the current pick when its version is not lower than the
+                    // kept one, comparing the major part first and then the minor part. Trace from
+                    // 0.0 with keys "1.*" then "2.10": 1.9 is taken, then 2.10. A later "1.20" is
+                    // not taken, because 1 < 2.
+                    if (num < num3 || (num == num3 && num2 <= num4))
                     {
                         num = num3;
                         num2 = num4;
