@@ -25,8 +25,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                 _strResponse = _result.ResponseString.Split('\r');
                 for (int i = 0; i < _strResponse.Length; i++) {
                     if (Regex.Replace(_strResponse[i], " ", "").ToLower().Contains("istate=2")) {
-                        isSuccess = true;
-                        DownloadCertificateByHttps(ipAddr, macAddress, httpPortNo, userName, password, filePath, isHttps);
+                        isSuccess = DownloadCertificateByHttps(ipAddr, macAddress, httpPortNo, userName, password, filePath, isHttps);
                         break;
                     }
                 }
@@ -41,7 +40,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
             return isSuccess;
         }
 
-        public static void DownloadCertificateByHttps(IPAddress ipAddr, string macAddress, int httpPortNo, string userName, string password,
+        public static bool DownloadCertificateByHttps(IPAddress ipAddr, string macAddress, int httpPortNo, string userName, string password,
             string filePath, bool isHttps) {
             ProtocolHttp _httpCtrl = CreateHttpCtrl(ipAddr, httpPortNo, userName, password, isHttps);
 
@@ -50,7 +49,9 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl {
                 StreamWriter _writerPem = File.CreateText(Path.Combine(filePath, macAddress + ".pem"));
                 _writerPem.Write(_result.ResponseString);
                 _writerPem.Close();
+                return true;
             }
+            return false;
         }
 
         public static bool InstallCaCertificateByHttps(IPAddress ipAddr, string macAddress, int httpPortNo, string userName, string password,
