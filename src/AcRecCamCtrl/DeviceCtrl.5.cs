@@ -58,16 +58,15 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             //Web準拠証明書発行状態確認──CGI(コマンド実行あり)
             WebResult webResult = protocolHttp.HttpGet("/cgi-bin/renewal?cgi_name=ca_install"
                                         , StdProtocolCommon.ResponseTypes.String, isHttps);
-            // A non-success status never yields true. Status 11 is handled separately below, while
-            // 404 and every other failure return false without reading the body.
+            // Status 11 is asked again after half a second and gives the answer of that retry,
+            // while 404 and every other failure return false without reading the body.
             if (!protocolHttp.IsSuccess(webResult.StatusCode))
             {
                 if (webResult.StatusCode == 11)
                 {
                     System.Threading.Thread.Sleep(500);
-                    ConfirmationInstallPrivateKeyByHttps(ipAddr, macAddress
+                    return ConfirmationInstallPrivateKeyByHttps(ipAddr, macAddress
                     , httpPortNo, userName, password, isHttps);
-                    return ret;
                 }
                 else if (404 == webResult.StatusCode)
                 {
@@ -741,12 +740,13 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             WebResult webResult = protocolHttp.HttpGet("/cgi-bin/getinfo?FILE=1", StdProtocolCommon.ResponseTypes.String);
             if (!protocolHttp.IsSuccess(webResult.StatusCode))
             {
-                // Only a 404 returns early with CamCgiGetinfo404. For any other failure, the code
-                // below still runs against the response string.
+                // A 404 returns early with CamCgiGetinfo404. Any other failure returns its status
+                // combined with HttpNot200.
                 if (404 == webResult.StatusCode)
                 {
                     return CommonDef.SetResult(SubModuleId.RecCamCtrlDevCtrl, DetailedCause.CamCgiGetinfo404);
                 }
+                return (webResult.StatusCode | CommonDef.SetResult(SubModuleId.RecCamCtrlDevCtrl, DetailedCause.HttpNot200));
             }
 
             // CGIの値取得
@@ -800,9 +800,10 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             {
                 if (404 == webResult.StatusCode)
                 {
-                    // As in the app-slot check, only a 404 stops processing early.
+                    // As in the app-slot check, a 404 returns CamCgiGetinfo404.
                     return CommonDef.SetResult(SubModuleId.RecCamCtrlDevCtrl, DetailedCause.CamCgiGetinfo404);
                 }
+                return (webResult.StatusCode | CommonDef.SetResult(SubModuleId.RecCamCtrlDevCtrl, DetailedCause.HttpNot200));
             }
 
             // CGIの値取得
