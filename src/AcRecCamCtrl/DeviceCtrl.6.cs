@@ -666,7 +666,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     // FuncId arrives as hexadecimal text and is rewritten in decimal before
                     // matching. For example, "00A1" trims to "A1", parses to 161 and becomes
                     // "161".
-                    int hexInt = Convert.ToInt32(appInfo.FuncId.TrimStart(del), 16);
+                    int hexInt = Convert.ToInt32(appInfo.FuncId.TrimStart(del).PadLeft(1, '0'), 16);
 
                     // 16進数で保持していた「機能ID」を10進数で保持する形に直します。
                     appInfo.FuncId = hexInt.ToString();
@@ -796,13 +796,19 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 strVersion = get_Item(cameraIdDetail, "\"adamVersion\":\"");
             }
 
-            // Both sizes are converted with int.Parse and stored as int values, while the version
+            // Both sizes are converted with int.TryParse and stored as int values, while the version
             // is stored as text.
+            int romRemainSize;
+            int ramRemainSize;
+            if (!int.TryParse(strRomRemainBytes, out romRemainSize) || !int.TryParse(strRamRemainBytes, out ramRemainSize))
+            {
+                return 1837329762;
+            }
             camera.SetItemValue(DevSettingData.DeviceProperty.EXTENSION_CAMERA_ROMREMAINSIZE,
-                int.Parse(strRomRemainBytes));
+                romRemainSize);
 
             camera.SetItemValue(DevSettingData.DeviceProperty.EXTENSION_CAMERA_RAMREMAINSIZE,
-                  int.Parse(strRamRemainBytes));
+                  ramRemainSize);
 
             camera.SetItemValue(DevSettingData.DeviceProperty.EXTENSION_CAMERA_VERSION, strVersion);
 
