@@ -587,8 +587,8 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         // exeファイルのファイル名を読込
                         var ListFile = new List<string>();
                         // The command script named by the matched entry is read from DataPath one
-                        // line at a time. A read failure is logged and leaves the list empty, so
-                        // no commands are sent.
+                        // line at a time. A read failure is logged and ends the stage with
+                        // Error_Unknown, so no commands are sent.
                         try
                         {
                             using (System.IO.StreamReader file = System.IO.File.OpenText(Path.Combine(Bus.AdminConsole.AcCommon.SharedInstance.DataPath, xmlDev.FileNameDownloadLogCommand)))
@@ -605,6 +605,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                         {
                             Bus.AdminConsole.AcCommon.SharedInstance.AppLog.WriteOld(err.ToString());
                             nRetCode = (int)Bus.AdminConsole.AcCommon.AdminConsoleResultDll.Error_Unknown;
+                            throw new Bus.AdminConsole.AcCommon.AdminConsoleException(nRetCode);
                         }
 
                         // These are the markers the script may contain. $Crlf must be tested
@@ -726,13 +727,13 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                 tmppos2 = strCmd.IndexOf(CommandResponse_Cr, StringComparison.CurrentCultureIgnoreCase);
                                 if (0 <= tmppos2)
                                 {
-                                    strCmd = item.Replace(CommandResponse_Cr, "\r");
+                                    strCmd = strCmd.Replace(CommandResponse_Cr, "\r");
                                 }
 
                                 tmppos2 = strCmd.IndexOf(CommandResponse_Lf, StringComparison.CurrentCultureIgnoreCase);
                                 if (0 <= tmppos2)
                                 {
-                                    strCmd = item.Replace(CommandResponse_Lf, "\n");
+                                    strCmd = strCmd.Replace(CommandResponse_Lf, "\n");
                                 }
                             }
 
@@ -923,7 +924,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                                 (targetDevice.ModelNo != 10) &&
                                 (targetDevice.ModelNo != 11))
                             {
-                                targetDevice.Result = (int)Bus.AdminConsole.AcCommon.AdminConsoleResultDll.Error_Unimplement;
+                                targetDevice.Result = nRetCode = (int)Bus.AdminConsole.AcCommon.AdminConsoleResultDll.Error_Unimplement;
                                 targetDevice.DeviceState = Bus.AdminConsole.AcCommon.SystemAdmin.eProgressDeviceStates.Finished;
                                 updateState(targetDevice);
                                 return;
