@@ -166,6 +166,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
                 , getInfo.name
                 , ConvertIp.ToString(iPAddr.GetAddressBytes())
                 , getInfo.ver);
+                fileName = strSetup;
 
 
                 //ダウンロード
@@ -307,6 +308,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
                     //ログの出力
                     SharedInstance.AppLog.WriteOld(String.Format("Error : Upload {0:s}. ip:{1:s} HttpState:{2:d}"
                         , Path.GetFileName(uploadFileName), ConvertIp.ToString(iPAddr.GetAddressBytes()), result.StatusCode));
+                    Logout(iPAddr, bHttps ? (int)httpsPortNo : (int)httpPortNo, setupId, bHttps);
                     throw new AdminConsoleException(DeviceCtrl.MakeDllRetCode(6019, result.StatusCode));
                 }
 
