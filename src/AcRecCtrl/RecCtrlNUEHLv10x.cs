@@ -289,9 +289,10 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
                                                                 ConvertIp.ToString(iPAddr.GetAddressBytes()),
                                                                 ret.StatusCode));
 
-                    // An HTTP failure is logged, then wrapped together with its status code. When
-                    // it is thrown here it propagates to the caller, because this method has no
-                    // catch block.
+                    // An HTTP failure is logged, the session is closed, then it is wrapped together
+                    // with its status code. When it is thrown here it propagates to the caller,
+                    // because this method has no catch block.
+                    logout = Logout(iPAddr, (true == bHttps) ? httpsPortNo : httpPortNo, cyfer, bHttps);
                     throw new AdminConsoleException(DeviceCtrl.MakeDllRetCode(6019, ret.StatusCode));
                 }
                 else
