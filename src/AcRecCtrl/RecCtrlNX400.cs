@@ -191,7 +191,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
             catch (Exception exp)
             {
                 nRetCode = DeviceCtrl.MakeDllRetCode(
-                            (int)AcCommon.RetValErr.eErrClasses.Success,
+                            (int)AcCommon.RetValErr.eErrClasses.NX400ex,
                             (int)AcCommon.RetValErr.eErrDetailFWup.UnknownErrorFwup);
 
                 if (null != SharedInstance.AppLog)
@@ -358,7 +358,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
                 }
                 else
                 {
-                    idx_end = (nIdxLF < nIdxCR) ? nIdxLF : nIdxCR;
+                    idx_end = ((nIdxCR < 0) || ((0 <= nIdxLF) && (nIdxLF < nIdxCR))) ? nIdxLF : nIdxCR;
                 }
                 if (0 >= idx_end)
                 {
