@@ -147,11 +147,12 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
                                                  false, ProtocolHttp.PostType.MULTIPART_FORMDATA);
 
                     // A non-success HTTP status is logged with its file name, IP and status, then
-                    // thrown as DA_HTTP_STATE. This skips the reload and the logout below, so the
-                    // session from DLogin is left open.
+                    // thrown as DA_HTTP_STATE. This skips the reload below, and the session from
+                    // DLogin is logged out before the throw.
                     if (false == tp_http.IsSuccess(result.StatusCode))
                     {
                         SharedInstance.AppLog.WriteOld($"Error : Upload {Path.GetFileName(uploadFileName):s}. ip:{ConvertIp.ToString(iPAddr.GetAddressBytes()):s} HttpState:{result.StatusCode:d}");
+                        Logout(iPAddr, bHttps ? httpsPortNo : httpPortNo, strUIDTmp, bHttps);
                         throw new AdminConsoleException(DeviceCtrl.MakeDllRetCode(RetValErr.DA_HTTP_STATE, result.StatusCode));
                     }
 
