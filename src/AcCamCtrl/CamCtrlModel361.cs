@@ -622,10 +622,9 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                     nHttpState = -1;
                     string strResponseData = string.Empty;
                     string strRequestData = "user=0";
-                    nRetcode = HttpCtrl.HttpPost("/cgi-bin/reg_user", "application/x-www-form-urlencoded", strRequestData,
+                    HttpCtrl.HttpPost("/cgi-bin/reg_user", "application/x-www-form-urlencoded", strRequestData,
                                 ref nHttpState, ref strResponseData,bHttps);
                     // カメラは自発的にリブートするので、結果は見ない
-                    nRetcode = DeviceCtrl.MakeDllRetCode(DeviceCtrl.DLL_RET_COMMON, (int)DeviceCtrl.DLL_SUCCESS_DETAIL.DLL_SUCCESS);
                 }
             }
 

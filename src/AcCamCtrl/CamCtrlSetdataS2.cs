@@ -208,7 +208,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
     public override int UploadPropertySceneFile(IPAddress ipAddr, int httpPortNo, String userName, String password, String uploadFileName, String modelName, [MarshalAs(UnmanagedType.U1)] Boolean bHttps)
     {
         Boolean bFlg = true;
-        int ret;
+        int ret = 0;
         int uploadSetting;
         Boolean bNoauthR;
         Boolean bNoauthL;
@@ -446,9 +446,9 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 regAuth = "user=0";
                 http.HttpPost("/cgi-bin/reg_user", "application/x-www-form-urlencoded", regAuth, ref iTemp, ref strAuth, bHttps);
 
-                // The restore overwrites ret with success, which replaces any earlier error code,
-                // including one from the upload.
-                ret = DeviceCtrl.MakeDllRetCode(DeviceCtrl.RAD_NORMAL_ALL, DeviceCtrl.RAD_NORMAL_ALL);
+                // The restore sets ret to success unless an error code was caught.
+                if (DeviceCtrl.IsSuccess(ret))
+                    ret = DeviceCtrl.MakeDllRetCode(DeviceCtrl.RAD_NORMAL_ALL, DeviceCtrl.RAD_NORMAL_ALL);
             }
         }
 
@@ -499,7 +499,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
     protected override int UploadPropertyS2(IPAddress iPAddr, int nHttpPortNo, String strUserName, String strPassword, String strExtentionFile, String modelName, [MarshalAs(UnmanagedType.U1)] Boolean bHttps)
     {
         bool bFlg = true;
-        int ret;
+        int ret = 0;
         int uploadSetting;
         Boolean bNoauthR;
         Boolean bNoauthL;
@@ -741,7 +741,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
         finally
         {
             // Reached only when protection was switched off and the upload did not succeed.
-            // Success is then forced into ret.
+            // A caught error code is kept in ret.
             if (!bNoauthR && !flag)
             {
                 http2 = new ProtocolHttp(iPAddr, nHttpPortNo, strUserName, strPassword);
@@ -755,7 +755,8 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 regAuth = "user=0";
                 http.HttpPost("/cgi-bin/reg_user", "application/x-www-form-urlencoded", regAuth, ref iTemp, ref strAuth, bHttps);
 
-                ret = DeviceCtrl.MakeDllRetCode(DeviceCtrl.RAD_NORMAL_ALL, DeviceCtrl.RAD_NORMAL_ALL);
+                if (DeviceCtrl.IsSuccess(ret))
+                    ret = DeviceCtrl.MakeDllRetCode(DeviceCtrl.RAD_NORMAL_ALL, DeviceCtrl.RAD_NORMAL_ALL);
             }
         }
 
