@@ -121,6 +121,10 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 // is saved under all four channel file names.
                 if (bFindImageError)
                 {
+                    if (imageOrigin[0] != null)
+                    {
+                        imageOrigin[0].Dispose();
+                    }
                     imageOrigin[0] = null;
 
                     // Channel -1 is passed in place of a 0 to 3 channel index, for the single
@@ -173,6 +177,13 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
             }
             finally
             {
+                foreach (System.Drawing.Bitmap image in imageOrigin)
+                {
+                    if (image != null)
+                    {
+                        image.Dispose();
+                    }
+                }
             }
         Exit:
 
