@@ -110,6 +110,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
                 {
                     throw new AdminConsoleException(retVal);
                 }
+                fileName = strSetup;
             }
             catch (AdminConsoleException ace)
             {
