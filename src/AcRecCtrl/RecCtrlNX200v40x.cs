@@ -220,8 +220,8 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
 						SharedInstance.AppLog.WriteOld(string.Format("Error : Upload {0:s}. ip:{1:s} HttpState:{2:d}",
 						  Path.GetFileName(uploadFileName), ConvertIp.ToString(iPAddr.GetAddressBytes()), objReturn.StatusCode));
 						// An HTTP failure throws with the upload class 6019 and the HTTP status as
-						// the detail. The device session from the login above is not logged out on
-						// this path.
+						// the detail, after the device session from the login above is logged out.
+						this.Logout(iPAddr, bHttps ? httpsPortNo : httpPortNo, strUID, bHttps);
 						throw new AdminConsoleException(DeviceCtrl.MakeDllRetCode(6019, objReturn.StatusCode));
 					}
 
