@@ -369,12 +369,18 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
             List<string> installIDs = new List<string>();
             installIDs.Clear();
             // A file name containing "adamAppPref_" marks an AI-VMD add-on settings file.
-            // Everything up to the next "_" after that prefix is read into strAppName; IndexOf
-            // returning -1 there makes Substring throw.
+            // Everything up to the next "_" after that prefix is read into strAppName; a name
+            // with no next "_" is refused.
             if (strExtentionFile.IndexOf("adamAppPref_") != -1)
             {
                 string strAppName = strExtentionFile.Substring(strExtentionFile.IndexOf("adamAppPref_") + "adamAppPref_".Length);
-                strAppName = strAppName.Substring(0, strAppName.IndexOf("_"));
+                int nAppNameEnd = strAppName.IndexOf("_");
+                if (-1 == nAppNameEnd)
+                {
+                    nRetcode = DeviceCtrl.MakeDllRetCode(7021, 5034);
+                    throw new AdminConsoleException(nRetcode);
+                }
+                strAppName = strAppName.Substring(0, nAppNameEnd);
 
                 // マルチターゲットチャンネルのみアップロード
                 foreach (AIAppInfo info in m_AIPropData.AppList)
