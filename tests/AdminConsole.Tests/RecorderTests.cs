@@ -118,6 +118,13 @@ namespace Lorvolin.Bus.AdminConsole.Tests
                 // システムは /update.cgi へ、パスワードは更新ページの KEY (k3y42) との XOR
                 Assert.Contains("PASS=1B44", File.ReadAllText(Path.Combine(s.Folder, "update.cgi")));
                 Assert.Contains("KIND=EXTEND", File.ReadAllText(Path.Combine(s.Folder, "cgi-bin", "update.cgi")));
+                // An update page with LF line ends only gives the same KEY.
+                string page = Path.Combine(s.Folder, "cgi-bin", "update.html");
+                File.WriteAllText(page, File.ReadAllText(page).Replace("\r\n", "\n"));
+                File.Delete(Path.Combine(s.Folder, "update.cgi"));
+                r = s.Run("firmup", "--file", Path.Combine(s.Work, files[0]));
+                Assert.True(0 == r.ExitCode, r.ToString());
+                Assert.Contains("PASS=1B44", File.ReadAllText(Path.Combine(s.Folder, "update.cgi")));
             }
         }
 
