@@ -1,7 +1,7 @@
 namespace Lorvolin.Bus.AdminConsole.AcForms
 {
     /// <summary>
-    /// 送信画面の共通定義 (DeviceCtrl.12.cs が using static で取り込む)
+    /// 送信画面の共通定義 (DeviceCtrl.ExecuteCgiSend.cs が using static で取り込む)
     /// </summary>
     public static class Transmission
     {

@@ -3,7 +3,7 @@
  * console did at start-up (shared settings, log file, library init) and then runs the one job that
  * its first argument names, the way the console's screens ran it for one device: it builds the
  * TargetDeviceInfo from the options, fills the job's parameter array in the slot order of the
- * enums in DeviceCtrl.25.cs, runs the Thread* body on a thread with a CancellationTokenSource and
+ * enums in DeviceCtrl.Delegates.cs, runs the Thread* body on a thread with a CancellationTokenSource and
  * prints every callback. The exit code is 0 when the job ends in success, 1 otherwise.
  */
 using System;
