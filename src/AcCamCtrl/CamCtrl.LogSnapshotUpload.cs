@@ -291,6 +291,20 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
         }
 
         /// <summary>
+        /// 取得した画像を破棄する(null の要素は飛ばす)。
+        /// </summary>
+        protected static void DisposeBitmaps(Bitmap[] bitmaps)
+        {
+            foreach (Bitmap bmp in bitmaps)
+            {
+                if (bmp != null)
+                {
+                    bmp.Dispose();
+                }
+            }
+        }
+
+        /// <summary>
         /// スナップショット画像を取得する(/cgi-bin/camera)。
         /// </summary>
         /// <param name="nImageSize">横幅(0以下:カメラの既定)</param>

@@ -199,13 +199,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
             }
             finally
             {
-                for (i = 0; i < bmp.Length; i++)
-                {
-                    if (null != bmp[i])
-                    {
-                        bmp[i].Dispose();
-                    }
-                }
+                DisposeBitmaps(bmp);
             }
 
             // GXE500 4chしか撮らないよ。

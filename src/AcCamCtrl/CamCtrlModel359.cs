@@ -141,13 +141,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
             }
             finally
             {
-                foreach (Bitmap b in bm)
-                {
-                    if (b != null)
-                    {
-                        b.Dispose();
-                    }
-                }
+                DisposeBitmaps(bm);
             }
 
             return retUnitCode;

@@ -177,13 +177,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
             }
             finally
             {
-                foreach (System.Drawing.Bitmap image in imageOrigin)
-                {
-                    if (image != null)
-                    {
-                        image.Dispose();
-                    }
-                }
+                DisposeBitmaps(imageOrigin);
             }
         Exit:
 

@@ -105,17 +105,6 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
             return pcret;
         }
 
-        private static void DisposeBitmaps(Bitmap[] bitmaps)
-        {
-            foreach (Bitmap bmp in bitmaps)
-            {
-                if (bmp != null)
-                {
-                    bmp.Dispose();
-                }
-            }
-        }
-
         /// <summary>
         /// リブート終了待ち（ファームアップ時）
         /// </summary>
