@@ -122,16 +122,12 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 && (iRet != 25000)
                 && (iRet != 28000))
             {
-                // Of the failing GetInfo results, only an HTTP 401 in the low 16 bits stops here.
-                // 328008081 is 5005 << 16 (328007680) plus 401. Any other failure carries on to
-                // model identification.
-                if ((deviceInfo.Result & 0xFFFF) == AcErrorCode.HTTPSTATUS_401)
-                {
-                    deviceInfo.Result = 328008081;
-                    deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
-                    updateCallback(deviceInfo);
-                    return;
-                }
+                // A failing GetInfo stops here with its low 16 bits under 5005 << 16 (328007680);
+                // for example an HTTP 401 gives 328008081.
+                deviceInfo.Result = MakeDllRetCode(5005, deviceInfo.Result & 0xFFFF);
+                deviceInfo.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
+                updateCallback(deviceInfo);
+                return;
             }
 
             // stGetInfo can be null here, because GetInfo receives it by ref. In that case no

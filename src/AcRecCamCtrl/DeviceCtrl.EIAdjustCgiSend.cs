@@ -94,9 +94,9 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 // Casting to uint before the shift stops sign extension on negative codes; for
                 // example 0x00C80191 gives an upper half of 200 and a lower half of 401.
                 ushort resultp0 = (ushort)((uint)target.Result >> 16);
-                // The run aborts only when the upper half is outside the accepted list and the
-                // lower half is exactly 401; in the example above the upper half 200 is accepted,
-                // so the run continues.
+                // The run aborts when the upper half is outside the accepted list, keeping the
+                // lower half under group 5005 (401 gives 328008081); in the example above the
+                // upper half 200 is accepted, so the run continues.
                 if (resultp0 != 5000
                     && resultp0 != 200
                     && resultp0 != 3000
@@ -104,10 +104,9 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                     && resultp0 != 18000
                     && resultp0 != 19000
                     && resultp0 != 25000
-                    && resultp0 != 28000
-                    && (0xFFFF & target.Result) == 401)
+                    && resultp0 != 28000)
                 {
-                    target.Result = 328008081;
+                    target.Result = MakeDllRetCode(5005, 0xFFFF & target.Result);
                     target.DeviceState = eProgressDeviceStates.Finished;
                     callBackChangedProgress(target);
                     return;

@@ -118,9 +118,8 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             // a flag of 1 and a low half of 401.
             flag = oDeviceData.Result >> 16;
 
-            // The early end applies only when the group is outside the accepted list and the
-            // detail is exactly 401. Every other failure falls through, and when getInfo is null
-            // the device type stays unchanged.
+            // A group outside the accepted list ends the device here, with the detail kept under
+            // group 5005 as the other send threads do; for example 401 gives 328008081.
             if ((flag != 5000) && 
                 (flag != 200) &&
                 (flag != 3000) &&
@@ -128,10 +127,9 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 (flag != 18000) &&
                 (flag != 19000) &&
                 (flag != 25000) &&
-                (flag != 28000) &&
-                ((oDeviceData.Result & 0xFFFF) == 401))
+                (flag != 28000))
             {
-                oDeviceData.Result = 328008081;
+                oDeviceData.Result = MakeDllRetCode(5005, oDeviceData.Result & 0xFFFF);
                 oDeviceData.DeviceState = SystemAdmin.eProgressDeviceStates.Finished;
                 oProgress(oDeviceData);
                 return;

@@ -46,14 +46,34 @@ namespace Lorvolin.Bus.AdminConsole.Tests
             }, "--set", "CAMTITLE=Front door", "--set", "BRIGHTNESS=7");
         }
 
+        /// <summary>A CGI-send job whose get_info is answered 500: the run ends there as a failure that keeps that status.</summary>
+        private static void EndsOnAFailedGetInfo(string command)
+        {
+            using (StandIn s = new StandIn("set-sw355"))
+            {
+                File.WriteAllText(Path.Combine(s.Folder, "cgi-bin", "getinfo_FILE=1"), "HTTP/1.1 500 Internal Server Error\r\n\r\nbusy");
+                StandIn.Result r = s.Run(command, "--no-ping", "--set", "BRIGHTNESS=9");
+                Assert.Equal(1, r.ExitCode);
+                Assert.Contains("result=" + DeviceCtrl.MakeDllRetCode(5005, 500) + " ", r.Output);
+            }
+        }
+
         [Fact]
-        public void SheetSendSendsItsSettings() => Sends("sheetsend", "PUT");
+        public void SheetSendSendsItsSettings()
+        {
+            Sends("sheetsend", "PUT");
+            EndsOnAFailedGetInfo("sheetsend");
+        }
 
         [Fact]
         public void InitSettingsSendsItsSettings() => Sends("initsettings", "POST");
 
         [Fact]
-        public void AdjustSendSendsItsSettings() => Sends("adjustsend", "PUT");
+        public void AdjustSendSendsItsSettings()
+        {
+            Sends("adjustsend", "PUT");
+            EndsOnAFailedGetInfo("adjustsend");
+        }
 
         [Fact]
         public void Ieee8021xSendsItsSettings() => Sends("ieee8021x", "PUT");
@@ -62,6 +82,7 @@ namespace Lorvolin.Bus.AdminConsole.Tests
         public void AdjustBackupSavesWhatTheCameraAnswered()
         {
             Run("adjustbackup", (r, s, log) => Assert.Equal(File.ReadAllBytes(Path.Combine(s.Folder, "cgi-bin", "setdata")), File.ReadAllBytes(Path.Combine(s.Out, "Setdata.txt"))));
+            EndsOnAFailedGetInfo("adjustbackup");
         }
 
         [Fact]
