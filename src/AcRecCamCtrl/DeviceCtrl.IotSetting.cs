@@ -337,15 +337,19 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 }
             }
 
+            // The list re-read after each registration rewrites these entries with the camera's
+            // keys, so the keys to send are taken before the loop.
+            string[] regKeys = Array.ConvertAll(appInfos, info => info.RegistrationKey);
+
             // Modules are processed in array order, and the first failure ends the whole method;
             // modules with an empty key are skipped.
             for (int i = 0; i < appInfos.Length; i++)
             {
                 String regKey2 = string.Empty;
-                if (!string.IsNullOrEmpty(appInfos[i].RegistrationKey))
+                if (!string.IsNullOrEmpty(regKeys[i]))
                 {
-                    String RegStr = appInfos[i].RegistrationKey.Replace("-", "");
-                    if (appInfos[i].RegistrationKey != string.Empty)
+                    String RegStr = regKeys[i].Replace("-", "");
+                    if (regKeys[i] != string.Empty)
                     {
                         // A module that is already registered is left alone, so only unregistered
                         // modules are sent to the camera.

@@ -94,6 +94,21 @@ namespace Lorvolin.Bus.AdminConsole.Tests
             }
         }
 
+        [Fact]
+        public void IotKeyEntrySendsTheKeyOfEachModuleThatTheCameraListsUnregistered()
+        {
+            using (StandIn s = new StandIn(Camera))
+            {
+                // 0xC3 (195) holds its key once registered, 0xC4 (196) stays without one.
+                File.WriteAllText(Path.Combine(s.Folder, "cgi-bin", "cadam.cgi_methodName=getRegistrationKeyList"),
+                    "{\"regCount\":\"2\",\"regList\":[{\"funcId\":\"00C3\",\"regInfo\":{\"key\":\"EEEE5555FFFF6666\"}},{\"funcId\":\"00C4\",\"regInfo\":{\"key\":\"\"}}]}");
+                StandIn.Result r = s.Run("iot", "--no-ping", "--action", "key", "--app", "195", "--key", "EEEE5555FFFF6666", "--app", "196", "--key", "1234567812345678");
+                Assert.Equal("methodName=addRegistrationKey&key=1234567812345678", File.ReadAllText(Path.Combine(s.Folder, "cgi-bin", "cadam.cgi")));
+                // The camera does not list the second key afterwards, so the run fails.
+                Assert.Contains("result=1837329833 ", r.Output);
+            }
+        }
+
         [Theory]
         [InlineData("127.0.0.1", "result=13107200 ")]
         [InlineData("127.0.0.3", "result=1837329834 ")]
