@@ -537,6 +537,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             string fault = null;
 
             Exception ex1 = null;
+            bool bLocked = false;
 
             query = 0;
             try
@@ -563,9 +564,10 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 SharedInstance.AppLog.Write(AcCommon.AppLogCtrl.LogLevel.Event, devInfo.ModelName, AcCommon.ConvertIp.ToString(devInfo.IpAddress.GetAddressBytes()), "staion_helper", "IotModuleSpecificSetting", "",
                      "  parameter = " + parameter, "");
 
-                // The shared lock is held while the helper runs and its output is read, and it is
-                // released only once the output is known to be non-empty.
+                // The shared lock is held while the helper runs and its output is read; the
+                // finally block releases it when an error leaves before that.
                 SharedInstance.Lock(true);
+                bLocked = true;
 
                 hProcess = new Process();
                 hProcess.EnableRaisingEvents = true;
@@ -595,6 +597,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 }
 
                 SharedInstance.Lock(false);
+                bLocked = false;
 
                 //Json解析する
                 jsonSerializer = new JavaScriptSerializer();
@@ -755,6 +758,13 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
                 // module-setting error.
                 query = 1837329834;
                 goto Exit;
+            }
+            finally
+            {
+                if (bLocked)
+                {
+                    SharedInstance.Lock(false);
+                }
             }
             // Reached only when every step succeeded; all failures leave through Exit with the
             // code in query.
