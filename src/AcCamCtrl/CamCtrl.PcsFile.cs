@@ -476,9 +476,8 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 if (numData != null)
                 {
                     byte _byFlag;
-                    // As in CreatePCSFile, the count used for the gating and sizing is numData[0]
-                    // alone, from 0 to 255. numData[1] is written to the file but does not take
-                    // part in the sizing.
+                    // Unlike CreatePCSFile, the count has two bytes, low byte first: numData[1] is
+                    // its high byte, so a count of 256 is not taken for zero.
                     if (!int.TryParse(numData[0].ToString(), out _iPCSWriteSizeInfoLenByte))
                     {
                         _iPCSWriteSizeInfoLenByte = 0;
@@ -486,7 +485,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                     else
                     {
                         _byFlag = numData[0];
-                        _iPCSWriteSizeInfoLenByte = int.Parse(_byFlag.ToString());
+                        _iPCSWriteSizeInfoLenByte = int.Parse(_byFlag.ToString()) + (numData[1] << 8);
                     }
 
                     if (null != bCamEvr && _iPCSWriteSizeInfoLenByte != 0)
