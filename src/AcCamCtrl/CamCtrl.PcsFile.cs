@@ -858,8 +858,8 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                         }
 
                         // Once the running count is nonzero, each entry with events adds its
-                        // sizes. An entry with null events resets the record offset and size to 0,
-                        // even after earlier entries added to them.
+                        // sizes. An entry with null events keeps what earlier entries added, as
+                        // nothing is written for it; only a zero running count resets them to 0.
                         if (null != (byte[])bCamEvrList[iIndex] && _iPCSWriteSizeInfoLenByte != 0)
                         {
                             // _bFileInfo and _bSizeNum are borrowed here as temporaries. They are
@@ -873,7 +873,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                             //サイズについて共通分を含まないので-1しています。
                             _iFileInfoOffset = _bFileInfo.Length + _bSizeNum.Length - 1 + (_bNum.Length + _iFileInfoOffset);
                         }
-                        else
+                        else if (_iPCSWriteSizeInfoLenByte == 0)
                         {
                             _iPCSWriteSizeOffset = 0; //byte
                             _iFileInfoOffset = 0;

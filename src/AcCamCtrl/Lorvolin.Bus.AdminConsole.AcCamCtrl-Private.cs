@@ -164,11 +164,10 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                             // 追加情報　＋　カメラと対応証拠　＋　サイズ情報
                             addDataSizeDataAdd = tmpSize.Length + addCorerspondNum_b.Length - 1 + (tmpAdd.Length + addDataSizeDataAdd);
                         }
-                        else
+                        else if (datacount == 0)
                         {
-                            // A null camera/evidence entry, or a zero running count, clears both
-                            // addresses. The header then records 0 for them, even if earlier
-                            // entries had set values.
+                            // A zero running count clears both addresses. A null camera/evidence
+                            // entry after counted ones keeps them, as nothing is written for it.
                             camEvrNumAdd = 0;
                             addDataSizeDataAdd = 0;
                         }
