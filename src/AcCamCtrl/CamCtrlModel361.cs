@@ -559,11 +559,15 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
                 // AI-VMD付属版かどうかを判定し、AI-VMD付属版setdataの場合は、AI-VMD付属版専用のアップロード処理を行い終了する。
                 if (bAIVMD)
                 {
-                    // Each install ID is uploaded in turn, but only the last result is checked
-                    // below. An earlier failure is overwritten.
+                    // Each install ID is uploaded in turn; the first failure stops the loop and
+                    // is checked below.
                     foreach(string installID in installIDs)
                     {
                         nRetcode = UpdateAIVMDSetdata(iPAddr, nHttpPortNo, strUserName, strPassword, strExtentionFile, modelName, installID, bHttps, bMethodAut);                           
+                        if (!DeviceCtrl.IsSuccess(nRetcode))
+                        {
+                            break;
+                        }
                     }
                 }
                 else
