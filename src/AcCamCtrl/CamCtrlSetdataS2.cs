@@ -545,6 +545,7 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
         flag = false;
 
         Boolean bugFlag = false;
+        Int32 BRouter = -1;
 
         // ------------------------------------------------------------
         extension = Path.GetExtension(strExtentionFile);
@@ -560,7 +561,6 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
         try
         {
             Int32 modelNo = -1;
-            Int32 BRouter = -1;
 
             modelNamePath = Path.GetFileNameWithoutExtension(strExtentionFile);
 
@@ -714,12 +714,6 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
             strFullSetdata = Encoding.UTF8.GetString(regUserData);
             // The mergeFlg value 1 is passed through to the merge step that builds the CGI list.
             ret = UploadSetdata3(iPAddr, strFullSetdata, man, 1L, bHttps);
-            if (BRouter == 193)
-            {
-                // The old UploadCam[1] is put back only on this path. An early return or exception
-                // above skips this line.
-                DeviceCtrl.UploadCam[1] = bugFlag;
-            }
             if (!DeviceCtrl.IsSuccess(ret))
             {
                 return ret;
@@ -740,6 +734,11 @@ namespace Lorvolin.Bus.AdminConsole.AcCamCtrl
         }
         finally
         {
+            if (BRouter == 193)
+            {
+                // The old UploadCam[1] is put back on every path, returns and exceptions included.
+                DeviceCtrl.UploadCam[1] = bugFlag;
+            }
             // Reached only when protection was switched off and the upload did not succeed.
             // A caught error code is kept in ret.
             if (!bNoauthR && !flag)
