@@ -173,7 +173,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
 					// client is built on whichever port the login actually succeeded on.
 					if (bHttps)
 					{
-						objProtHttp = new ProtocolHttp(iPAddr, httpsPortNo, userName, password);
+						objProtHttp = new ProtocolHttp(iPAddr, nCgiPort, userName, password);
 						//ホスト名につきIPアドレスをセット
 						objProtHttp.HostAddressHttps = ConvertIp.ToString(iPAddr.GetAddressBytes());
 					}
@@ -221,7 +221,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
 						  Path.GetFileName(uploadFileName), ConvertIp.ToString(iPAddr.GetAddressBytes()), objReturn.StatusCode));
 						// An HTTP failure throws with the upload class 6019 and the HTTP status as
 						// the detail, after the device session from the login above is logged out.
-						this.Logout(iPAddr, bHttps ? httpsPortNo : httpPortNo, strUID, bHttps);
+						this.Logout(iPAddr, bHttps ? nCgiPort : httpPortNo, strUID, bHttps);
 						throw new AdminConsoleException(DeviceCtrl.MakeDllRetCode(6019, objReturn.StatusCode));
 					}
 
@@ -240,7 +240,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
 						}
 						else
 						{
-							ret = this.ReloadSetupFile(iIpAddr, httpsPortNo, userName, password, sParam, bHttps);
+							ret = this.ReloadSetupFile(iIpAddr, nCgiPort, userName, password, sParam, bHttps);
 						}
 					}
 					//ログアウト
@@ -251,7 +251,7 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCtrl
 					}
 					else
 					{
-						nLogoutRet = this.Logout(iPAddr, httpsPortNo, strUID, bHttps);
+						nLogoutRet = this.Logout(iPAddr, nCgiPort, strUID, bHttps);
 					}
 
 					// A reload failure is reported ahead of any logout failure. When no reload
