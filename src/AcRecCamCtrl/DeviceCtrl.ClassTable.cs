@@ -137,11 +137,11 @@ namespace Lorvolin.Bus.AdminConsole.AcRecCamCtrl
             //数値で取得して比較する。
             nMajor = Convert.ToInt32(strVerMajor, null);
             nMinor = Convert.ToInt32(strVerMinor, null);
-            // A candidate replaces the recorded one when the recorded major is not above the
-            // candidate's major or not above its minor. Ties therefore go to the later key in
-            // iteration order: a recorded 2.1 is replaced by a later 2.0.
-            if (nVersionMajorMax <= nMajor
-                || nVersionMajorMax <= nMinor)
+            // A candidate replaces the recorded one when its version is not lower, comparing the
+            // major first and then the minor, so a recorded 2.1 is kept against a later 2.0 and
+            // ties go to the later key in iteration order.
+            if (nVersionMajorMax < nMajor
+                || (nVersionMajorMax == nMajor && nVersionMinorMax <= nMinor))
             {
               nVersionMajorMax = nMajor;
               nVersionMinorMax = nMinor;
